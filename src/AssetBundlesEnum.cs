@@ -1,0 +1,8 @@
+[System.Serializable]
+public enum AssetBundlesEnum
+{
+    NarrationsTutorial,
+    MissionsVoiceOver,
+    CardsArt,
+    None
+}

@@ -1,0 +1,8 @@
+public enum BattleBoardStartMode
+{
+    PassAndPlay,
+    EasyAI,
+    HardAI,
+    Tutorial1,
+    Tutorial2
+}

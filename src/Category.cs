@@ -1,0 +1,8 @@
+public enum Category
+{
+    Color,
+    Ability,
+    Type,
+    PrerquisiteColor,
+    Special
+}

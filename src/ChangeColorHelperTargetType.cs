@@ -1,0 +1,6 @@
+public enum ChangeColorHelperTargetType
+{
+    Material,
+    Light,
+    TextMeshPro
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ClickHelper : MonoBehaviour {
+    public DragHandler.TargetEvent OnClick;
+    
+    void OnMouseUp() {
+        OnClick.Invoke(this.gameObject);
+    }
+}

@@ -1,0 +1,10 @@
+namespace CthulhuRealmsCore
+{
+    public class C1M2EasyRules : CampaignGameRulesBase
+    {
+        public C1M2EasyRules(MissionData data)
+            : base(data)
+        {
+        }
+    }
+}

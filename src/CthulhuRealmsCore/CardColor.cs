@@ -1,0 +1,11 @@
+namespace CthulhuRealmsCore
+{
+    public enum CardColor
+    {
+        Yellow,
+        Purple,
+        Green,
+        Black
+    }
+
+}

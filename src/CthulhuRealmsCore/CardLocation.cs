@@ -1,0 +1,18 @@
+namespace CthulhuRealmsCore
+{
+    public enum CardLocation
+    {
+        None,
+        Deck,
+        DiscardPile,
+        PlayerHand,
+        GeneralDeck,
+        Available,
+        Locations,
+        Abjured,
+        Played,
+        Initiates,
+        AbjuredAway
+    }
+
+}

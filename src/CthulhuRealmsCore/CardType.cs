@@ -1,0 +1,10 @@
+namespace CthulhuRealmsCore
+{
+    public enum CardType
+    {
+        Entity,
+        Artifact,
+        Location
+    }
+
+}

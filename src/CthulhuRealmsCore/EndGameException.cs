@@ -1,0 +1,6 @@
+namespace CthulhuRealmsCore
+{
+    public class EndGameException : CthulhuException
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace CthulhuRealmsCore
+{
+    public enum EndGameReason
+    {
+        ZeroSanity,
+        DeckEmpty,
+        TutorialEnd,
+        Concede
+    }
+}

@@ -1,0 +1,10 @@
+namespace CthulhuRealmsCore
+{
+    public enum GameType
+    {
+        SingleVsAi,
+        SingleCampain,
+        PassAndPlay,
+        OnlinePlay
+    }
+}

@@ -1,0 +1,16 @@
+using System.Xml.Serialization;
+
+namespace CthulhuRealmsCore
+{
+    public class TutorialActionEnd : TutorialActionBase
+    {
+        public override void Execute(IGameRules rules)
+        {
+            if (rules is TutorialGameRules tutorial)
+            {
+                tutorial.TutorialEnded = true;
+            }
+            rules.TriggerInput();
+        }
+    }
+}

@@ -1,0 +1,5 @@
+public interface ICampaignProgressRepository
+{
+    bool IsMissionCompleted(string missionId);
+    void SetMissionCompleted(string missionId);
+}

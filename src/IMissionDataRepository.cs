@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+using CthulhuRealmsCore;
+
+public interface IMissionDataRepository
+{
+    List<MissionData> LoadMissions(int chapter, string difficulty);
+    MissionData LoadMissionData(int chapter, string missionDataFile);
+}

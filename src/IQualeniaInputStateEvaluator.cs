@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IQualeniaInputStateEvaluator
+{
+    string EvaluateState(UnityEngine.GameObject o);
+}

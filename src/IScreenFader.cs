@@ -1,0 +1,5 @@
+public interface IScreenFader
+{
+    void StartFader();
+    bool IsFadedOut { get; }
+}

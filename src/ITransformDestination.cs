@@ -1,0 +1,4 @@
+public interface ITransformDestination
+{
+    TransformStruct Destination { get; set; }
+}

@@ -1,0 +1,4 @@
+public interface ITransformLocalDestination
+{
+    TransformLocalStruct Destination { get; set; }
+}

@@ -1,0 +1,13 @@
+using UnityEngine.SceneManagement;
+using UnityEngine;
+
+public class LevelLoader : MonoBehaviour 
+{
+	public string level;
+
+	void Start() 
+	{
+		Application.LoadLevelAdditive(level);
+		Destroy(gameObject);
+	}
+}

@@ -1,0 +1,10 @@
+using System;
+using CthulhuRealmsCore;
+using UnityEngine;
+
+[Serializable]
+public struct MoveAnims
+{
+    public MoveReason reason;
+    public QualeniaAnim anim;
+}

@@ -1,0 +1,12 @@
+using UnityEngine.UI;
+
+public class MsgBoxScript : QualeniaInputMode {
+
+    public Text text;
+
+    public void Show(string msg) {
+        text.text = msg;
+        PushInputMode();
+    }
+
+}

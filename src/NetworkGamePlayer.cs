@@ -1,0 +1,6 @@
+public class NetworkGamePlayer
+{
+    public string Name;
+    public string Avatar;
+    public PlayerStats UserData;
+}

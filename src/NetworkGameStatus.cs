@@ -1,0 +1,10 @@
+public enum NetworkGameStatus
+{
+    Challengee,
+    YourTurn,
+    WaitTurn,
+    Challenger,
+    Won,
+    Lost,
+    Rejected
+}

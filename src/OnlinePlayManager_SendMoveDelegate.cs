@@ -1,0 +1,3 @@
+using CthulhuRealmsCore;
+
+public delegate void SendMoveDelegate(GameMove move);

@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace qualenia.uxml
+{
+    public class ImagePlaceholder : MonoBehaviour
+    {
+        public Image target;
+        public AspectRatioFitter fitter;
+    }
+}

@@ -1,0 +1,5 @@
+public interface QualeniaEncrypter
+{
+    string Encrypt( string s );
+    string Decrypt( string s );
+}

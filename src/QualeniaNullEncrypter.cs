@@ -1,0 +1,19 @@
+using System.Security.Cryptography;
+
+public class QualeniaNullEncrypter : QualeniaEncrypter
+{
+    public QualeniaNullEncrypter()
+    {
+
+    }
+
+    public string Encrypt(string s)
+    {
+        return s;
+    }
+
+    public string Decrypt(string s)
+    {
+        return s;
+    }
+}

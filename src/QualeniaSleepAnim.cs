@@ -1,0 +1,17 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class QualeniaSleepAnim : QualeniaAnim
+{	
+	public float duration;
+	
+	/// <summary>
+	/// Creates the animation
+	/// </summary>
+	public override IQualeniaAnim CreateAnim ()
+	{
+		var anim = new SleepAnim (duration);
+		
+		return anim;
+	}
+}

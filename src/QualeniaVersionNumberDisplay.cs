@@ -1,0 +1,11 @@
+using UnityEngine.UI;
+using UnityEngine;
+
+public class QualeniaVersionNumberDisplay : MonoBehaviour {
+    public Text text;
+
+    // Use this for initialization
+    void Start() {
+        text.text = "Ver. " + QualeniaVersionNumber.Instance.ToString();
+    }
+}

@@ -1,0 +1,5 @@
+public enum StartServerAsyncGameMode
+{
+    Create,
+    Join
+}

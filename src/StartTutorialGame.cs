@@ -1,0 +1,48 @@
+using System.Linq;
+using CthulhuRealmsCore;
+
+public class StartTutorialGame : StartGameBase
+{
+    readonly IMissionDataRepository missionDataRepository = new MissionDataRepository(new CampaignProgressRepository());
+    private readonly MissionData missionData;
+    public GamePlayerInfo playerInfo;
+    private readonly TutorialGameRules rules;
+
+    public StartTutorialGame(int part)
+    {
+        this.missionData = this.missionDataRepository.LoadMissionData(part);
+        rules = new TutorialGameRules(this.missionData);
+        var ai = this.missionData.Players.First(p => !string.IsNullOrEmpty(p.AiClass));
+        rules.AiPlayer = new ScriptableAI(ai.AiClass);
+    }
+
+    public override IGameController StartGame()
+    {
+        var players = new GamePlayerInfo[2];
+        for (var i = 0; i < this.missionData.Players.Count; i++)
+        {
+            var player = this.missionData.Players[i];
+            GamePlayerInfo info;
+            if ( player.Ai )
+            {
+                info = new GamePlayerInfo(player.Name, player.Avatar, player.Sanity);
+            }
+            else
+            {
+                this.playerInfo.Sanity = player.Sanity;
+                info = this.playerInfo;
+            }
+            players[i] = info;
+        }
+
+        var gameState = new GameState(-1);
+        rules.View = this.gameView as ITutorialView;
+        rules.Dealer = new Dealer(gameState);
+        rules.State = gameState;
+        rules.Players = players;
+        this.rules.Initialize();
+
+        var controller = new TutorialController(rules);
+        return controller;
+    }
+}

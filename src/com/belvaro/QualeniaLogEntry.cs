@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace com.belvaro
+{
+    public class QualeniaLogEntry
+    {
+        public string Message;
+        public string StackTrace;
+        public LogType LogType;
+    }
+}
