@@ -120,3 +120,13 @@ namespace UnityEngine
         public static void Save() { }
     }
 }
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        public static float time;
+        public static float deltaTime = 1f / 60f;
+        public static float realtimeSinceStartup;
+    }
+}
