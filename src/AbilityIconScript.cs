@@ -10,7 +10,6 @@ using CthulhuRealmsCore;
 using TMPro;
 using UnityEngine.UI;
 using com.belvaro;
-using SimpleJSON;
 
 public class AbilityIconScript : MonoBehaviour
 {

@@ -6,8 +6,6 @@
  */
 using UnityEngine;
 using System.Collections.Generic;
-using GameEssentials.Core;
-using GameEssentials.Lib;
 using System;
 using CthulhuRealmsCore;
 

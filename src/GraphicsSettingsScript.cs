@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using qualenia.uxml;
-using qualenia.Reactive;
 
 public class GraphicsSettingsScript : MonoBehaviour
 {

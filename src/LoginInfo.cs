@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using com.belvaro.telemetry;
 using UnityEngine;
 using Qualenia.Object;
 

@@ -1,4 +1,3 @@
-using OmiyaGames.Transforms;
 using UnityEngine;
 using com.belvaro;
 

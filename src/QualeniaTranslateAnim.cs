@@ -1,5 +1,4 @@
 using System;
-using OmiyaGames.Transforms;
 using UnityEngine;
 
 /// <summary>

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using System.Text.RegularExpressions;
-using GameMechanics;
 using com.belvaro;
 
 public class SelectMissionScreen : UiScreen

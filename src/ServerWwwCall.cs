@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using com.belvaro;
-using com.belvaro.qualenia_iapwrapper;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using OmiyaGames.Transforms;
 using UnityEngine;
 using DG.Tweening;
 using UnityEngine.UI;

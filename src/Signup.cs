@@ -11,12 +11,9 @@ using UnityEngine.Purchasing.Security;
 #endif
 using Newtonsoft.Json;
 
-using Ply.Web;
 
 using CthulhuRealmsCore;
 
-using Stores;
-using Amazon.Device.Iap;
 
 public class Signup : UiScreen
 {

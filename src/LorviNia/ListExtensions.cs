@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using com.belvaro;
 using UnityEngine;
-using Qualenia.Reflection;
 
 namespace LorviNia
 {

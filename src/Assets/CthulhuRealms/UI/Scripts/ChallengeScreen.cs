@@ -3,7 +3,6 @@ using CthulhuRealmsCore;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.UI;
-using LitJson;
 using UnityEngine.Events;
 
 namespace Assets.CthulhuRealms.UI.Scripts

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class PlatformSpecificInst
+{
+    public GameObject gObject;
+    public bool Keep;
+}
