@@ -61,7 +61,7 @@ namespace CthulhuRealmsCore
             return new AcquireCardMove(me.PlayerId, gc);
         }
 
-        public GameMove ActivateAbility(Ability ab, IGameCard target)
+        public GameMove ActivateAbility(Ability ab, IGameCard target = null)
         {
             Dictionary<Ability, IList<IGameCard>> abilities = new Dictionary<Ability, IList<IGameCard>>();
             abilities[ab]=new List<IGameCard>();

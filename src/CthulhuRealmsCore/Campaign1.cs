@@ -35,7 +35,7 @@ namespace CthulhuRealmsCore
                 {
                     Dealer
                         .AsBatch()
-                        .Move(State.NextPlayer.Locations, State.NextPlayer.Deck, card)
+                        .Move(State.NextPlayer.Locations, State.NextPlayer.Deck, new List<IGameCard> { card })
                         .ReleaseBatch();
 
                     tracker.Track("DestroyLocation", new List<IGameCard> { card });
@@ -57,7 +57,7 @@ namespace CthulhuRealmsCore
                 {
                     Dealer
                         .AsBatch()
-                        .Move(State.NextPlayer.Locations, State.NextPlayer.Deck, hospital)
+                        .Move(State.NextPlayer.Locations, State.NextPlayer.Deck, new List<IGameCard> { hospital })
                         .ReleaseBatch();
 
                     tracker.Track("DestroyLocation", new List<IGameCard> { hospital });

@@ -10,7 +10,7 @@ namespace CthulhuRealmsCore
         
         private readonly CardLocation locationType;
 
-        public CardList(CardLocation locationType, IGamePlayer owner, bool canHaveEmpty = false)
+        public CardList(CardLocation locationType, IGamePlayer owner = null, bool canHaveEmpty = false)
         {            
             this.locationType = locationType;
             Owner = owner;            

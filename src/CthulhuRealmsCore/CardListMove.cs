@@ -25,7 +25,7 @@ namespace CthulhuRealmsCore
             this.cards = cards;
         }
 
-        public CardListMove(int senderId, IGameCard card, IGameController controller)
+        public CardListMove(int senderId, IGameCard card, IGameController controller = null)
             : base(senderId, controller)
         {
             cards = new List<IGameCard>();

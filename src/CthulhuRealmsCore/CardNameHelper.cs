@@ -11,7 +11,7 @@ namespace CthulhuRealmsCore
 {
     public static class CardNameHelper
     {
-        public static CardName GetName(string cardName)
+        public static CardName GetName(this string cardName)
         {
             string textName = Regex.Replace(cardName, @"\s+", string.Empty)
                                    .Replace("'", string.Empty)

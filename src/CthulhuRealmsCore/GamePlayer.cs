@@ -34,7 +34,7 @@ namespace CthulhuRealmsCore
         public int Sanity { get; set; }
         public int ConjuringPower { get; set; }
 
-        public void SetPlayerVar(PlayerVariable playerVariable, int delta, IGameCard sourceCard)
+        public void SetPlayerVar(PlayerVariable playerVariable, int delta, IGameCard sourceCard = null)
         {
             switch (playerVariable)
             {

@@ -12,7 +12,7 @@ namespace CthulhuRealmsCore
         string Name { get; set; }
         int Sanity { get; set; }
         int ConjuringPower { get; }
-        void SetPlayerVar(PlayerVariable playerVariable, int delta, IGameCard sourceCard);
+        void SetPlayerVar(PlayerVariable playerVariable, int delta, IGameCard sourceCard = null);
         int Attack { get; }
         CardList Deck { get; set; }
         CardList Hand { get; set; }
