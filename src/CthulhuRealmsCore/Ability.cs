@@ -63,8 +63,8 @@ namespace CthulhuRealmsCore
 		{
             var str = new StringBuilder();
             foreach (var p in Prerequisites)
-                str.Append(p.GetType());
-			return GetType() + (Abjure ? "Abjure" : "!Abjure" + str);
+                str.Append(p.GetType()).Append(p.GetDescription());
+			return GetType() + (Abjure ? "Abjure" : "!Abjure") + str;
         }
 
     }

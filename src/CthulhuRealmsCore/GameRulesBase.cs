@@ -223,7 +223,8 @@ namespace CthulhuRealmsCore
             if (!CanAcquireCard(gameCard))
                 throw new CthulhuException("Unable to acquire card!");
 
-            DeckEmpty();
+            if (DeckEmpty())
+                return;
             Dealer.AsBatch().Acquire(gameCard).ReleaseBatch();
             State.CurrentPlayer.SetPlayerVar(PlayerVariable.ConjuringPower, -gameCard.Card.ConjuringCost, gameCard);
             TriggerInput();
