@@ -67,11 +67,14 @@ public class RulesTests
         var view = new View();
         var c = AiGame(view, seed, ai);
         c.StartGame();
-        var moves = Play(c, new ScriptableAI("HardAI"));
+        var moves = Play(c, new ScriptableAI(ai == "EasyAI" ? "HardAI" : "EasyAI"));
         Assert.True(c.State.GameEnded);
         Assert.Equal(1, view.Ends);
         Assert.Same(c.State.GameWinner, view.Winner);
-        Console.WriteLine($"{ai}: {moves.Count} moves, winner {view.Winner} {view.Reason}, sanity {string.Join(",", c.State.Players.Select(p => p.Sanity))} turn {c.State.Turn}");
+        Assert.Equal(c.State.Players.Max(p => p.Sanity), view.Winner.Sanity);
+        Assert.True(view.Reason == EndGameReason.DeckEmpty || c.State.Players.Any(p => p.Sanity <= 0));
+        Assert.Contains(moves, m => m is AcquireCardMove);
+        Assert.Contains(moves, m => m is AttackCardMove);
     }
 
     // The local player's turn of an AI game (the AI plays its turn first if it starts).
@@ -371,5 +374,24 @@ public class RulesTests
         new AchievementsTracker(rules).EvaluateAchievements();
         Assert.Equal(new[] { true, true }, c.GetAchievements().Select(a => a.Earned));
         Assert.Empty(AiGame(view, 1).GetAchievements());
+    }
+
+    [Fact]
+    public void CardScoresCountTheAdjustmentsOfTheCurrentPlayer()
+    {
+        var c = LocalTurn(new View());
+        var ai = new ScriptableAI("HardAI");
+        ai.SetupBeginTurn(c);
+        var scores = ai.CardScoreRepository;
+        Assert.All(new CardRepository().Load(), card => Assert.True(scores.getScore(card.Name, c.State) > 0, card.Name));
+        var fragment = scores.getScore("Pnakotic Fragment", c.State);
+        c.Debug_CreateCardInHand(c.State.CurrentPlayer, CardName.Necronomicon);
+        c.Debug_CreateCardInHand(c.State.NextPlayer, CardName.Necronomicon);
+        Assert.Equal(fragment + 1, scores.getScore("Pnakotic Fragment", c.State));
+        Assert.Equal(0, scores.getScore("Unknown", c.State));
+
+        var cards = c.State.CurrentPlayer.Hand.ToList();
+        Assert.Equal(CardName.Necronomicon, scores.FindHighestCard(cards, c).Card.CardName);
+        Assert.Null(scores.FindHighestCard(new List<IGameCard>(), c));
     }
 }
