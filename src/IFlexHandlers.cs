@@ -1,5 +1,9 @@
 using UnityEngine.EventSystems;
 
+public interface IFlexHandler
+{
+}
+
 public interface IFlexClick : IFlexHandler
 {
     void OnLeftDown(PointerEventData eventData);

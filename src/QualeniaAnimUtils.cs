@@ -4,10 +4,10 @@ using System.Linq;
 using DG.Tweening;
 using UnityEngine;
 
-public class QualeniaAnimUtils
+public static class QualeniaAnimUtils
 {
 
-    public static T[] GetChildren<T>(GameObject go)
+    public static T[] GetChildren<T>(this GameObject go)
     {
         List<T> components = new List<T>();
         for (int x = 0; x < go.transform.childCount; ++x)
