@@ -1,10 +1,8 @@
 using System;
 using CthulhuRealmsCore;
-using BelbeFen.utils;
 using UnityEngine;
 using UnityEngine.Networking;
 using qualenia.notifications;
-using qualenia.service;
 
 public class CRNotificationsManager : MonoBehaviour
 {

@@ -4,7 +4,6 @@ using System.Threading;
 using UnityEngine;
 using UniRx;
 using WebSocketSharp;
-using QUALENIA.Helpers;
 
 public class RtWebsocket2 : MonoBehaviour, UniRx.IObservable<string>
 {

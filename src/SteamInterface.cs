@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Assets.CthulhuRealms.UI.Scripts;
 using CthulhuRealmsCore;
-using CthulhuRealmsCore.Client;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Steamworks;

@@ -10,7 +10,7 @@ namespace CthulhuRealmsCore
         {
         }
 
-        public EndTurnMove(int senderId, bool forced)
+        public EndTurnMove(int senderId, bool forced = false)
             : base(senderId)
         {
             this.forced = forced;

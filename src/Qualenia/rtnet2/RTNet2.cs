@@ -59,9 +59,9 @@ namespace qualenia.rtnet2
     public class RTNet2<T, TSend, TStatus> : IDisposable
     {
         public RTNet2(
-            Func<RTNetState, TSend, IObservable<RTNetSendReturn<TStatus>>> asender,
-            Func<RTNetState, IObservable<RTNetMessage<T, TStatus>>> apoller,
-            IObservable<RTNetMessage<T, TStatus>> rcv)
+            Func<RTNetState, TSend, UniRx.IObservable<RTNetSendReturn<TStatus>>> asender,
+            Func<RTNetState, UniRx.IObservable<RTNetMessage<T, TStatus>>> apoller,
+            UniRx.IObservable<RTNetMessage<T, TStatus>> rcv)
         {
             NextCoreState = new RTNetState(0, string.Empty);
             Sender = asender;
@@ -70,11 +70,11 @@ namespace qualenia.rtnet2
         }
 
         // Edit this to implement http, websocket or otherwise
-        public Func<RTNetState, TSend, IObservable<RTNetSendReturn<TStatus>>> Sender { get; set; }
+        public Func<RTNetState, TSend, UniRx.IObservable<RTNetSendReturn<TStatus>>> Sender { get; set; }
 
-        public Func<RTNetState, IObservable<RTNetMessage<T, TStatus>>> Poller { get; private set; }
+        public Func<RTNetState, UniRx.IObservable<RTNetMessage<T, TStatus>>> Poller { get; private set; }
 
-        public IObservable<RTNetMessage<T, TStatus>> Receiver { get; private set; }
+        public UniRx.IObservable<RTNetMessage<T, TStatus>> Receiver { get; private set; }
 
         public float PollWaitTimeSecs { get; private set; }
 

@@ -11,7 +11,7 @@ namespace qualenia.rtnet2
 
         }
 
-        public static IObservable<string> Connect(string url, float pingTimeSecs = 5.0f)
+        public static UniRx.IObservable<string> Connect(string url, float pingTimeSecs = 5.0f)
         {
             var pingTime = TimeSpan.FromSeconds(pingTimeSecs);
 

@@ -4,7 +4,6 @@ using System.Linq;
 using Newtonsoft.Json;
 using UnityEngine;
 using CthulhuRealmsCore;
-using CthulhuRealmsCore.Client;
 using com.belvaro;
 
 namespace Assets.CthulhuRealms.UI.Scripts
