@@ -56,7 +56,7 @@ public class OnlineGameButton : UnityEngine.MonoBehaviour
             }
             else
             {
-                SetState((g as ChallengeInfo).IsChallenger ? NetworkGameStatus.ChallengeSent : NetworkGameStatus.ChallengeRecieved);
+                SetState((g as ChallengeInfo).IsChallenger ? NetworkGameStatus.Challenger : NetworkGameStatus.Challengee);
             }
         }
 
@@ -64,12 +64,12 @@ public class OnlineGameButton : UnityEngine.MonoBehaviour
         {
             if ((g as NetworkGame).IsEnded)
             {
-                SetState((g as NetworkGame).IsMyWin ? NetworkGameStatus.Win : NetworkGameStatus.Lose);
+                SetState((g as NetworkGame).IsMyWin ? NetworkGameStatus.Won : NetworkGameStatus.Lost);
 
             }
             else
             {
-                SetState((g as NetworkGame).IsMyTurn ? NetworkGameStatus.MyTurn : NetworkGameStatus.OpponentTurn);
+                SetState((g as NetworkGame).IsMyTurn ? NetworkGameStatus.YourTurn : NetworkGameStatus.WaitTurn);
 
             }
 

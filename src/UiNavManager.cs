@@ -269,7 +269,7 @@ public class UiNavManager : ScriptableObject {
         LoadScreen(TopStack.name);
     }
 
-    public void PopAndPushScreen(string name, Hashtable args, int count = 1) {
+    public void PopAndPushScreen(string name, Hashtable args = null, int count = 1) {
         if (transitionLock) {
             return;
         }
@@ -295,7 +295,7 @@ public class UiNavManager : ScriptableObject {
         TopStack.args = newargs;
     }
 
-    public void ResetNav(string[] names)
+    public void ResetNav(params string[] names)
     {
         mStack.Clear();
         for (int i = 0; i < names.Length; i++)
