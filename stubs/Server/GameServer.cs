@@ -89,6 +89,7 @@ namespace StandInServer
         private readonly Dictionary<string, User> users = new Dictionary<string, User>();
         private readonly Dictionary<string, User> tokens = new Dictionary<string, User>();
         private readonly List<Challenge> challenges = new List<Challenge>();
+        private readonly List<WsClient> clients = new List<WsClient>();
         private int nextId;
 
         /// <summary>Checks a store receipt (source, receipt). The stand-in refuses every receipt; only tests may set it to pay.</summary>
@@ -152,6 +153,10 @@ namespace StandInServer
             if (l != null)
             {
                 l.Close();
+            }
+            lock (sync)
+            {
+                clients.ForEach(c => c.Socket.Abort());
             }
         }
 
@@ -253,6 +258,7 @@ namespace StandInServer
             var text = new MemoryStream();
             lock (sync)
             {
+                clients.Add(client);
                 onMessage(client, null);
             }
             try
@@ -284,6 +290,7 @@ namespace StandInServer
             }
             lock (sync)
             {
+                clients.Remove(client);
                 SocketClosed(client);
             }
         }
