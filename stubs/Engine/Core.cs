@@ -1,132 +1,488 @@
-// Stand-in for the game engine (UnityEngine): SKELETON of the object model, to be replaced by the full core.
+// Stand-in for the engine's object model: Object, GameObject, Component, Behaviour, MonoBehaviour, ScriptableObject.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
     public class Object
     {
-        public string name { get; set; }
-        public static implicit operator bool(Object o) { return !ReferenceEquals(o, null); }
-        public static void Destroy(Object o) { }
-        public static void Destroy(Object o, float t) { }
-        public static void DontDestroyOnLoad(Object o) { }
-        public static T FindObjectOfType<T>() where T : Object { return null; }
-        public static T[] FindObjectsOfType<T>() where T : Object { return new T[0]; }
-        public static T Instantiate<T>(T original) where T : Object { return original; }
+        private string m_Name;
+        internal bool m_Destroyed;
+
+        public virtual string name { get { return m_Name; } set { m_Name = value; } }
+
+        // Like the engine: a destroyed object compares equal to null and converts to false.
+        internal static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.m_Destroyed; }
+
+        public static implicit operator bool(Object o) { return !IsNull(o); }
+
+        public static bool operator ==(Object a, Object b)
+        {
+            bool an = IsNull(a), bn = IsNull(b);
+            if (an || bn) return an && bn;
+            return ReferenceEquals(a, b);
+        }
+
+        public static bool operator !=(Object a, Object b) { return !(a == b); }
+
+        public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && m_Destroyed); }
+        public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
+        public int GetInstanceID() { return GetHashCode(); }
+        public override string ToString() { return (name ?? "") + " (" + GetType().FullName + ")"; }
+
+        // Destroyed at the end of the frame (or t seconds of game time later).
+        public static void Destroy(Object obj) { Destroy(obj, 0f); }
+        public static void Destroy(Object obj, float t)
+        {
+            if (IsNull(obj)) return;
+            Frame.ScheduleDestroy(obj, t);
+        }
+
+        public static void DestroyImmediate(Object obj)
+        {
+            if (IsNull(obj)) return;
+            Frame.DestroyNow(obj);
+        }
+
+        // Marks the root of the object's hierarchy, which a single-mode scene load then leaves alone.
+        public static void DontDestroyOnLoad(Object target)
+        {
+            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
+            if (IsNull(go)) return;
+            go.transform.root.gameObject.m_DontDestroyOnLoad = true;
+        }
+
+        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
+
+        public static Object FindObjectOfType(Type type)
+        {
+            foreach (var o in Frame.FindObjects(type, true)) return o;
+            return null;
+        }
+
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            var list = new List<T>();
+            foreach (var o in Frame.FindObjects(typeof(T), false)) list.Add((T)o);
+            return list.ToArray();
+        }
+
+        public static Object[] FindObjectsOfType(Type type) { return new List<Object>(Frame.FindObjects(type, false)).ToArray(); }
+
+        public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Instantiate(original, null, null); }
+
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+        {
+            return (T)Cloner.Instantiate(original, position, rotation);
+        }
+
+        public static Object Instantiate(Object original) { return Cloner.Instantiate(original, null, null); }
+
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+        {
+            return Cloner.Instantiate(original, position, rotation);
+        }
     }
 
     public class Component : Object
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform { get { return gameObject.transform; } }
+
+        public override string name
+        {
+            get { return ReferenceEquals(gameObject, null) ? base.name : gameObject.name; }
+            set { if (ReferenceEquals(gameObject, null)) base.name = value; else gameObject.name = value; }
+        }
+
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
+        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
+        public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
+        public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
+        public T GetComponentInChildren<T>(bool includeInactive) { return gameObject.GetComponentInChildren<T>(includeInactive); }
+        public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
+        public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
     }
 
     public class Behaviour : Component
     {
-        public bool enabled { get; set; } = true;
+        internal bool m_Enabled = true;
+
+        public bool enabled
+        {
+            get { return m_Enabled; }
+            set
+            {
+                if (m_Enabled == value) return;
+                m_Enabled = value;
+                var mb = this as MonoBehaviour;
+                if (mb != null && !m_Destroyed && gameObject != null && gameObject.activeInHierarchy)
+                {
+                    if (value) Lifecycle.Enable(mb);
+                    else Lifecycle.Disable(mb);
+                }
+            }
+        }
+
+        public bool isActiveAndEnabled { get { return m_Enabled && !m_Destroyed && gameObject != null && gameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
     {
-        public Coroutine StartCoroutine(IEnumerator routine) { return null; }
+        internal bool m_Awoken;
+        internal bool m_Started;
+        internal bool m_EnabledState;   // OnEnable delivered and OnDisable not yet
+
+        // Runs the routine's first step now, the rest on the frame loop.
+        public Coroutine StartCoroutine(IEnumerator routine)
+        {
+            if (routine == null) throw new NullReferenceException("routine is null");
+            if (m_Destroyed || !gameObject.activeInHierarchy)
+            {
+                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                return null;
+            }
+            return Frame.StartCoroutine(this, routine);
+        }
+
+        public void StopCoroutine(Coroutine routine) { if (routine != null && routine.owner == this) routine.Stop(); }
+        public void StopCoroutine(IEnumerator routine) { Frame.StopCoroutine(this, routine); }
+
+        // Calls the method of that name after time seconds of game time.
+        public void Invoke(string methodName, float time) { Frame.AddInvoke(this, methodName, time); }
     }
 
-    public class Coroutine { }
-    public class ScriptableObject : Object { }
-
-    public class GameObject : Object
+    public class ScriptableObject : Object
     {
-        public Transform transform { get; }
-        public T GetComponent<T>() { return default(T); }
-        public T AddComponent<T>() where T : Component, new() { return null; }
-        public void SetActive(bool value) { }
+        public ScriptableObject() { Frame.RegisterScriptable(this); }
     }
-
-    public class Transform : Component, IEnumerable
-    {
-        public Transform parent { get; set; }
-        public Vector3 position { get; set; }
-        public Vector3 localScale { get; set; }
-        public IEnumerator GetEnumerator() { yield break; }
-    }
-
-    public class RectTransform : Transform { }
-
-    public struct Vector2 { public float x, y; public Vector2(float x, float y) { this.x = x; this.y = y; } }
-    public struct Vector3 { public float x, y, z; public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; } }
-    public struct Vector4 { public float x, y, z, w; }
-    public struct Quaternion { public float x, y, z, w; }
-    public struct Color { public float r, g, b, a; public Color(float r, float g, float b, float a = 1f) { this.r = r; this.g = g; this.b = b; this.a = a; } }
-    public struct Color32 { public byte r, g, b, a; }
-    public struct Rect { public float x, y, width, height; }
 
     public class UnityException : Exception
     {
+        public UnityException() { }
         public UnityException(string message) : base(message) { }
+        public UnityException(string message, Exception innerException) : base(message, innerException) { }
     }
 
-    public static class Debug
+    public class GameObject : Object
     {
-        public static void Log(object message) { Console.WriteLine(message); }
-        public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
-        public static void LogError(object message) { Console.WriteLine("Error: " + message); }
-        public static void LogException(Exception exception) { Console.WriteLine("Exception: " + exception); }
+        internal readonly List<Component> m_Components = new List<Component>();
+        internal bool m_ActiveSelf = true;
+        internal bool m_IsAsset;
+        internal bool m_DontDestroyOnLoad;
+        internal string m_Scene;
+        private Transform m_Transform;
+
+        public GameObject() : this("New Game Object") { }
+
+        public GameObject(string name) : this(name, false) { }
+
+        internal GameObject(string name, bool rectTransform)
+        {
+            this.name = name;
+            m_Transform = rectTransform ? new RectTransform() : new Transform();
+            m_Transform.gameObject = this;
+            m_Components.Add(m_Transform);
+            m_Scene = SceneManager.creationScene;
+            Frame.RegisterGameObject(this);
+        }
+
+        public Transform transform { get { return m_Transform; } }
+        public GameObject gameObject { get { return this; } }
+        public string tag { get; set; } = "Untagged";
+        public bool activeSelf { get { return m_ActiveSelf; } }
+
+        public bool activeInHierarchy
+        {
+            get
+            {
+                if (m_Destroyed) return false;
+                for (var t = m_Transform; t != null; t = t.parentInternal)
+                {
+                    var go = t.gameObject;
+                    if (!go.m_ActiveSelf || go.m_IsAsset) return false;
+                }
+                return true;
+            }
+        }
+
+        public void SetActive(bool value)
+        {
+            if (m_ActiveSelf == value) return;
+            bool before = activeInHierarchy;
+            m_ActiveSelf = value;
+            bool after = activeInHierarchy;
+            if (before != after) Lifecycle.HierarchyActiveChanged(this, after);
+        }
+
+        public T GetComponent<T>()
+        {
+            foreach (var c in m_Components)
+                if (c is T t) return t;
+            return default(T);
+        }
+
+        public Component GetComponent(Type type)
+        {
+            foreach (var c in m_Components)
+                if (type.IsInstanceOfType(c)) return c;
+            return null;
+        }
+
+        public T[] GetComponents<T>()
+        {
+            var list = new List<T>();
+            foreach (var c in m_Components)
+                if (c is T t) list.Add(t);
+            return list.ToArray();
+        }
+
+        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            var all = GetComponentsInChildren<T>(includeInactive);
+            return all.Length > 0 ? all[0] : default(T);
+        }
+
+        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            var list = new List<T>();
+            foreach (var go in Hierarchy())
+            {
+                if (!includeInactive && !go.activeInHierarchy) continue;
+                foreach (var c in go.m_Components)
+                    if (c is T t) list.Add(t);
+            }
+            return list.ToArray();
+        }
+
+        public T GetComponentInParent<T>()
+        {
+            for (var t = m_Transform; t != null; t = t.parentInternal)
+            {
+                if (!t.gameObject.activeInHierarchy) continue;
+                var c = t.gameObject.GetComponent<T>();
+                if (c != null) return c;
+            }
+            return default(T);
+        }
+
+        public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+
+        // Awake runs at once (when the object is active), then OnEnable.
+        public Component AddComponent(Type componentType)
+        {
+            if (componentType == typeof(Transform)) return m_Transform;
+            if (typeof(RectTransform).IsAssignableFrom(componentType) || NeedsRectTransform(componentType))
+            {
+                MakeRectTransform();
+                if (typeof(RectTransform).IsAssignableFrom(componentType)) return m_Transform;
+            }
+            var component = (Component)Activator.CreateInstance(componentType, true);
+            component.gameObject = this;
+            m_Components.Add(component);
+            var mb = component as MonoBehaviour;
+            if (mb != null)
+            {
+                Frame.RegisterBehaviour(mb);
+                if (activeInHierarchy) Lifecycle.Activate(mb);
+            }
+            return component;
+        }
+
+        // UI components live on a RectTransform, as the engine makes them.
+        private static bool NeedsRectTransform(Type type)
+        {
+            for (var t = type; t != null; t = t.BaseType)
+            {
+                if (t.FullName == "UnityEngine.EventSystems.UIBehaviour" || t.FullName == "UnityEngine.Canvas") return true;
+            }
+            return false;
+        }
+
+        internal void MakeRectTransform()
+        {
+            if (m_Transform is RectTransform) return;
+            var old = m_Transform;
+            var rt = new RectTransform();
+            rt.gameObject = this;
+            old.MoveTo(rt);
+            m_Components[m_Components.IndexOf(old)] = rt;
+            m_Transform = rt;
+            old.m_Destroyed = true;
+        }
+
+        // This object and all below it, parents first.
+        internal IEnumerable<GameObject> Hierarchy()
+        {
+            yield return this;
+            foreach (var child in m_Transform.childrenSnapshot())
+                foreach (var go in child.gameObject.Hierarchy())
+                    yield return go;
+        }
+
+        public static GameObject Find(string name)
+        {
+            foreach (var go in Frame.GameObjects())
+                if (go.name == name && go.activeInHierarchy) return go;
+            return null;
+        }
+
+        public static GameObject FindWithTag(string tag)
+        {
+            foreach (var go in Frame.GameObjects())
+                if (go.tag == tag && go.activeInHierarchy) return go;
+            return null;
+        }
     }
 
-    public static class Random
+    // The life-cycle messages, found by name on the script's class (any access level) and called by reflection.
+    internal static class Lifecycle
     {
-        private static System.Random random = new System.Random();
-        public static int Range(int min, int max) { return random.Next(min, max); }
-        public static float Range(float min, float max) { return min + (float)random.NextDouble() * (max - min); }
+        internal sealed class Messages
+        {
+            public MethodInfo Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationQuit;
+        }
+
+        private static readonly Dictionary<Type, Messages> cache = new Dictionary<Type, Messages>();
+
+        internal static Messages Of(MonoBehaviour mb)
+        {
+            var type = mb.GetType();
+            Messages m;
+            if (!cache.TryGetValue(type, out m))
+            {
+                m = new Messages
+                {
+                    Awake = Find(type, "Awake"),
+                    OnEnable = Find(type, "OnEnable"),
+                    Start = Find(type, "Start"),
+                    Update = Find(type, "Update"),
+                    LateUpdate = Find(type, "LateUpdate"),
+                    OnDisable = Find(type, "OnDisable"),
+                    OnDestroy = Find(type, "OnDestroy"),
+                    OnApplicationQuit = Find(type, "OnApplicationQuit"),
+                };
+                cache[type] = m;
+            }
+            return m;
+        }
+
+        internal static MethodInfo Find(Type type, string name)
+        {
+            for (var t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                var m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly,
+                    null, Type.EmptyTypes, null);
+                if (m != null) return m;
+            }
+            return null;
+        }
+
+        // Calls a message; an exception is logged, as the engine does, and the loop goes on.
+        internal static object Call(MethodInfo method, object target)
+        {
+            if (method == null) return null;
+            try
+            {
+                return method.Invoke(target, null);
+            }
+            catch (TargetInvocationException e)
+            {
+                Debug.LogException(e.InnerException ?? e);
+                return null;
+            }
+        }
+
+        internal static void Activate(MonoBehaviour mb)
+        {
+            if (!mb.m_Awoken)
+            {
+                mb.m_Awoken = true;
+                Call(Of(mb).Awake, mb);
+            }
+            if (mb.m_Enabled && !mb.m_Destroyed && mb.gameObject.activeInHierarchy) Enable(mb);
+        }
+
+        internal static void Enable(MonoBehaviour mb)
+        {
+            if (mb.m_EnabledState) return;
+            if (!mb.m_Awoken)
+            {
+                Activate(mb);
+                return;
+            }
+            mb.m_EnabledState = true;
+            Call(Of(mb).OnEnable, mb);
+        }
+
+        internal static void Disable(MonoBehaviour mb)
+        {
+            if (!mb.m_EnabledState) return;
+            mb.m_EnabledState = false;
+            Call(Of(mb).OnDisable, mb);
+        }
+
+        // The active state in hierarchy of go (and so of the objects below it that are themselves active) changed.
+        internal static void HierarchyActiveChanged(GameObject go, bool active)
+        {
+            var behaviours = new List<MonoBehaviour>();
+            foreach (var g in go.Hierarchy())
+            {
+                if (!g.m_ActiveSelf && g != go) continue;
+                if (g != go && !IsUnderActiveChain(g, go)) continue;
+                foreach (var c in g.m_Components.ToArray())
+                    if (c is MonoBehaviour mb) behaviours.Add(mb);
+            }
+            foreach (var mb in behaviours)
+            {
+                if (mb.m_Destroyed) continue;
+                if (active)
+                {
+                    if (mb.gameObject.activeInHierarchy) Activate(mb);
+                }
+                else
+                {
+                    Disable(mb);
+                    Frame.StopCoroutines(mb);
+                }
+            }
+        }
+
+        private static bool IsUnderActiveChain(GameObject g, GameObject top)
+        {
+            for (var t = g.transform; t != null && t.gameObject != top; t = t.parentInternal)
+                if (!t.gameObject.m_ActiveSelf) return false;
+            return true;
+        }
     }
 
     public class TextAsset : Object
     {
-        public TextAsset(string text) { this.text = text; }
-        public string text { get; }
-        public override string ToString() { return text; }
-    }
+        private readonly byte[] m_Bytes;
+        private readonly string m_Text;
 
-    public static class Resources
-    {
-        public static Object Load(string path) { return Load(path, typeof(TextAsset)); }
-        public static Object Load(string path, Type type)
+        public TextAsset(string text)
         {
-            var dir = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", System.IO.Path.GetDirectoryName(path));
-            if (!System.IO.Directory.Exists(dir)) return null;
-            var file = System.IO.Path.GetFileName(path);
-            foreach (var f in System.IO.Directory.GetFiles(dir))
-                if (System.IO.Path.GetFileName(f) == file || System.IO.Path.GetFileNameWithoutExtension(f) == file)
-                    return new TextAsset(System.IO.File.ReadAllText(f)) { name = file };
-            return null;
+            m_Text = text ?? string.Empty;
+            m_Bytes = System.Text.Encoding.UTF8.GetBytes(m_Text);
         }
-        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-    }
 
-    public static class PlayerPrefs
-    {
-        private static Dictionary<string, object> values = new Dictionary<string, object>();
-        public static bool HasKey(string key) { return values.ContainsKey(key); }
-        public static void DeleteKey(string key) { values.Remove(key); }
-        public static string GetString(string key, string def = "") { object v; return values.TryGetValue(key, out v) ? (string)v : def; }
-        public static void SetString(string key, string value) { values[key] = value; }
-        public static int GetInt(string key, int def = 0) { object v; return values.TryGetValue(key, out v) ? (int)v : def; }
-        public static void SetInt(string key, int value) { values[key] = value; }
-        public static float GetFloat(string key, float def = 0) { object v; return values.TryGetValue(key, out v) ? (float)v : def; }
-        public static void SetFloat(string key, float value) { values[key] = value; }
-        public static void Save() { }
-    }
-}
+        internal TextAsset(byte[] bytes)
+        {
+            m_Bytes = bytes;
+            m_Text = new System.Text.UTF8Encoding(false).GetString(bytes).TrimStart('\uFEFF');
+        }
 
-namespace UnityEngine
-{
-    public static class Time
-    {
-        public static float time;
-        public static float deltaTime = 1f / 60f;
-        public static float realtimeSinceStartup;
+        public string text { get { return m_Text; } }
+        public byte[] bytes { get { return m_Bytes; } }
+        public override string ToString() { return text; }
     }
 }
