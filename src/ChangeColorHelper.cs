@@ -6,9 +6,7 @@
  */
 using DG.Tweening;
 using DG.Tweening.Core;
-using DG.Tweening.Plugins.Core.PathCore;
 using UnityEngine;
-using Path = DG.Tweening.Plugins.Core.PathCore.Path;
 
 /// <summary>
 /// Assigns a gameobject to the target and changes its color.
