@@ -241,8 +241,9 @@ namespace UnityEngine.UI
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
         public float scrollSensitivity { get; set; } = 1f;
+        // Content starts at the top left, as laid out in the editor.
         public float horizontalNormalizedPosition { get; set; }
-        public float verticalNormalizedPosition { get; set; }
+        public float verticalNormalizedPosition { get; set; } = 1f;
     }
 
     public class AspectRatioFitter : UIBehaviour
