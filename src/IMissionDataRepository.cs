@@ -5,4 +5,5 @@ public interface IMissionDataRepository
 {
     List<MissionData> LoadMissions(int chapter, string difficulty);
     MissionData LoadMissionData(int chapter, string missionDataFile);
+    MissionData LoadMissionData(int part);
 }

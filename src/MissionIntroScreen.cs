@@ -7,7 +7,7 @@ public class MissionIntroScreen : UiScreen
     public UnityEngine.UI.RawImage graphic;
     public UnityEngine.GameObject achievements;
 
-    private readonly CthulhuRealmsCore.IMissionDataRepository missionDataRepository = new MissionDataRepository(new CampaignProgressRepository());
+    private readonly IMissionDataRepository missionDataRepository = new MissionDataRepository(new CampaignProgressRepository());
 
     public CthulhuRealmsCore.MissionData missionData;
 
