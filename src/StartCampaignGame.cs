@@ -1,0 +1,62 @@
+using System;
+using System.Linq;
+using CthulhuRealmsCore;
+
+public class StartCampaignGame : StartGameBase
+{
+    readonly ICampaignProgressRepository campaignProgressRepository = new CampaignProgressRepository();
+    private readonly MissionData missionData;
+    public GamePlayerInfo playerInfo;
+    public IGameState GameState;
+    private readonly CampaignGameRulesBase rules;
+
+    public StartCampaignGame(int chapter, string missionId)
+    {
+        this.missionData = new MissionDataRepository(this.campaignProgressRepository).LoadMissionData(chapter, missionId);
+        var rulesType = Type.GetType("CthulhuRealmsCore." + this.missionData.Rules);
+        rules = (CampaignGameRulesBase)Activator.CreateInstance(rulesType, this.missionData);
+        var ai = this.missionData.Players.First(p => p.Ai);
+        rules.AiPlayer = new ScriptableAI(ai.AiClass);
+        rules.GameEnded += MissionWon;
+    }
+
+    public override IGameController StartGame()
+    {
+        var players = new GamePlayerInfo[2];
+        for (var i = 0; i < this.missionData.Players.Count; i++)
+        {
+            var player = this.missionData.Players[i];
+            GamePlayerInfo info;
+            if ( player.Ai )
+            {
+                info = new GamePlayerInfo(player.Name, player.Avatar, player.Sanity);
+            }
+            else
+            {
+                this.playerInfo.Sanity = player.Sanity;
+                info = this.playerInfo;
+            }
+            players[i] = info;
+        }
+
+        var gameState = this.GameState ?? new GameState(-1);
+        rules.View = this.gameView;
+        rules.Dealer = new Dealer(gameState);
+        rules.State = gameState;
+        rules.Players = players;
+        rules.GameStateRepository = new GameStateRepository(true);
+        this.rules.Initialize();
+
+        return new GameController(rules);
+    }
+
+    // The mission is won: it is completed, which unlocks the next one, and its earned achievements are kept.
+    private void MissionWon(MissionData data, IGameState state)
+    {
+        this.campaignProgressRepository.SetMissionCompleted(data.MissionId);
+        foreach (var achievement in data.Achievements.Where(a => a.Earned))
+        {
+            achievement.EarnedSaved = true;
+        }
+    }
+}
