@@ -39,7 +39,7 @@ namespace CthulhuRealmsCore
                 Dealer.AsDealer().To(player.Deck).Named(CardNameHelper.GetName(card.Name)).Deal(false);
 
             // cards in play (that are placed on the field)
-            cards = missionPlayer.CardsInPlay;
+            cards = player.AI == null ? MissionData.Tutorial.Setup.CardsInPlay : missionPlayer.CardsInPlay;
             foreach (var card in cards)
             {
                 if (card.Name == "Goon")
@@ -131,9 +131,8 @@ namespace CthulhuRealmsCore
                 {
                     if (message.Action == AllowedAction.SelectCard_Discard)
                     {
-                        Steps.MoveNext();
-                        DiscardCards(new List<IGameCard> { message.ActionCard });
-                        return;
+                        Dealer.AsBatch().Discard(State.CurrentPlayer.Hand, new List<IGameCard> { message.ActionCard }).ReleaseBatch();
+                        State.CurrentPlayer.SetPlayerVar(PlayerVariable.DiscardCounter, -State.CurrentPlayer.DiscardCounter);
                     }
                     if (message.Action == AllowedAction.SelectCard_Abjure)
                         AbjureCard(new List<IGameCard> { message.ActionCard });
