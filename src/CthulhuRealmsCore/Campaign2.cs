@@ -183,7 +183,10 @@ namespace CthulhuRealmsCore
         public override void StartTurn()
         {
             if (State.CurrentPlayer.IsLocalPlayer)
+            {
+                base.StartTurn();
                 return;
+            }
 
             var card = State.Available.Where(c => c.Card.ConjuringCost < 7).OrderBy(c => c.Card.ConjuringCost).FirstOrDefault();
             if (card != null)
@@ -287,7 +290,10 @@ namespace CthulhuRealmsCore
         public override void StartTurn()
         {
             if (State.CurrentPlayer.IsLocalPlayer)
+            {
+                base.StartTurn();
                 return;
+            }
 
             var card = State.Available.Where(c => c.Card.ConjuringCost < 7).OrderBy(c => c.Card.ConjuringCost).FirstOrDefault();
             if (card != null)
