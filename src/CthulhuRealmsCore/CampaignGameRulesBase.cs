@@ -163,7 +163,7 @@ namespace CthulhuRealmsCore
                     {
                         if (missionCart.Extra)
                         {
-                            player.Deck.Add(State.Box.GetCard(CardNameHelper.GetName(missionCart.Name), true));
+                            player.Deck.AddCard(State.Box.GetCard(CardNameHelper.GetName(missionCart.Name), true));
                         }
                         else
                             Dealer.AsDealer().To(player.Deck).Named(CardNameHelper.GetName(missionCart.Name)).Deal();
