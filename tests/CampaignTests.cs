@@ -133,4 +133,133 @@ public class CampaignTests
         Assert.Equal(zooms, view.Zooms);
         Assert.Equal(file.Descendants("Indicate").Select(i => Enum.Parse<Indicator>(i.Attribute("Target").Value)), view.Indications);
     }
+
+    static IGameController AtLocalTurn(int chapter, string id, View view)
+    {
+        var c = Start(Mission(chapter, id, 3), view);
+        Play(c, () => c.State.CurrentPlayer.IsLocalPlayer);
+        return c;
+    }
+
+    static IGameCard IntoCenterRow(IGameController c, string name)
+    {
+        var card = c.State.GeneralDeck.First(x => x.Card.Name == name);
+        c.State.GeneralDeck.Remove(card);
+        c.State.Available.AddCard(card);
+        return card;
+    }
+
+    [Fact]
+    public void MissionDecksAreDealtAsTheirFilesSay()
+    {
+        var c = Start(Mission(1, "Chapter1Mission2Easy", 13), new View());
+        var ai = c.State.Players.Single(p => p.AI != null);
+        Assert.Single(ai.Deck.Concat(ai.Hand), x => x.Card.Name == "Ghoul");
+        Assert.Contains(ai.Deck, x => x.Card.Name == "Ghoul");
+        Assert.All(ai.Deck, x => Assert.Equal((ai, CardLocation.Deck), (x.Player, x.Location)));
+        c = Start(Mission(2, "Chapter2Mission2Hard", 7), new View());
+        Assert.Single(c.State.LocalPlayer.Deck.Concat(c.State.LocalPlayer.Hand), x => x.Card.Name == "Goon");
+        c = Start(Mission(1, "Chapter1Mission6Easy", 7), new View());
+        Assert.Equal("Ruins", c.State.LocalPlayer.Locations.Single().Card.Name);
+        c = Start(Mission(2, "Chapter2Mission5Easy", 7), new View());
+        Assert.Equal(3, c.State.Available.Count);
+    }
+
+    [Theory]
+    [InlineData("Chapter2Mission8Easy", false)]
+    [InlineData("Chapter2Mission8Hard", true)]
+    public void HoardingOpponentTakesACardFreeAtItsTurnStartAndThenTheLocalTurnStarts(string id, bool played)
+    {
+        var view = new View();
+        var c = Start(Mission(2, id, 11), view);
+        var ai = c.State.CurrentPlayer;
+        Assert.NotNull(ai.AI);
+        Assert.Equal(played ? 0 : 1, ai.Discard.Count);
+        Assert.Equal(played ? 1 : 0, c.State.Played.Count);
+        Assert.Equal(0, ai.ConjuringPower);
+        Play(c, () => c.State.CurrentPlayer.IsLocalPlayer);
+        Assert.Equal(1, view.LocalTurnStarts);
+    }
+
+    [Fact]
+    public void DestroyedHospitalGoesBackIntoTheOpponentsDeck()
+    {
+        var view = new View();
+        var c = AtLocalTurn(1, "Chapter1Mission4Easy", view);
+        var ai = c.State.RemotePlayer;
+        var hospital = ai.Locations.Single(x => x.Card.Name == "Miskatonic Hospital");
+        c.State.LocalPlayer.SetPlayerVar(PlayerVariable.Attack, 10);
+        c.ExecuteMove(new AttackCardMove(c.State.LocalPlayer.PlayerId, hospital, c));
+        Assert.Contains(hospital, ai.Deck);
+        Assert.Empty(ai.Locations);
+        Assert.Equal(10 - ((Location)hospital.Card).SanityLevel, c.State.LocalPlayer.Attack);
+    }
+
+    [Theory]
+    [InlineData(1, "Chapter1Mission5Easy", "Arkham City", 3, true, 0)]
+    [InlineData(1, "Chapter1Mission5Hard", "Initiate", 1, true, 0)]
+    [InlineData(2, "Chapter2Mission1Easy", "Occultist", 1, true, 0)]
+    [InlineData(2, "Chapter2Mission7Easy", "Occultist", 9, false, 9)]
+    [InlineData(2, "Chapter2Mission7Easy", "Ghoul", 0, true, 0)]
+    [InlineData(2, "Chapter2Mission7Hard", "Ghoul", 1, false, 1)]
+    public void MissionRulesSetWhatTheLocalPlayerMayAcquireAndAtWhatCost(int chapter, string id, string name, int power, bool can, int left)
+    {
+        var c = AtLocalTurn(chapter, id, new View());
+        var me = c.State.LocalPlayer;
+        me.SetPlayerVar(PlayerVariable.ConjuringPower, power - me.ConjuringPower);
+        var card = name == "Initiate" ? c.State.Initiates.Last() : IntoCenterRow(c, name);
+        Assert.Equal(can, c.GameRules.CanAcquireCard(card));
+        if (can) c.ExecuteMove(new AcquireCardMove(me.PlayerId, card));
+        Assert.Equal(left, me.ConjuringPower);
+        Assert.Equal(can ? me : null, card.Player);
+        if (card.Card.Type == CardType.Location) Assert.Contains(card, me.Locations);
+    }
+
+    [Fact]
+    public void OpponentAcquiresOnlyInitiatesInItsFirstThreeTurns()
+    {
+        var c = Start(Mission(1, "Chapter1Mission1Easy", 2), new View());
+        c.State.CurrentPlayer.SetPlayerVar(PlayerVariable.ConjuringPower, 10);
+        Assert.False(c.GameRules.CanAcquireCard(c.State.Available.First(x => x != null)));
+        Assert.True(c.GameRules.CanAcquireCard(c.State.Initiates.Last()));
+    }
+
+    [Fact]
+    public void AchievementsFollowTheirActions()
+    {
+        var c = AtLocalTurn(1, "Chapter1Mission4Easy", new View());
+        var rules = (CampaignGameRulesBase)c.GameRules;
+        var tracker = new AchievementsTracker(rules);
+        var a = rules.MissionData.Achievements.ToDictionary(x => x.Id);
+        c.State.AchievementCounters["turns"] = 15;
+        tracker.Track("EndGame", null);
+        Assert.Equal(c.State.LocalPlayer.Sanity > 29, a["strong"].Earned);
+        c.State.AchievementCounters["turns"] = 16;
+        tracker.Track("EndGame", null);
+        Assert.False(a["strong"].Earned);
+        var location = c.State.GeneralDeck.First(x => x.Card.Type == CardType.Location);
+        for (var i = 0; i < 3; i++)
+        {
+            Assert.False(a["locations"].Earned);
+            tracker.Track("AcquireCard", location);
+        }
+        tracker.Track("AcquireCard", c.State.Initiates.Last());
+        Assert.True(a["locations"].Earned);
+
+        rules = (CampaignGameRulesBase)AtLocalTurn(1, "Chapter1Mission2Easy", new View()).GameRules;
+        tracker = new AchievementsTracker(rules);
+        a = rules.MissionData.Achievements.ToDictionary(x => x.Id);
+        tracker.Track("DealDamage", 6);
+        tracker.Track("StartTurn", null);
+        tracker.Track("DealDamage", 6);
+        Assert.False(a["damage"].Earned);
+        tracker.Track("DealDamage", 4);
+        Assert.True(a["damage"].Earned);
+        var locations = rules.State.GeneralDeck.Where(x => x.Card.Type == CardType.Location).Take(2).ToList();
+        tracker.Track("DestroyLocation", locations.Take(1).ToList());
+        Assert.False(a["destroy"].Earned);
+        tracker.Track("DestroyLocation", locations.Skip(1).ToList());
+        Assert.True(a["destroy"].Earned);
+        Assert.Equal("damage|chapter1mission2easy", a["damage"].AchievementId);
+    }
 }
