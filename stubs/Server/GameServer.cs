@@ -100,6 +100,9 @@ namespace StandInServer
 
         public Action<string> Log = s => { };
 
+        /// <summary>Milliseconds each HTTP reply waits before it goes out, as over a real network.</summary>
+        public int LatencyMs;
+
         /// <summary>Base address, e.g. http://127.0.0.1:5000/ (with the trailing slash the client's settings expect).</summary>
         public string Url { get; private set; }
 
@@ -215,6 +218,10 @@ namespace StandInServer
                     var auth = ctx.Request.Headers["Auth"];
                     call.User = auth != null && tokens.ContainsKey(auth) ? tokens[auth] : null;
                     reply = Dispatch(call);
+                }
+                if (LatencyMs > 0)
+                {
+                    await Task.Delay(LatencyMs);
                 }
                 byte[] bytes = reply as byte[] ?? Encoding.UTF8.GetBytes(reply as string ?? JsonConvert.SerializeObject(reply));
                 ctx.Response.StatusCode = call.Status;
@@ -456,7 +463,8 @@ namespace StandInServer
                 disabledMessage = (string)null,
                 Purchases = u.Purchases.ToList(),
                 games = asyncGames.Values.Where(g => g.P1 == u || g.P2 == u).Select(GameItem).ToList(),
-                challenges = challenges.Where(c => c.From == u || c.To == u).Select(c => new
+                // a rejected challenge stays in the challenger's list only
+                challenges = challenges.Where(c => c.From == u || (c.To == u && c.Status == "Pending")).Select(c => new
                 {
                     ChallengeId = c.Id,
                     ChallengerName = c.From.Name,

@@ -1,0 +1,239 @@
+using System.Collections;
+using System.Linq;
+using Assets.CthulhuRealms.Network;
+using Assets.CthulhuRealms.UI.Scripts;
+using CthulhuRealmsCore;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Accounts and the online hub against the server stand-in: sign-up, log-in, password, profile and avatar, the list of
+// games and challenges, campaign progress sync, device registration; then the refusals and failures.
+public class AccountTests
+{
+    [Fact]
+    public void SignUpPassesTheEulaAndLogsInThenLogInOpensTheHub()
+    {
+        using (var host = new ServerHost())
+        {
+            var signup = host.Open<Signup>("SignUp");
+            var eula = host.Make<EulaManager>(e =>
+            {
+                e.continueButton = host.Make<Button>();
+                e.continueButton.gameObject.AddComponent<CanvasGroup>();
+            });
+            Assert.StartsWith("END USER LICENCE AGREEMENT", eula.eulaText.text);
+            Assert.False(eula.continueButton.interactable);
+            eula.checkBox.isOn = true;
+            eula.OnCheckboxClicked();
+            Assert.True(eula.continueButton.interactable);
+            signup.OnContinueClicked();
+            Assert.True(signup.Form.activeSelf);
+            Assert.False(signup.Eula.activeSelf);
+
+            signup.name.text = "Ann";
+            signup.password.text = "secret";
+            signup.checkSignUp();
+            ServerHost.Waiting(w => w.label.text == "Account created!").Cancel();
+            ServerHost.Run(() => LoginInfo.Instance.IsLoggedIn);
+            Assert.Equal("Ann", LoginInfo.Instance.Username);
+            Assert.False(LoginInfo.Instance.Purchased);
+
+            LoginInfo.Instance.RecordLogout();
+            var login = host.Open<LoginUI>("LoginUI");
+            login.name.text = "ann";
+            login.password.text = "secret";
+            login.checkLogIn();
+            ServerHost.Shown<OnlineMainMenu>();
+            Assert.Equal("OnlineMainMenu", ServerHost.ActiveScene);
+            Assert.Equal("Ann", LoginInfo.Instance.Username);
+            Assert.False(string.IsNullOrEmpty(LoginInfo.Instance.UserToken));
+        }
+    }
+
+    [Fact]
+    public void PasswordChangesAfterTheLocalChecksAndLogoutForgetsTheUser()
+    {
+        using (var host = new ServerHost())
+        {
+            host.Account("ann", "old");
+            host.Scene<ChangePasswordUI>("ChangePassword");
+            host.Nav.PushScreen("OnlineMainMenu");
+            host.Hub();
+            host.Open<ProfileScreen>("Profile").ChangePassword();
+            var change = ServerHost.Shown<ChangePasswordUI>();
+            change.DoChangePassword();
+            ServerHost.Run(() => change.cpErrorMessage.text.text == "Please enter your current password.");
+            change.currentPassword.text = "old";
+            change.newPassword1.text = "new";
+            change.newPassword2.text = "other";
+            change.DoChangePassword();
+            ServerHost.Run(() => change.npErrorMessage.text.text == "New password does not match the confirm password");
+            Assert.Null(ServerHost.Find<WwwJsonScreen>());
+
+            change.newPassword2.text = "new";
+            change.DoChangePassword();
+            var profile = ServerHost.Shown<ProfileScreen>();
+            Assert.Equal("Err", (string)host.Post("login", new { UserName = "ann", Password = "old" })["Result"]);
+            Assert.Equal("OK", (string)host.Post("login", new { UserName = "ann", Password = "new" })["Result"]);
+
+            profile.Logout();
+            Assert.False(LoginInfo.Instance.IsLoggedIn);
+            Assert.Null(LoginInfo.Instance.UserToken);
+            ServerHost.Shown<UiScreen>();
+            Assert.Equal("MainScene", ServerHost.ActiveScene);
+        }
+    }
+
+    [Fact]
+    public void ProfileShowsTheStatsAndOnlyUnlockedAvatarsCanBeSet()
+    {
+        using (var host = new ServerHost())
+        {
+            host.Account("ann");
+            host.Nav.PushScreen("OnlineMainMenu");
+            host.Hub();
+            var profile = host.Open<ProfileScreen>("Profile");
+            Assert.Contains("ann", profile.statictics.text);
+            Assert.Contains("Played: 0", profile.statictics.text);
+
+            var select = host.Open<SelectAvatarScreen>("SelectAvatar", null);
+            var avatars = new[] { "Follower", "Initiate", "Occultist", "Yithian", "Ghoul" };
+            ServerHost.Run(() => select.scrollList.underlyingList.Cast<AvatarInfo>().Any(a => a.unlocked));
+            Assert.Equal(avatars, select.scrollList.underlyingList.Cast<AvatarInfo>().Select(a => a.Name));
+            Assert.Equal(new[] { "Follower" }, select.scrollList.underlyingList.Cast<AvatarInfo>().Where(a => a.unlocked).Select(a => a.Name));
+
+            var pick = new GameObject("pick").AddComponent<Text>();
+            pick.text = "Ghoul";
+            select.SelectAvatar(pick.gameObject);
+            ServerHost.Run(() => select.userMessage.text == "Win an online game.");
+            Assert.Null(ServerHost.Find<WwwJsonScreen>());
+
+            pick.text = "Follower";
+            select.SelectAvatar(pick.gameObject);
+            ServerHost.Shown<ProfileScreen>();
+            Assert.Equal("Follower", LoginInfo.Instance.Profile.Avatar);
+        }
+    }
+
+    [Fact]
+    public void HubListsChallengesThatAreAcceptedIntoGamesOrRejected()
+    {
+        using (var host = new ServerHost())
+        {
+            var bob = host.Account("bob");
+            var ann = host.Account("ann");
+            host.Scene<ChallengeScreen>("ChallengeScreen");
+            host.Nav.PushScreen("OnlineMainMenu");
+            var hub = host.Hub();
+            var challenger = host.Make<ChallengeManager>(c => c.mainMenu = hub);
+            challenger.SendChallengeRequest();
+            ServerHost.Run(() => challenger.userMessage.text.text == "Please enter player's in-game name.");
+            Assert.Null(ServerHost.Find<WwwJsonScreen>());
+            for (int i = 0; i < 2; i++)
+            {
+                challenger.userName.text = "bob";
+                challenger.SendChallengeRequest();
+                hub = host.Hub();
+                challenger = host.Make<ChallengeManager>(c => c.mainMenu = hub);
+            }
+            Assert.Equal(new[] { "Challenger", "Challenger", null }, Slots(hub, 3));
+
+            LoginInfo.Instance.RecordLogin("bob", bob);
+            hub.Refresh();
+            ServerHost.Run(() => Slots(hub, 1)[0] == "Challengee");
+            hub.SelectGame(hub.gameList.mainView.viewObjects[0]);
+            ServerHost.Shown<ChallengeScreen>().AcceptChallenge();
+            hub = host.Hub();
+            hub.SelectGame(hub.gameList.mainView.viewObjects[0]);
+            var challenge = ServerHost.Shown<ChallengeScreen>();
+            Assert.Equal("ann", challenge.opponentName.text);
+            challenge.RejectChallenge();
+            hub = host.Hub();
+            var game = hub.gamesData.Games.OfType<NetworkGame>().Single();
+            Assert.Equal(new[] { "ann", "bob" }, game.Players.Select(p => p.Name));
+            Assert.Equal(new[] { "WaitTurn", null }, Slots(hub, 2));
+
+            LoginInfo.Instance.RecordLogin("ann", ann);
+            hub.Refresh();
+            ServerHost.Run(() => Slots(hub, 1)[0] == "YourTurn");
+            Assert.Equal(new[] { "YourTurn", "Rejected" }, Slots(hub, 2));
+            hub.SelectGame(hub.gameList.mainView.viewObjects[0]);
+            ServerHost.Shown<UiScreen>();
+            Assert.Equal("StartServerAsyncGame", ServerHost.ActiveScene);
+        }
+    }
+
+    static string[] Slots(OnlineMainMenu hub, int count)
+    {
+        return hub.gameList.mainView.viewObjects.Take(count).Select(ServerHost.Shows).ToArray();
+    }
+
+    [Fact]
+    public void WonMissionsAndAchievementsSyncBothWays()
+    {
+        using (var host = new ServerHost())
+        {
+            var token = host.Account("ann");
+            host.Post("progress/sync", new { missions = new[] { "Chapter1Mission2Easy" }, achievements = new string[0] }, token);
+            var repo = new CampaignProgressRepository();
+            repo.SetMissionCompleted("Chapter1Mission1Easy");
+            var missions = new MissionDataRepository(repo);
+            missions.LoadMissionData(1, "Chapter1Mission1Easy").Achievements.First().EarnedSaved = true;
+
+            var sync = host.Make<SyncProgressOnline>();
+            Frame.Run(1);
+            sync.StartSync();
+            ServerHost.Run(() => !sync.Syncing);
+            Assert.True(repo.IsMissionCompleted("Chapter1Mission2Easy"));
+            var server = host.Post("progress/sync", new { missions = new string[0], achievements = new string[0] }, token);
+            Assert.Equal(new[] { "Chapter1Mission1Easy", "Chapter1Mission2Easy" }, server["Progress"].Select(m => (string)m).OrderBy(m => m));
+            Assert.Single(server["Achievements"]);
+        }
+    }
+
+    [Fact]
+    public void DeviceRegistersOnceForNotifications()
+    {
+        using (var host = new ServerHost())
+        {
+            host.Account("ann");
+            var manager = host.Make<NotifyRegistrationManager>();
+            ServerHost.Run(() => !string.IsNullOrEmpty(manager.RegistrationId));
+            var id = manager.RegistrationId;
+            Object.Destroy(WwwManager.Find().gameObject);
+            Assert.Equal(id, host.Make<NotifyRegistrationManager>().RegistrationId);
+        }
+    }
+
+    [Fact]
+    public void WaitScreenShowsTheServersRefusalOrTheFailureAndCallsNothingBack()
+    {
+        using (var host = new ServerHost())
+        {
+            host.Account("ann");
+            LoginInfo.Instance.RecordLogout();
+            var login = host.Open<LoginUI>("LoginUI");
+            login.name.text = "ann";
+            login.password.text = "wrong";
+            login.checkLogIn();
+            ServerHost.Waiting(w => w.label.text == "Wrong user name or password");
+            Assert.False(LoginInfo.Instance.IsLoggedIn);
+
+            var signup = host.Open<Signup>("SignUp");
+            signup.name.text = "ANN";
+            signup.password.text = "pw";
+            signup.checkSignUp();
+            ServerHost.Waiting(w => w.label.text == "User name is already taken");
+
+            host.Server.Stop();
+            login = host.Open<LoginUI>("LoginUI");
+            login.checkLogIn();
+            var wait = ServerHost.Waiting(w => w.www != null && w.www.isDone && w.label.text != "Logging in");
+            Assert.Equal(wait.www.error, wait.label.text);
+            Assert.False(LoginInfo.Instance.IsLoggedIn);
+            wait.Cancel();
+            ServerHost.Shown<LoginUI>();
+        }
+    }
+}
