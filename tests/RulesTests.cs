@@ -4,8 +4,14 @@ using System.Linq;
 using CthulhuRealmsCore;
 using Xunit;
 
-public class RulesTests
+public class RulesTests : IDisposable
 {
+    // leaves no saved game to the other tests
+    public void Dispose()
+    {
+        new GameStateRepository(true).Delete("EasyAI");
+    }
+
     class View : IGameView
     {
         public IGamePlayer Winner;
