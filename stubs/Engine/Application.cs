@@ -65,8 +65,14 @@ namespace UnityEngine
 
         public static void LoadLevelAdditive(string name) { SceneManagement.SceneManager.LoadScene(name, SceneManagement.LoadSceneMode.Additive); }
 
+        // Like the engine, listeners hear a log of another thread on the main thread (at the next frame).
         internal static void Raise(string condition, string stackTrace, LogType type)
         {
+            if (Environment.CurrentManagedThreadId != Frame.mainThread)
+            {
+                Frame.Post(() => Raise(condition, stackTrace, type));
+                return;
+            }
             var handler = logMessageReceived;
             if (handler == null) return;
             foreach (LogCallback h in handler.GetInvocationList())

@@ -51,6 +51,7 @@ namespace UnityEngine
         public static event Action Resetting;
 
         internal static int count;
+        internal static int mainThread = Environment.CurrentManagedThreadId;
         internal static bool inFrame;
         private static bool quitDelivered;
         private static int pendingIo;
@@ -76,6 +77,7 @@ namespace UnityEngine
 
         public static void Run(int frames)
         {
+            mainThread = Environment.CurrentManagedThreadId;
             for (int i = 0; i < frames && !QuitRequested; i++)
             {
                 OneFrame();
@@ -87,6 +89,7 @@ namespace UnityEngine
         // With a timeout, each frame also sleeps about 1 ms, so replies from sockets and servers have time to come.
         public static bool RunUntil(Func<bool> condition, int maxFrames = 100000, TimeSpan? timeout = null)
         {
+            mainThread = Environment.CurrentManagedThreadId;
             var watch = Stopwatch.StartNew();
             for (int i = 0; ; i++)
             {
@@ -102,6 +105,7 @@ namespace UnityEngine
         // log listeners and the quit flag; restores Time.
         public static void Reset()
         {
+            mainThread = Environment.CurrentManagedThreadId;
             inFrame = false;
             foreach (var go in gameObjects.ToArray())
             {
