@@ -77,6 +77,7 @@ namespace UnityEngine
     {
         private readonly CancellationTokenSource cancel = new CancellationTokenSource();
         private volatile Http.Result result;
+        private Texture2D m_Texture;
 
         public WWW(string url) : this(url, null, null) { }
 
@@ -101,6 +102,22 @@ namespace UnityEngine
         public Dictionary<string, string> responseHeaders
         {
             get { var r = result; return r == null || r.Headers == null ? new Dictionary<string, string>() : r.Headers; }
+        }
+
+        // The downloaded image as a texture (blank, sized from the image when the bytes are one); null until done or on error.
+        public Texture2D texture
+        {
+            get
+            {
+                var r = result;
+                if (r == null || r.Error != null) return null;
+                if (m_Texture == null)
+                {
+                    m_Texture = new Texture2D(2, 2);
+                    m_Texture.LoadImage(r.Bytes);
+                }
+                return m_Texture;
+            }
         }
 
         public void Dispose() { cancel.Cancel(); }
