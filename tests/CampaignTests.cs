@@ -8,6 +8,12 @@ using Xunit;
 // Campaign and tutorial: missions played under their rules classes, completion and achievements, resume, the tutorial.
 public class CampaignTests
 {
+    // The scene object that the preferences of the player (completion, achievements) go through.
+    public CampaignTests()
+    {
+        if (!UnityEngine.Object.FindObjectOfType<LoginInfo>()) new UnityEngine.GameObject("LoginInfo").AddComponent<LoginInfo>();
+    }
+
     // Records what the rules show; the tests answer it as a player would.
     class View : ITutorialView
     {
