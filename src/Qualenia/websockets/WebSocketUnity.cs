@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using UnityEngine;
 
 namespace qualenia.websockets
@@ -75,7 +76,8 @@ namespace qualenia.websockets
             ws.OnError += (sender, e) => Post(ws, () => Raise(onErrorEvent, new ErrorEventArgs(e.Message, e.Exception)));
             ws.OnClose += (sender, e) => Post(ws, () => Raise(onCloseEvent, new CloseEventArgs(e.Code, e.Reason, e.WasClean)));
             _ws = ws;
-            ws.ConnectAsync();
+            // WebSocketSharp's own ...Async methods use delegate BeginInvoke, which .NET does not run
+            Task.Run(() => ws.Connect());
         }
 
         public void Send(string message)
@@ -85,7 +87,8 @@ namespace qualenia.websockets
                 Raise(onErrorEvent, new ErrorEventArgs("Send without a connection", null));
                 return;
             }
-            _ws.SendAsync(message, null);
+            WebSocketSharp.WebSocket ws = _ws;
+            Task.Run(() => ws.Send(message));
         }
 
         public void OnDisable()
@@ -103,7 +106,7 @@ namespace qualenia.websockets
             }
             if (ws != null)
             {
-                ws.CloseAsync();
+                Task.Run(() => ws.Close());
             }
         }
 
