@@ -87,8 +87,7 @@ namespace qualenia.websockets
                 Raise(onErrorEvent, new ErrorEventArgs("Send without a connection", null));
                 return;
             }
-            WebSocketSharp.WebSocket ws = _ws;
-            Task.Run(() => ws.Send(message));
+            _ws.Send(message);
         }
 
         public void OnDisable()
