@@ -17,11 +17,6 @@ public class StartAiGame : StartGameBase
         {
             GameStateRepository = new GameStateRepository(true)
         };
-        if (this.gameState != null)
-        {
-            // The AI is not part of a save.
-            state.Players[1].AI = this.AiPlayer;
-        }
         return new GameController(rules);
     }
 }
