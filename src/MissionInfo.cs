@@ -8,7 +8,6 @@ using CthulhuRealmsCore;
 using DG.Tweening;
 using TMPro;
 using UnityEngine.Events;
-using UnityEngine.SocialPlatforms;
 
 public class MissionInfo
 {

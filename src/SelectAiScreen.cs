@@ -8,7 +8,6 @@
 using UnityEngine;
 using System.Collections;
 using CthulhuRealmsCore;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 
 public class SelectAiScreen : UiScreen

@@ -4,7 +4,6 @@ using UnityEngine;
 using DG.Tweening;
 using UnityEngine.UI;
 using com.belvaro;
-using UnityEngine.Assertions;
 
 /// <summary>
 /// Shuffles the target around a base position

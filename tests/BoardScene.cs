@@ -20,7 +20,7 @@ public sealed class BoardScene
     };
 
     public BattleBoard Board;
-    public BattleBoardScreen Screen;
+    public BattleBoardScreen BoardScreen;
     public QualeniaCardSystem Cards;
     public QualeniaAnimController Anims;
     public BattleBoardAi Ai;
@@ -91,7 +91,7 @@ public sealed class BoardScene
 
     public static UiNavManager Nav()
     {
-        var nav = Serialized(ScriptableObject.CreateInstance<UiNavManager>());
+        var nav = Serialized(new UiNavManager());
         nav.fadeInTime = nav.fadeOutTime = 0.05f;
         return nav;
     }
@@ -204,7 +204,7 @@ public sealed class BoardScene
         s.Board.activer = Add<GameObjectActiver>(boardGo);
         s.Board.activer.DeactivateOnWake = false;
 
-        s.Screen = Screen<BattleBoardScreen>(root, nav);
+        s.BoardScreen = Screen<BattleBoardScreen>(root, nav);
 
         s.Cards = Child<QualeniaCardSystem>(root, "CardSystem");
         for (var i = 0; i < Scrollers.Length; i++)
@@ -245,7 +245,7 @@ public sealed class BoardScene
         std.playAllBtn = Go("PlayAll", std.gameObject);
         std.endTurnBtn = Go("EndTurn", std.gameObject);
         std.remotePlayerGlow = Go("RemoteGlow", std.gameObject);
-        std.localHandScroller = s.Cards.transform.Find("Local.Hand").GetComponent<QualeniaBaseScroller>();
+        std.localHandScroller = s.Cards.GetComponentsInChildren<QualeniaBaseScroller>(true).First(x => x.name == "Local.Hand");
 
         s.PlayButton = Child<PlayCardButton>(ui, "PlayCard");
         s.PlayButton.btn = Go("Button", s.PlayButton.gameObject);
@@ -374,9 +374,18 @@ public sealed class BoardScene
     // Runs the frame loop until the board waits for the player (or the game is over).
     public bool Settle(int frames = 20000)
     {
-        return Frame.RunUntil(() => Board.gameController != null && !Anims.IsAnimating && Cards.InputManager != null
+        var ok = Frame.RunUntil(() => Board.gameController != null && !Anims.IsAnimating
             && (Board.gameController.State.GameEnded || Board.gameController.State.CurrentPlayer.IsLocalPlayer)
             && IsMode("StandardInputMode", "WinInputMode", "SelectCardInputMode"), frames);
+        if (!ok)
+            throw new Xunit.Sdk.XunitException("board not settled: mode=" + Try(() => Cards.InputManager.PeekName()) + " animating=" + Anims.IsAnimating
+                + " current=" + Try(() => Board.gameController.State.CurrentPlayer.Name) + " ended=" + Try(() => Board.gameController.State.GameEnded.ToString()) + " msg=" + Try(() => UnityEngine.Object.FindObjectOfType<MsgBoxScript>().text.text));
+        return ok;
+    }
+
+    static string Try(Func<string> f)
+    {
+        try { return f(); } catch (Exception e) { return e.GetType().Name; }
     }
 
     public bool IsMode(params string[] names)

@@ -53,6 +53,8 @@ public class BoardTests : IDisposable
     {
         var a = Child<GameObjectActiver>(root, "Activer");
         a.list = new[] { Go("Resume", a.gameObject) };
+        a.list[0].SetActive(false);
+        a.DeactivateOnWake = false;
         return a;
     }
 
@@ -76,6 +78,8 @@ public class BoardTests : IDisposable
 
     void EndTurn()
     {
+        scene.Board.PlayAll();
+        Assert.True(scene.Settle());
         scene.Board.EndTurn();
         Frame.Run(2);
         if (scene.YesNo.gameObject.activeSelf)
@@ -219,7 +223,7 @@ public class BoardTests : IDisposable
     {
         var root = Root("gallery");
         var cam = Child<Camera>(root, "Camera");
-        cam.tag = "MainCamera";
+        cam.gameObject.tag = "MainCamera";
         var gallery = Child<CardGallery>(root, "Gallery");
         var zoom = Add<ZoomCameraHandler>(gallery.gameObject);
         gallery.cardPrefab = Go("CardArt", null);
@@ -280,7 +284,7 @@ public class BoardTests : IDisposable
             s.Graphics.fullScreenToggle = Child<Toggle>(ui.graphicsPanel, "FullScreen");
             var box = s.Graphics.qualityScroller = Child<SelectScrollBox>(ui.graphicsPanel, "Quality");
             box.scrollRect = Child<ScrollRect>(box.gameObject, "Scroll");
-            box.scrollRect.content = Go("Content", box.scrollRect.gameObject).GetComponent<Transform>() as RectTransform ?? Child<Image>(box.scrollRect.gameObject, "Content").rectTransform;
+            box.scrollRect.content = (RectTransform)Child<Image>(box.scrollRect.gameObject, "Content").transform;
             box.itemPrefab = Child<SelectScrollBoxItem>(Go("Prefabs", null), "Item");
             box.itemPrefab.text = Text(box.itemPrefab.gameObject);
             box.itemPrefab.toggle = Child<Toggle>(box.itemPrefab.gameObject, "Toggle");
@@ -302,7 +306,12 @@ public class BoardTests : IDisposable
         Assert.True(s.Music.MusicOn);
         Assert.True(s.Ui.music.isOn);
         Assert.Equal(1f, s.Volume.volumeSlider.value);
+        s.Ui.ShowGraphics();
+        Frame.Run(1);
         Assert.Equal(QualitySettings.names.Length, s.Graphics.qualityScroller.scrollRect.content.childCount);
+        s.Graphics.qualityScroller.SelectItem(1, true);
+        s.Graphics.Apply();
+        Assert.Equal(1, QualitySettings.GetQualityLevel());
 
         s.Ui.music.isOn = false;
         s.Ui.MusicChanged();

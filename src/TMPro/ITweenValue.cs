@@ -3,7 +3,6 @@
  * checks that its target is valid.
  */
 using UnityEngine;
-using UnityEngine.Serialization;
 
 
 namespace TMPro
