@@ -77,6 +77,7 @@ namespace UnityEngine
     {
         private readonly CancellationTokenSource cancel = new CancellationTokenSource();
         private volatile Http.Result result;
+        private Texture2D m_Texture;
 
         public WWW(string url) : this(url, null, null) { }
 
@@ -98,10 +99,25 @@ namespace UnityEngine
         public string error { get { var r = result; return r == null ? null : r.Error; } }
         public byte[] bytes { get { var r = result; return r == null ? new byte[0] : r.Bytes; } }
         public string text { get { var r = result; return r == null ? string.Empty : Encoding.UTF8.GetString(r.Bytes).TrimStart('\uFEFF'); } }
-        public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
         public Dictionary<string, string> responseHeaders
         {
             get { var r = result; return r == null || r.Headers == null ? new Dictionary<string, string>() : r.Headers; }
+        }
+
+        // The downloaded image as a texture (blank, sized from the image when the bytes are one); null until done or on error.
+        public Texture2D texture
+        {
+            get
+            {
+                var r = result;
+                if (r == null || r.Error != null) return null;
+                if (m_Texture == null)
+                {
+                    m_Texture = new Texture2D(2, 2);
+                    m_Texture.LoadImage(r.Bytes);
+                }
+                return m_Texture;
+            }
         }
 
         public void Dispose() { cancel.Cancel(); }
