@@ -158,9 +158,15 @@ public class AccountTests
             hub.Refresh();
             ServerHost.Run(() => Slots(hub, 1)[0] == "YourTurn");
             Assert.Equal(new[] { "YourTurn", "Rejected" }, Slots(hub, 2));
-            hub.SelectGame(hub.gameList.mainView.viewObjects[0]);
-            ServerHost.Shown<UiScreen>();
-            Assert.Equal("StartServerAsyncGame", ServerHost.ActiveScene);
+            var replay = host.Open<ReplayScreen>("ReplayScreen", new Hashtable { { "netgame", hub.gamesData.Games[0] } });
+            replay.StartChallenge();
+            hub = host.Hub();
+            Assert.Equal(new[] { "Challenger", "Rejected", "YourTurn" }, Slots(hub, 3).OrderBy(s => s));
+
+            // back from a finished game, the hub opens the next game that waits for the player
+            host.Nav.ResetNav("MainScene");
+            host.Nav.PushScreen("OnlineMainMenu", new Hashtable { { "NextGame", true } });
+            ServerHost.Run(() => ServerHost.ActiveScene == "StartServerAsyncGame");
         }
     }
 
