@@ -138,7 +138,10 @@ public class CampaignScreenTests : IDisposable
             .Select(l => new TutorialMessageAnchors { location = l, transform = (RectTransform)Child<Image>(tutorial.gameObject, l.ToString()).transform }).ToArray();
         tutorial.zoomCam = Child<ZoomCameraHandler>(ui, "Zoom");
         tutorial.abilityButton = Go("Ability", tutorial.gameObject);
-        tutorial.icons = ui.GetComponentsInChildren<AbilityIconScript>(true).Single();
+        tutorial.icons = Child<AbilityIconScript>(tutorial.gameObject, "Icons");
+        tutorial.icons.imageIcon = Go("Icon", tutorial.icons.gameObject);
+        Add<Image>(tutorial.icons.imageIcon);
+        tutorial.icons.imageIcon.SetActive(false);
         tutorial.attackButton = scene.AttackButton;
         tutorial.selectCardInputMode = board.selectCardInputMode;
         tutorial.selectChoiceInputMode = board.GetComponentsInChildren<SelectChoiceInputMode>(true).Single();
@@ -253,7 +256,7 @@ public class CampaignScreenTests : IDisposable
         var shown = new System.Collections.Generic.List<string>();
         for (var i = 0; i < 20 && !gc.State.GameEnded && !scene.IsMode("WinInputMode"); i++)
         {
-            Assert.True(Frame.RunUntil(() => !scene.Anims.IsAnimating && scene.IsMode("TutorialInputMode", "WinInputMode"), 5000), scene.Anims.IsAnimating + " " + shown.Count);
+            Assert.True(Frame.RunUntil(() => !scene.Anims.IsAnimating && scene.IsMode("TutorialInputMode", "WinInputMode"), 5000));
             if (scene.IsMode("WinInputMode")) break;
             shown.Add(tutorial.msgText.text);
             if (shown.Count == 5) Assert.True(indicators.items.Single(x => x.indicator == Indicator.SanityTotals).obj.activeSelf);
