@@ -49,6 +49,8 @@ public class SyncProgressOnline : MonoBehaviour
     {
         IsCancelled = false;
         Syncing = true;
+        // The board starts the sync as the game ends, before the won mission is recorded as completed.
+        yield return null;
 
         var missions = GetMissions();
 
