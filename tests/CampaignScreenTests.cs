@@ -12,7 +12,8 @@ using static BoardScene;
 // The campaign and the tutorial through their screens and the battle board, each screen built when its scene loads.
 public class CampaignScreenTests : IDisposable
 {
-    readonly UiNavManager nav;
+    UiNavManager nav;
+    ServerWwwCall syncCall;
     BoardScene scene;
     SelectMissionScreen missions;
     MissionIntroScreen intro;
@@ -127,6 +128,7 @@ public class CampaignScreenTests : IDisposable
         foreach (var image in achievements.achievementImages) Add<Button>(image.gameObject);
         achievements.achievementDescriptions = Enumerable.Range(0, 3).Select(i => Child<TextMeshProUGUI>(achievements.gameObject, "Text" + i)).ToArray();
         board.progressSync = Child<SyncProgressOnline>(ui, "ProgressSync");
+        board.progressSync.syncProgressCall = syncCall;
 
         tutorial = Child<TutorialInputMode>(board.gameObject, "TutorialInputMode");
         tutorial.activer = Add<GameObjectActiver>(tutorial.gameObject);
@@ -266,5 +268,27 @@ public class CampaignScreenTests : IDisposable
         Assert.Equal("Well done. That is the end of part one.", shown.Last());
         Assert.Equal("The End!", ((WinInputMode)scene.Board.inputModes["WinInputMode"]).WinText);
         Assert.Contains(gc.State.LocalPlayer.Discard, c => c.Card.Name == "Ghasts");
+    }
+
+    [Fact]
+    public void WonMissionOfALoggedInPlayerReachesTheServer()
+    {
+        using (var host = new ServerHost())
+        {
+            nav = host.Nav;
+            host.Scenes["battleboard"] = Board;
+            syncCall = host.Make<ServerWwwCall>(c => c.endpoint = "progress/sync");
+            UnityEngine.Object.DontDestroyOnLoad(syncCall.gameObject);
+            var token = host.Account("player1");
+            nav.PushScreen("battleboard", new System.Collections.Hashtable { { "start", new StartCampaignGame(1, "Chapter1Mission3Easy") { playerInfo = new GamePlayerInfo("Player", "Follower", 50) } } });
+            Ready();
+            scene.BoardConsole.HandleText("unset san 38");
+            scene.BoardConsole.HandleText("att 5");
+            scene.Board.AttackPlayer();
+            ServerHost.Run(() => scene.Board.progressSync.Syncing == false && scene.IsMode("WinInputMode"));
+            var progress = host.Post("progress/sync", new { }, token);
+            Assert.Equal(new[] { "Chapter1Mission3Easy" }, progress["Progress"].Select(m => (string)m));
+            Assert.Equal(new[] { "swift|chapter1mission3easy" }, progress["Achievements"].Select(a => (string)a));
+        }
     }
 }
