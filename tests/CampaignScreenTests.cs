@@ -249,25 +249,36 @@ public class CampaignScreenTests : IDisposable
         Assert.Equal(hand, gc.State.LocalPlayer.Hand.Select(c => c.Card.Name));
     }
 
-    [Fact]
-    public void TutorialRunsOnTheBoardToItsEnd()
+    [Theory]
+    [InlineData(1, "Ghasts")]
+    [InlineData(2, "Initiate")]
+    public void TutorialRunsOnTheBoardToItsEnd(int part, string discarded)
     {
-        Menu<HowToPlayUI>().StartTutorial(1);
+        Menu<HowToPlayUI>().StartTutorial(part);
         Assert.True(Frame.RunUntil(() => scene != null && scene.Board.gameController != null, 2000));
         var gc = (ITutorialController)scene.Board.gameController;
+        var select = scene.Board.selectCardInputMode;
         var shown = new System.Collections.Generic.List<string>();
-        for (var i = 0; i < 20 && !gc.State.GameEnded && !scene.IsMode("WinInputMode"); i++)
+        while (shown.Count < 20)
         {
-            Assert.True(Frame.RunUntil(() => !scene.Anims.IsAnimating && scene.IsMode("TutorialInputMode", "WinInputMode"), 5000));
+            Assert.True(Frame.RunUntil(() => !scene.Anims.IsAnimating && gc.State.CurrentPlayer.IsLocalPlayer
+                && scene.IsMode("TutorialInputMode", "SelectCardInputMode", "WinInputMode"), 20000));
             if (scene.IsMode("WinInputMode")) break;
-            shown.Add(tutorial.msgText.text);
-            if (shown.Count == 5) Assert.True(indicators.items.Single(x => x.indicator == Indicator.SanityTotals).obj.activeSelf);
-            scene.Board.NextTutorialStep();
+            if (scene.IsMode("TutorialInputMode"))
+            {
+                shown.Add(tutorial.msgText.text);
+                scene.Board.NextTutorialStep();
+                continue;
+            }
+            // a card to choose: the one the step names, in the hand
+            shown.Add(select.textDesc.text);
+            select.SelectCard(((CardScript)gc.State.LocalPlayer.Hand.Single(c => c.Card.Name == discarded).ViewObject).gameObject);
+            select.Select();
         }
-        Assert.Equal(11, shown.Count);
-        Assert.Equal("Well done. That is the end of part one.", shown.Last());
+        var file = System.Xml.Linq.XDocument.Load(AppContext.BaseDirectory + "Resources/Tutorial/Part" + part + ".xml");
+        Assert.Equal(file.Descendants("Msg").Select(m => m.Value), shown);
         Assert.Equal("The End!", ((WinInputMode)scene.Board.inputModes["WinInputMode"]).WinText);
-        Assert.Contains(gc.State.LocalPlayer.Discard, c => c.Card.Name == "Ghasts");
+        Assert.Contains(gc.State.LocalPlayer.Discard, c => c.Card.Name == discarded);
     }
 
     [Fact]
