@@ -268,4 +268,33 @@ public class CampaignTests
         Assert.True(a["destroy"].Earned);
         Assert.Equal("damage|chapter1mission2easy", a["damage"].AchievementId);
     }
+
+    [Fact]
+    public void MissionRulesChangeHandsPlaysAndPrerequisites()
+    {
+        var c = Start(Mission(1, "Chapter1Mission3Hard", 4), new View());
+        Assert.Equal(new[] { 5, 7 }, c.State.Players.Select(p => p.Hand.Count));
+
+        c = AtLocalTurn(2, "Chapter2Mission3Easy", new View());
+        var me = c.State.LocalPlayer;
+        var power = me.ConjuringPower;
+        c.ExecuteMove(new PlayCardMove(me.PlayerId, me.Hand.First(x => x.Card.Name == "Follower")));
+        Assert.Equal(power + 2, me.ConjuringPower);
+
+        c = AtLocalTurn(1, "Chapter1Mission7Easy", new View());
+        me = c.State.LocalPlayer;
+        c.GameRules.Dealer.AsDealer().To(me.Hand).Named(CardName.ArkhamCity).Deal();
+        var hand = me.Hand.Count;
+        c.ExecuteMove(new PlayCardMove(me.PlayerId, me.Hand.Last()));
+        Assert.Equal(hand, me.Hand.Count);
+        Assert.Single(me.Locations);
+
+        c = AtLocalTurn(2, "Chapter2Mission5Hard", new View());
+        c.State.LocalPlayer.SetPlayerVar(PlayerVariable.ConjuringPower, 20);
+        Assert.Equal(new[] { false, true, true, true, false }, c.State.Available.Select(x => c.GameRules.CanAcquireCard(x)));
+
+        c = AtLocalTurn(2, "Chapter2Mission6Hard", new View());
+        var sign = c.State.Box.GetCard(CardName.TheYellowSign, true);
+        Assert.True(c.GameRules.PrerequisitesMet(sign.Abilities.Single(a => a.Prerequisites.Any()), c.State, sign));
+    }
 }
