@@ -37,6 +37,7 @@ public sealed class BoardScene
     public AbilityInput AbilityInput;
     public DragToAttackScript Drag;
     public GameLogUI GameLog;
+    public System.Collections.Generic.List<string> Played = new System.Collections.Generic.List<string>();
 
     // The editor's serialised defaults: arrays and lists empty, events and [Serializable] classes made, strings "".
     public static T Serialized<T>(T o) where T : class
@@ -226,6 +227,7 @@ public sealed class BoardScene
         s.YesNo.NoButton = Button(s.YesNo.gameObject, "No");
         s.YesNo.text = Child<TextMeshProUGUI>(s.YesNo.gameObject, "Text");
         s.Board.yesNoDialog = s.YesNo;
+        s.YesNo.gameObject.SetActive(false);
 
         var timer = Child<TurnTimer>(ui, "Timer");
         Add<CanvasGroup>(timer.gameObject);
@@ -233,7 +235,12 @@ public sealed class BoardScene
         timer.timerText = Text(timer.gameObject);
         timer.timerHolder = Child<Image>(timer.gameObject, "Holder");
         timer.timerActiveCircle = Child<Image>(timer.gameObject, "Circle");
-        timer.addTimePrefab = Prefab("prefabs/AddTime", go => Add<AddTimeManager>(go));
+        timer.addTimePrefab = Prefab("prefabs/AddTime", go =>
+        {
+            var add = Add<AddTimeManager>(go);
+            add.value = Add<Text>(go);
+            add.rt = (RectTransform)go.transform;
+        });
         s.Board.timer = timer;
 
         // input modes: children of the board, found by name
@@ -263,12 +270,12 @@ public sealed class BoardScene
 
         var icons = Child<AbilityIconScript>(ui, "Icons");
         icons.imageIcon = icons.abjureIcon = icons.acquireAbjuredIcon = icons.destroyLocationIcon = icons.abjureEffect =
-            Prefab("prefabs/Icon", go => Add<RawImage>(go));
+            Prefab("prefabs/Icon", go => Add<Image>(go));
         icons.choiceIcon = Prefab("prefabs/ChoiceIcon", go =>
         {
-            Add<RawImage>(go);
-            Child<RawImage>(go, "A");
-            Child<RawImage>(go, "B");
+            Add<Image>(go);
+            Child<Image>(go, "A");
+            Child<Image>(go, "B");
         });
 
         var select = Mode<SelectCardInputMode>(boardGo, "SelectCardInputMode");
@@ -332,7 +339,7 @@ public sealed class BoardScene
 
         s.Events = Child<CardEventAnimator>(root, "CardEventAnimator");
         foreach (var n in new[] { "LocalAttack", "RemoteAttack", "LocalAttackBig", "RemoteAttackBig" })
-            Anim(s.Events.gameObject, n);
+            Child<QualeniaEventAnim>(Anim(s.Events.gameObject, n).gameObject, "Event").perform.AddListener(() => s.Played.Add(n));
         s.Events.winAnim = Anim(ui, "WinAnim");
         s.Events.loseAnim = Anim(ui, "LoseAnim");
         s.Events.manaPrefab = TextPrefab("prefabs/Mana");

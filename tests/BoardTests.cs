@@ -20,9 +20,12 @@ public class BoardTests : IDisposable
         Restart();
     }
 
+    readonly System.Collections.Generic.List<string> errors = new System.Collections.Generic.List<string>();
+
     public void Dispose()
     {
         Frame.Reset();
+        Assert.Empty(errors);
     }
 
     // The program starts again (prefs written at quit), with the battleboard scene built whenever it loads.
@@ -32,6 +35,7 @@ public class BoardTests : IDisposable
         Frame.Reset();
         scene = null;
         nav = Nav();
+        Application.logMessageReceived += (m, st, t) => { if (t == LogType.Error || t == LogType.Exception) errors.Add(m + " " + st); };
         SceneManager.sceneLoaded += (s, m) =>
         {
             if (s.name == "battleboard")
@@ -336,5 +340,208 @@ public class BoardTests : IDisposable
         Assert.False(s.Notifications.notifications.isOn);
         Assert.False(s.Notifications.vibration.isOn);
         Assert.True(s.Notifications.sound.isOn);
+    }
+
+    GameObject View(IGameCard card)
+    {
+        return (card.ViewObject as CardScript).gameObject;
+    }
+
+    [Fact]
+    public void EndingTheTurnAsksFirstWhenCardsOrCombatAreLeft()
+    {
+        AiScreen().StartEasy();
+        var gc = Ready();
+        var me = gc.State.LocalPlayer;
+
+        scene.Board.EndTurn();
+        Frame.Run(2);
+        Assert.True(scene.IsMode("MsgBox"));
+        Assert.Equal("You still have cards in hand. Do you really want to continue?", scene.MsgBox.text.text);
+        scene.MsgBox.PopInputMode();
+        Assert.True(scene.Settle());
+
+        scene.Board.PlayAll();
+        Assert.True(scene.Settle());
+        Assert.Empty(scene.Cards.GetScroller("Local.Hand").elements);
+        scene.DevConsole.ConsoleInput("att 3");
+        scene.Board.EndTurn();
+        Frame.Run(2);
+        Assert.True(scene.YesNo.gameObject.activeSelf);
+        Assert.Equal("You have unspent sanity loss. Do you want to end your turn?", scene.YesNo.text.text);
+        scene.YesNo.NoButton.onClick.Invoke();
+        Assert.True(scene.Settle());
+        Assert.False(scene.YesNo.gameObject.activeSelf);
+        var turn = me.TurnNumber;
+        Assert.Same(me, gc.State.CurrentPlayer);
+
+        scene.Board.EndTurn();
+        Frame.Run(2);
+        scene.YesNo.YesButton.onClick.Invoke();
+        Assert.True(scene.Settle());
+        Assert.Equal(turn + 1, me.TurnNumber);
+        Assert.Equal("-", scene.Board.localPlayerDisplay.combatText.text);
+    }
+
+    [Fact]
+    public void AttacksNeedTheRightTargetAndEnoughSanityLoss()
+    {
+        AiScreen().StartEasy();
+        var gc = Ready();
+        var them = gc.State.RemotePlayer;
+        scene.DevConsole.ConsoleInput("col Arkham City; col Ruins");
+        Assert.True(scene.Settle());
+        var city = View(them.Locations.Single(c => c.Card.Name == "Arkham City"));
+        var ruins = View(them.Locations.Single(c => c.Card.Name == "Ruins"));
+        Assert.Contains(city, scene.Cards.GetScroller("Remote.Locations").elements);
+
+        scene.AttackPlayerButton.Activate();
+        Assert.False(scene.AttackPlayerButton.attackBtn.activeSelf);
+        scene.DevConsole.ConsoleInput("att 4");
+        scene.AttackPlayerButton.Activate();
+        Assert.False(scene.AttackPlayerButton.attackBtn.activeSelf);
+        Assert.Equal("Must attack sanctuary first", scene.AttackPlayerButton.invalidText.text);
+        scene.AttackButton.SetTarget(ruins);
+        Assert.Equal("Must attack nexus first", scene.AttackButton.invalidText.text);
+        scene.AttackButton.SetTarget(city);
+        Assert.Equal("Need more sanity loss", scene.AttackButton.invalidText.text);
+        Assert.False(scene.AttackButton.btn.activeSelf);
+
+        scene.DevConsole.ConsoleInput("att 1");
+        scene.Board.standardInput();
+        Assert.True(scene.Settle());
+        city.GetComponent<FlexEventTrigger>().FireLeftClick();
+        Assert.True(scene.AttackButton.btn.activeSelf);
+        Assert.Equal("", scene.AttackButton.invalidText.text);
+        scene.AttackButton.AttackTarget();
+        Assert.True(scene.Settle());
+        Assert.Contains(city, scene.Cards.GetScroller("Remote.Discard").elements);
+
+        // dragging: onto the sanctuary, then onto the opponent
+        scene.DevConsole.ConsoleInput("att 6");
+        scene.Drag.SetupDropzones();
+        Assert.Equal(new[] { ruins }, scene.Drag.handler.dropZones);
+        scene.Drag.handler.activeDropZone = ruins;
+        scene.Drag.HandleDrop();
+        Assert.True(scene.Settle());
+        Assert.Contains(ruins, scene.Cards.GetScroller("Remote.Discard").elements);
+        var sanity = them.Sanity;
+        var attack = gc.State.LocalPlayer.Attack;
+        scene.Played.Clear();
+        scene.Drag.SetupDropzones();
+        Assert.Equal(new[] { scene.Drag.remoteAvatar }, scene.Drag.handler.dropZones);
+        scene.Drag.handler.activeDropZone = scene.Drag.remoteAvatar;
+        scene.Drag.HandleDrop();
+        Assert.True(scene.Settle());
+        Assert.Equal(sanity - attack, them.Sanity);
+        Assert.Equal(them.Sanity.ToString(), scene.Board.remotePlayerDisplay.sanityText.text);
+        Assert.Equal(new[] { "LocalAttack" }, scene.Played);
+    }
+
+    [Fact]
+    public void AbilitiesAskForTheirTargetOrChoice()
+    {
+        AiScreen().StartEasy();
+        var gc = Ready();
+        var me = gc.State.LocalPlayer;
+        scene.DevConsole.ConsoleInput("c Ghoul; c Initiate");
+        Assert.True(scene.Settle());
+        var ghoul = me.Hand.Single(c => c.Card.Name == "Ghoul" && c == me.Hand[me.Hand.Count - 2]);
+        var initiate = me.Hand.Last();
+        scene.Board.PlayCard(ghoul);
+        Assert.True(scene.Settle());
+        scene.Board.PlayCard(initiate);
+        Assert.True(scene.Settle());
+
+        // a targeted ability: the player picks the card, or cancels
+        View(ghoul).GetComponent<FlexEventTrigger>().FireLeftClick();
+        var abjure = ghoul.AvailableAbilities.FindIndex(a => a is AbjureCardAbility);
+        Assert.True(scene.AbilityButtons.abilityButtons[abjure].gameObject.activeSelf);
+        scene.AbilityButtons.ActivateAbility(abjure);
+        Frame.Run(2);
+        Assert.True(scene.IsMode("SelectCardInputMode"));
+        var select = scene.Board.selectCardInputMode;
+        Assert.Same(select.anchorTop.transform, select.selectCardPanel.transform.parent);
+        select.Cancel();
+        Assert.True(scene.Settle());
+        Assert.True(scene.IsMode("StandardInputMode"));
+
+        scene.AbilityButtons.ActivateAbility(abjure);
+        Frame.Run(2);
+        var target = select.ValidTargets.First(c => c != ghoul && c != initiate);
+        Assert.False(select.selectButton.interactable);
+        View(target).GetComponent<FlexEventTrigger>().FireLeftClick();
+        Frame.Run(2);
+        Assert.True(select.selectButton.interactable);
+        Assert.Equal("Select " + target.Card.Name, select.selectButton.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
+        select.Select();
+        Assert.True(scene.Settle());
+        Assert.Equal(CardLocation.Abjured, target.Location);
+        Assert.Contains(View(target), scene.Cards.GetScroller("Abjured").elements);
+
+        // a choice: the player picks one of the two
+        var mana = me.ConjuringPower;
+        View(initiate).GetComponent<FlexEventTrigger>().FireLeftClick();
+        scene.AbilityButtons.ActivateAbility(initiate.AvailableAbilities.FindIndex(a => a is ChoiceAbility));
+        Frame.Run(2);
+        Assert.True(scene.IsMode("SelectChoiceInputMode"));
+        var choice = scene.AbilityInput.selectChoiceInputMode;
+        Assert.Equal(2, choice.AbChoices.Length);
+        choice.SelectChoice(0);
+        Assert.True(scene.Settle());
+        Assert.Equal(mana + 2, me.ConjuringPower);
+        Assert.Equal(me.ConjuringPower.ToString(), scene.Board.localPlayerDisplay.manaText.text);
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void TheGameEndsOnTheWinOrLossScreen(bool concede)
+    {
+        AiScreen(timer: true).StartEasy();
+        var gc = Ready();
+        if (concede)
+        {
+            scene.Board.Concede();
+            scene.YesNo.YesButton.onClick.Invoke();
+        }
+        else
+        {
+            scene.DevConsole.ConsoleInput("att 80");
+            scene.Board.AttackPlayer();
+        }
+        Assert.True(scene.Settle());
+        Assert.True(gc.State.GameEnded);
+        Assert.True(scene.IsMode("WinInputMode"));
+        var win = (WinInputMode)scene.Board.inputModes["WinInputMode"];
+        Assert.Equal(concede ? "You have lost..." : "You have won!", win.winTextCommon.text);
+        Assert.Equal("Common", win.activer.condition);
+        Assert.Null(new GameStateRepository(true).Load("EasyAI"));
+        Frame.Run(2);
+        Assert.False(scene.Board.timer);
+    }
+
+    [Fact]
+    public void EventsOnTheBoardShowTheirTextOverTheTarget()
+    {
+        AiScreen().StartEasy();
+        var gc = Ready();
+        var them = gc.State.RemotePlayer;
+        var avatar = scene.Board.remotePlayerDisplay.avatar.gameObject;
+        them.SetPlayerVar(PlayerVariable.DiscardCounter, 2, null);
+        Frame.Run(1);
+        var text = avatar.GetComponentInChildren<TextAnim>();
+        Assert.Equal("-2", text.text.text);
+        Assert.True(scene.Settle());
+        Frame.Run(60);
+        Assert.False(text);
+        Assert.True(scene.Board.remotePlayerDisplay.discardInfoCanvas.enabled);
+        Assert.Equal("-2", scene.Board.remotePlayerDisplay.discardInfoValue.text);
+
+        scene.Played.Clear();
+        them.SetPlayerVar(PlayerVariable.Sanity, -12, null);
+        scene.BoardConsole.TestPlayerDisplay();
+        Assert.True(scene.Settle());
+        Assert.Equal(new[] { "LocalAttackBig", "RemoteAttack", "RemoteAttackBig" }, scene.Played);
     }
 }
