@@ -32,7 +32,7 @@ public class AddTimeManager : MonoBehaviour
 
     void OnMoveComplete()
     {
-        turnTimer.AddTime(secs);
+        turnTimer.AddTime(secs, false);
         transform.DOScale(1.5f, 0.2f).OnComplete(()=> { Destroy(gameObject); });
         value.DOFade(0, 0.19f);
     }

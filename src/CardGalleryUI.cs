@@ -61,10 +61,10 @@ public class CardGalleryUI : UiScreen
 
     public void OnNextCardButtonClick()
     {
-        SetCardText(currentCard++, 50);
+        SetCardText(++currentCard, 50);
     }
     public void OnPreviousCardButtonClick()
     {
-        SetCardText(currentCard--, 50);
+        SetCardText(--currentCard, 50);
     }
 }

@@ -13,10 +13,12 @@ public class BoardTests : IDisposable
     BoardScene scene;
     UiNavManager nav;
 
+    readonly string data = Path.Combine(Path.GetTempPath(), "board-tests-" + Guid.NewGuid().ToString("N"));
+
     public BoardTests()
     {
         Frame.Reset();
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "board-tests-" + Guid.NewGuid().ToString("N"));
+        Application.persistentDataPath = data;
         Restart();
     }
 
@@ -25,7 +27,8 @@ public class BoardTests : IDisposable
     public void Dispose()
     {
         Frame.Reset();
-        Assert.Empty(errors);
+        Directory.Delete(data, true);
+        Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 
     // The program starts again (prefs written at quit), with the battleboard scene built whenever it loads.
@@ -127,6 +130,9 @@ public class BoardTests : IDisposable
         EndTurn();
         Assert.True(gc.State.Turn >= turns + 2 || gc.State.GameEnded);
         Assert.True(gc.State.CurrentPlayer.IsLocalPlayer);
+        scene.GameLog.gameObject.SetActive(true);
+        Assert.Equal(gc.GetGameLog(), scene.GameLog.logText.text);
+        Assert.Contains("Game started", scene.GameLog.logText.text);
         var saved = new GameStateRepository(true).Load("EasyAI");
         Assert.Equal(Names(gc.State.LocalPlayer.Hand), Names(saved.LocalPlayer.Hand));
     }
@@ -200,7 +206,7 @@ public class BoardTests : IDisposable
     [Fact]
     public void ConsoleLinesChangeTheGame()
     {
-        AiScreen().StartEasy();
+        AiScreen(timer: true).StartEasy();
         var gc = Ready();
         var me = gc.State.CurrentPlayer;
         var sanity = me.Sanity;
@@ -216,6 +222,26 @@ public class BoardTests : IDisposable
         Assert.Equal(me.Discard.Count, scene.Cards.GetScroller("Local.Discard").elements.Count);
         Assert.Equal(hand + 3, scene.Cards.GetScroller("Local.Hand").elements.Count);
         Assert.Equal((sanity + 3).ToString(), scene.Board.localPlayerDisplay.sanityText.text);
+
+        scene.DevConsole.ConsoleInput("discard");
+        Frame.Run(2);
+        var select = scene.Board.selectCardInputMode;
+        Assert.True(scene.IsMode("SelectCardInputMode"));
+        Assert.Equal("Discard 1 Cards", select.textDesc.text);
+        Assert.False(select.cancelButton.gameObject.activeSelf);
+        var card = me.Hand[0];
+        View(card).GetComponent<FlexEventTrigger>().FireLeftClick();
+        select.Select();
+        Assert.True(scene.Settle());
+        Assert.Equal(CardLocation.DiscardPile, card.Location);
+        Assert.Contains(View(card), scene.Cards.GetScroller("Local.Discard").elements);
+
+        scene.DevConsole.ConsoleInput("timer; add_time; playevent RemoteAttack; test_status");
+        Assert.True(scene.Settle());
+        Frame.Run(60);
+        Assert.InRange((scene.Board.timer.endTime - DateTime.UtcNow).TotalSeconds, 20, 25);
+        Assert.Contains("RemoteAttack", scene.Played);
+        Assert.Equal("Hello", scene.Ai.statusText.text.text);
 
         scene.DevConsole.ConsoleInput("test_nullinput");
         Frame.Run(2);
@@ -256,6 +282,55 @@ public class BoardTests : IDisposable
         gallery.ScrollLeft();
         gallery.ScrollLeft();
         Assert.Same(scroller.elements[0], zoom.target);
+    }
+
+    [Fact]
+    public void GalleryButtonsCountTheCards()
+    {
+        var buttons = new System.Collections.Generic.Dictionary<string, Button>();
+        Text text = null;
+        Menu<CardGalleryUI>((root, s) =>
+        {
+            void Set(string field, object value) => typeof(CardGalleryUI).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(s, value);
+            foreach (var f in new[] { "m_coreSetButton", "m_allButton", "m_nextButton", "m_previusButton" })
+                Set(f, buttons[f] = Button(root, f));
+            Set("m_cardText", text = Text(root));
+        });
+        buttons["m_nextButton"].onClick.Invoke();
+        Assert.Equal("2/50", text.text);
+        buttons["m_nextButton"].onClick.Invoke();
+        buttons["m_previusButton"].onClick.Invoke();
+        Assert.Equal("2/50", text.text);
+        buttons["m_previusButton"].onClick.Invoke();
+        buttons["m_previusButton"].onClick.Invoke();
+        Assert.Equal("1/50", text.text);
+    }
+
+    [Fact]
+    public void CreditsScrollAndGoBack()
+    {
+        CreditsScreen credits = null;
+        SceneManager.sceneLoaded += (s, m) =>
+        {
+            var root = Root(s.name);
+            if (s.name != "credits")
+            {
+                root.SetActive(true);
+                return;
+            }
+            credits = Screen<CreditsScreen>(root, nav);
+            credits.text = Child<ScrollRect>(root, "Text");
+            credits.speed = 0.1f;
+            root.SetActive(true);
+        };
+        var menu = Menu<MainSceneUI>((root, s) => s.versionText = Text(root));
+        Assert.Equal(QualeniaVersionNumber.Instance.ToString(), menu.versionText.text);
+        nav.PushScreen("credits");
+        Assert.True(Frame.RunUntil(() => credits != null && credits.text.verticalNormalizedPosition < 1, 1000));
+        Assert.Equal("credits", SceneManager.GetActiveScene().name);
+        Assert.True(Frame.RunUntil(() => SceneManager.GetActiveScene().name == "", 2000));
+        Assert.False(credits);
+        Assert.True(Time.time >= 10);
     }
 
     // The settings screens, as the menu scene holds them with the music manager among its globals.
