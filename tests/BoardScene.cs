@@ -37,6 +37,7 @@ public sealed class BoardScene
     public AbilityInput AbilityInput;
     public DragToAttackScript Drag;
     public GameLogUI GameLog;
+    public QualeniaShuffleAnim Shuffle;
     public System.Collections.Generic.List<string> Played = new System.Collections.Generic.List<string>();
 
     // The editor's serialised defaults: arrays and lists empty, events and [Serializable] classes made, strings "".
@@ -211,6 +212,12 @@ public sealed class BoardScene
         for (var i = 0; i < Scrollers.Length; i++)
             Scroller(s.Cards.gameObject, Scrollers[i], i);
         s.Board.cardSystem = s.Cards;
+        s.Shuffle = Child<QualeniaShuffleAnim>(root, "DeckShuffle");
+        s.Shuffle.target = s.Cards.GetComponentsInChildren<QualeniaBaseScroller>(true).First(x => x.name == "Local.Deck").gameObject;
+        Go("Base", s.Shuffle.gameObject).transform.position = s.Shuffle.target.transform.position;
+        s.Shuffle.shuffleMaxDelta = new Vector3(0, 0.5f, 0);
+        s.Shuffle.duration = 0.05f;
+        s.Board.moveAnims = new[] { new MoveAnims { reason = CthulhuRealmsCore.MoveReason.Shuffled, anim = s.Shuffle } };
 
         var ui = Go("UI", root);
         s.Board.localPlayerDisplay = Display(ui, "LocalPlayer");
@@ -256,10 +263,13 @@ public sealed class BoardScene
 
         s.PlayButton = Child<PlayCardButton>(ui, "PlayCard");
         s.PlayButton.btn = Go("Button", s.PlayButton.gameObject);
+        s.PlayButton.btn.SetActive(false);
         s.AcquireButton = Child<AcquireCardButton>(ui, "AcquireCard");
         s.AcquireButton.btn = Go("Button", s.AcquireButton.gameObject);
+        s.AcquireButton.btn.SetActive(false);
         s.AttackButton = Child<AttackCardButton>(ui, "AttackCard");
         s.AttackButton.btn = Go("Button", s.AttackButton.gameObject);
+        s.AttackButton.btn.SetActive(false);
         s.AttackButton.invalidText = Text(s.AttackButton.gameObject);
         s.AttackPlayerButton = Child<AttackPlayerButtonScript>(ui, "AttackPlayer");
         s.AttackPlayerButton.board = s.Board;

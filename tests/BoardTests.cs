@@ -126,6 +126,21 @@ public class BoardTests : IDisposable
         Assert.Equal(CardLocation.Played, card.GetComponent<CardScript>().gameCard.Location);
         Assert.Equal(card.transform.parent, scene.Cards.GetScroller("Played").transform);
 
+        // with enough power, a card of the centre row can be acquired: it goes to the discard pile
+        var row = scene.Cards.GetScroller("CenterRow").elements;
+        row[0].GetComponent<FlexEventTrigger>().FireLeftClick();
+        Assert.Equal(gc.CanAcquireCard(row[0].GetComponent<CardScript>().gameCard), scene.AcquireButton.btn.activeSelf);
+        scene.DevConsole.ConsoleInput("set mana 20");
+        scene.Board.standardInput();
+        Assert.True(scene.Settle());
+        var bought = row[0];
+        bought.GetComponent<FlexEventTrigger>().FireLeftClick();
+        Assert.True(scene.AcquireButton.btn.activeSelf);
+        scene.AcquireButton.AcquireTarget();
+        Assert.True(scene.Settle());
+        Assert.Contains(bought, scene.Cards.GetScroller("Local.Discard").elements);
+        Assert.Equal(5, row.Count);
+
         var turns = gc.State.Turn;
         EndTurn();
         Assert.True(gc.State.Turn >= turns + 2 || gc.State.GameEnded);
@@ -161,6 +176,21 @@ public class BoardTests : IDisposable
         Assert.NotNull(gc.State.RemotePlayer.AI);
         EndTurn();
         Assert.True(gc.State.CurrentPlayer.IsLocalPlayer || gc.State.GameEnded);
+    }
+
+    [Fact]
+    public void ShufflingShakesTheDeckAndPutsItBack()
+    {
+        AiScreen().StartEasy();
+        Ready();
+        var deck = scene.Shuffle.target.transform;
+        var home = deck.position;
+        var heights = new System.Collections.Generic.HashSet<float>();
+        Frame.Updating += () => heights.Add(deck.position.y);
+        EndTurn();
+        EndTurn();
+        Assert.True(heights.Count > 2);
+        Assert.Equal(home, deck.position);
     }
 
     PassAndPlay PassAndPlayScreen()
