@@ -364,7 +364,6 @@ public sealed class BoardScene
         s.Ai = Child<BattleBoardAi>(root, "BattleBoardAi");
         s.Ai.battleBoard = s.Board;
         s.Ai.aiInputMode = aiMode;
-        s.Ai.fastForward = true;
         s.Ai.statusText = Child<StatusText>(ui, "Status");
         s.Ai.statusText.text = Child<TextMeshProUGUI>(s.Ai.statusText.gameObject, "Text");
         s.Ai.statusText.minTime = 0.05f;

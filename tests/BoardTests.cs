@@ -12,6 +12,7 @@ public class BoardTests : IDisposable
 {
     BoardScene scene;
     UiNavManager nav;
+    readonly System.Collections.Generic.Dictionary<string, Action> scenes = new System.Collections.Generic.Dictionary<string, Action>();
 
     readonly string data = Path.Combine(Path.GetTempPath(), "board-tests-" + Guid.NewGuid().ToString("N"));
 
@@ -43,6 +44,10 @@ public class BoardTests : IDisposable
         {
             if (s.name == "battleboard")
                 scene = Build(nav);
+            else if (!scenes.ContainsKey(s.name))
+                Root(s.name).SetActive(true);
+            else
+                scenes[s.name]();
         };
     }
 
@@ -176,6 +181,39 @@ public class BoardTests : IDisposable
         Assert.NotNull(gc.State.RemotePlayer.AI);
         EndTurn();
         Assert.True(gc.State.CurrentPlayer.IsLocalPlayer || gc.State.GameEnded);
+    }
+
+    [Fact]
+    public void WithoutFastForwardTheComputerMovesWhenAsked()
+    {
+        NextTurnSettings next = null;
+        var screen = Menu<SelectAiScreen>((root, s) =>
+        {
+            s.Activer = Activer(root);
+            s.enableTimerCheckbox = Child<Toggle>(root, "Timer");
+            next = Child<NextTurnSettings>(root, "NextTurn");
+            next.fastForward = Child<Toggle>(root, "FastForward");
+        });
+        Assert.False(next.fastForward.isOn);
+        next.fastForward.isOn = true;
+        next.ValueChanged();
+        screen.StartEasy();
+        Assert.True(Frame.RunUntil(() => scene?.Board.gameController != null && !scene.Anims.IsAnimating && scene.IsMode("AiInputMode", "StandardInputMode"), 3000));
+        if (scene.IsMode("AiInputMode"))
+            scene.Ai.FastForward();
+        var gc = Ready();
+        scene.Board.PlayAll();
+        Assert.True(scene.Settle());
+        scene.Board.ForceEndTurn();
+        Assert.True(Frame.RunUntil(() => scene.IsMode("AiInputMode") && !scene.Anims.IsAnimating, 2000));
+        var log = gc.GetGameLog();
+        Frame.Run(100);
+        Assert.Equal(log, gc.GetGameLog());
+        scene.Ai.ExecuteNextMove();
+        Assert.True(Frame.RunUntil(() => scene.IsMode("AiInputMode") && !scene.Anims.IsAnimating || gc.State.CurrentPlayer.IsLocalPlayer, 2000));
+        Assert.NotEqual(log, gc.GetGameLog());
+        scene.Ai.FastForward();
+        Assert.True(scene.Settle());
     }
 
     [Fact]
@@ -340,14 +378,9 @@ public class BoardTests : IDisposable
     public void CreditsScrollAndGoBack()
     {
         CreditsScreen credits = null;
-        SceneManager.sceneLoaded += (s, m) =>
+        scenes["credits"] = () =>
         {
-            var root = Root(s.name);
-            if (s.name != "credits")
-            {
-                root.SetActive(true);
-                return;
-            }
+            var root = Root("credits");
             credits = Screen<CreditsScreen>(root, nav);
             credits.text = Child<ScrollRect>(root, "Text");
             credits.speed = 0.1f;
@@ -624,6 +657,9 @@ public class BoardTests : IDisposable
         Assert.Null(new GameStateRepository(true).Load("EasyAI"));
         Frame.Run(2);
         Assert.False(scene.Board.timer);
+        scene.Board.LeaveBattleboard();
+        Assert.True(Frame.RunUntil(() => SceneManager.GetActiveScene().name == "", 1000));
+        Assert.False(scene.Board);
     }
 
     [Fact]
