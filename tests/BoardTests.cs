@@ -256,10 +256,20 @@ public class BoardTests : IDisposable
         var first = gc.State.CurrentPlayer;
         Assert.Equal(first.Name, scene.Board.localPlayerDisplay.playerText.text);
 
+        // the first player makes the other discard a card before the other's turn
+        scene.DevConsole.ConsoleInput("c The King in Yellow");
         EndTurn();
         Assert.NotSame(first, gc.State.CurrentPlayer);
         Assert.Same(gc.State.CurrentPlayer, gc.State.LocalPlayer);
         Assert.Equal(gc.State.LocalPlayer.Name, scene.Board.localPlayerDisplay.playerText.text);
+        Assert.True(scene.IsMode("SelectCardInputMode"));
+        Assert.Equal("Discard 1 Cards", scene.Board.selectCardInputMode.textDesc.text);
+        var card = gc.State.LocalPlayer.Hand[0];
+        View(card).GetComponent<FlexEventTrigger>().FireLeftClick();
+        scene.Board.selectCardInputMode.Select();
+        Assert.True(scene.Settle());
+        Assert.True(scene.IsMode("StandardInputMode"));
+        Assert.Equal(CardLocation.DiscardPile, card.Location);
         var hand = Names(gc.State.LocalPlayer.Hand);
 
         Restart();
