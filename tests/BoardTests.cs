@@ -217,6 +217,36 @@ public class BoardTests : IDisposable
     }
 
     [Fact]
+    public void PilesOpenForViewingAndClose()
+    {
+        AiScreen().StartEasy();
+        var gc = Ready();
+        var show = scene.Board.showCardsHelper;
+        scene.Board.ShowLocalDeck();
+        Assert.True(show.baseShow.activeSelf);
+        var copies = show.scroller.elements.ToList();
+        Assert.Equal(gc.State.LocalPlayer.Deck.Count, copies.Count);
+        Assert.All(copies, c => Assert.True(c.GetComponent<CardScript>().IsCardCopy));
+        scene.Board.nullInput();
+        Frame.Run(5);
+        Assert.False(show.baseShow.activeSelf);
+        Assert.All(copies, c => Assert.False(c));
+
+        scene.Board.standardInput();
+        scene.DevConsole.ConsoleInput("cd20 Goon");
+        Assert.True(scene.Settle());
+        var pile = scene.Cards.GetScroller("Local.Discard");
+        scene.Board.ShowLocalDiscard();
+        Frame.Run(10);
+        Assert.Equal(pile.elements, show.scroller.elements);
+        Assert.InRange(Vector3.Distance(show.scroller.GetLoc(3).position, pile.elements[3].transform.position), 0, 0.01f);
+        show.ZoomOut();
+        Frame.Run(10);
+        Assert.Empty(show.scroller.elements);
+        Assert.InRange(Vector3.Distance(pile.GetLoc(3).position, pile.elements[3].transform.position), 0, 0.01f);
+    }
+
+    [Fact]
     public void ShufflingShakesTheDeckAndPutsItBack()
     {
         AiScreen().StartEasy();
