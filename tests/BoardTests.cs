@@ -29,6 +29,7 @@ public class BoardTests : IDisposable
     {
         Frame.Reset();
         Directory.Delete(data, true);
+        Application.persistentDataPath = null;
         Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 
