@@ -113,6 +113,7 @@ public class BoardTests : IDisposable
         var gc = Ready();
 
         Assert.Equal("ai", scene.Board.timer.mode);
+        Assert.True(scene.Board.timer.active);
         Assert.Equal("AI", scene.Board.activer.condition);
         Assert.Equal(new[] { "Player", "EasyAI" }, gc.State.Players.Select(p => p.Name));
         Assert.Same(gc.State.LocalPlayer, gc.State.Players[0]);
