@@ -392,6 +392,12 @@ public class BoardTests : IDisposable
         gallery.ScrollLeft();
         gallery.ScrollLeft();
         Assert.Same(scroller.elements[0], zoom.target);
+        var writeups = new System.Collections.Generic.HashSet<string>();
+        for (var i = 0; i < defs.Count; i++, gallery.ScrollRight())
+            writeups.Add(gallery.writeup.writeup.text);
+        Assert.Equal(defs.Count, writeups.Count);
+        Assert.Same(scroller.elements.Last(), zoom.target);
+        Assert.Contains("Nexus: Blocks other locations from attack", string.Join("", writeups));
     }
 
     [Fact]
