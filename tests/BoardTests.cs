@@ -679,6 +679,41 @@ public class BoardTests : IDisposable
         Assert.Equal(me.ConjuringPower.ToString(), scene.Board.localPlayerDisplay.manaText.text);
     }
 
+    [Fact]
+    public void AWholeGamePlaysOutOnTheBoard()
+    {
+        AiScreen().StartEasy();
+        var gc = Ready();
+        var brain = new ScriptableAI("HardAI");
+        for (var turn = 0; turn < 200 && !gc.State.GameEnded; turn++)
+        {
+            var moves = brain.BeginTurn(gc);
+            while (moves.MoveNext() && !gc.State.GameEnded)
+            {
+                if (moves.Current == null)
+                    continue;
+                gc.ExecuteMove(moves.Current);
+                Assert.True(scene.Settle());
+                if (moves.Current is EndTurnMove)
+                    break;
+            }
+        }
+        Assert.True(gc.State.GameEnded);
+        Assert.True(scene.IsMode("WinInputMode"));
+        void Same(string scroller, System.Collections.Generic.IEnumerable<IGameCard> cards) =>
+            Assert.Equal(cards.Select(View).OrderBy(o => o.name), scene.Cards.GetScroller(scroller).elements.OrderBy(o => o.name));
+        foreach (var p in gc.State.Players)
+        {
+            var side = p.IsLocalPlayer ? "Local." : "Remote.";
+            Same(side + "Hand", p.Hand);
+            Same(side + "Deck", p.Deck);
+            Same(side + "Discard", p.Discard);
+            Same(side + "Locations", p.Locations);
+        }
+        Same("CenterRow", gc.State.Available);
+        Same("Abjured", gc.State.Abjured);
+    }
+
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
