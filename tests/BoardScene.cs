@@ -1,14 +1,13 @@
 // Test helper: makes the objects of the battle board scene (and of the screens before it) the way the scene
 // holds them, on the engine stand-in; the editor's serialised values are filled in as the engine fills them.
 using System;
-using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Assets.CthulhuRealms.UI.Scripts;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 public sealed class BoardScene
@@ -38,7 +37,7 @@ public sealed class BoardScene
     public DragToAttackScript Drag;
     public GameLogUI GameLog;
     public QualeniaShuffleAnim Shuffle;
-    public System.Collections.Generic.List<string> Played = new System.Collections.Generic.List<string>();
+    public List<string> Played = new List<string>();
 
     // The editor's serialised defaults: arrays and lists empty, events and [Serializable] classes made, strings "".
     public static T Serialized<T>(T o) where T : class
@@ -54,7 +53,7 @@ public sealed class BoardScene
                     f.SetValue(o, "");
                 else if (ft.IsArray)
                     f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
-                else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
+                else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
                     f.SetValue(o, Activator.CreateInstance(ft));
                 else if (ft.IsClass && !ft.IsAbstract && ft.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
                     f.SetValue(o, Serialized(Activator.CreateInstance(ft)));
@@ -326,11 +325,7 @@ public sealed class BoardScene
         Assign(std, "CenterRow.Acquire", s.AcquireButton.SetTarget);
         Assign(std, "Initiates.Acquire", s.AcquireButton.SetTarget);
         Assign(std, "Remote.Locations.Attackable", s.AttackButton.SetTarget);
-        Assign(std, "Remote.Locations", s.AttackButton.SetTarget);
         Assign(std, "Played.Activatable", s.AbilityButtons.SetTarget);
-        Assign(std, "Local.Locations.Activatable", s.AbilityButtons.SetTarget);
-        Assign(std, "Played.Abjurable", s.AbilityButtons.SetTarget);
-        Assign(std, "Local.Locations.Abjurable", s.AbilityButtons.SetTarget);
         Assign(select, "Selectable", select.SelectCard);
         Assign(select, "Selected", select.SelectCard);
 

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using CthulhuRealmsCore;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -12,7 +14,7 @@ public class BoardTests : IDisposable
 {
     BoardScene scene;
     UiNavManager nav;
-    readonly System.Collections.Generic.Dictionary<string, Action> scenes = new System.Collections.Generic.Dictionary<string, Action>();
+    readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 
     readonly string data = Path.Combine(Path.GetTempPath(), "board-tests-" + Guid.NewGuid().ToString("N"));
 
@@ -23,7 +25,7 @@ public class BoardTests : IDisposable
         Restart();
     }
 
-    readonly System.Collections.Generic.List<string> errors = new System.Collections.Generic.List<string>();
+    readonly List<string> errors = new List<string>();
 
     public void Dispose()
     {
@@ -101,7 +103,7 @@ public class BoardTests : IDisposable
         Assert.True(scene.Settle());
     }
 
-    static string[] Names(System.Collections.Generic.IEnumerable<IGameCard> cards)
+    static string[] Names(IEnumerable<IGameCard> cards)
     {
         return cards.Select(c => c.Card.Name).ToArray();
     }
@@ -255,7 +257,7 @@ public class BoardTests : IDisposable
         Ready();
         var deck = scene.Shuffle.target.transform;
         var home = deck.position;
-        var heights = new System.Collections.Generic.HashSet<float>();
+        var heights = new HashSet<float>();
         Frame.Updating += () => heights.Add(deck.position.y);
         EndTurn();
         EndTurn();
@@ -392,7 +394,7 @@ public class BoardTests : IDisposable
         gallery.ScrollLeft();
         gallery.ScrollLeft();
         Assert.Same(scroller.elements[0], zoom.target);
-        var writeups = new System.Collections.Generic.HashSet<string>();
+        var writeups = new HashSet<string>();
         for (var i = 0; i < defs.Count; i++, gallery.ScrollRight())
             writeups.Add(gallery.writeup.writeup.text);
         Assert.Equal(defs.Count, writeups.Count);
@@ -403,11 +405,11 @@ public class BoardTests : IDisposable
     [Fact]
     public void GalleryButtonsCountTheCards()
     {
-        var buttons = new System.Collections.Generic.Dictionary<string, Button>();
+        var buttons = new Dictionary<string, Button>();
         Text text = null;
         Menu<CardGalleryUI>((root, s) =>
         {
-            void Set(string field, object value) => typeof(CardGalleryUI).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(s, value);
+            void Set(string field, object value) => typeof(CardGalleryUI).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(s, value);
             foreach (var f in new[] { "m_coreSetButton", "m_allButton", "m_nextButton", "m_previusButton" })
                 Set(f, buttons[f] = Button(root, f));
             Set("m_cardText", text = Text(root));
@@ -700,7 +702,7 @@ public class BoardTests : IDisposable
         }
         Assert.True(gc.State.GameEnded);
         Assert.True(scene.IsMode("WinInputMode"));
-        void Same(string scroller, System.Collections.Generic.IEnumerable<IGameCard> cards) =>
+        void Same(string scroller, IEnumerable<IGameCard> cards) =>
             Assert.Equal(cards.Select(View).OrderBy(o => o.name), scene.Cards.GetScroller(scroller).elements.OrderBy(o => o.name));
         foreach (var p in gc.State.Players)
         {
