@@ -99,7 +99,6 @@ namespace UnityEngine
         public string error { get { var r = result; return r == null ? null : r.Error; } }
         public byte[] bytes { get { var r = result; return r == null ? new byte[0] : r.Bytes; } }
         public string text { get { var r = result; return r == null ? string.Empty : Encoding.UTF8.GetString(r.Bytes).TrimStart('\uFEFF'); } }
-        public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
         public Dictionary<string, string> responseHeaders
         {
             get { var r = result; return r == null || r.Headers == null ? new Dictionary<string, string>() : r.Headers; }
