@@ -41,12 +41,6 @@ namespace UnityEngine
             Frame.ScheduleDestroy(obj, t);
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (IsNull(obj)) return;
-            Frame.DestroyNow(obj);
-        }
-
         // Marks the root of the object's hierarchy, which a single-mode scene load then leaves alone.
         public static void DontDestroyOnLoad(Object target)
         {
@@ -55,35 +49,24 @@ namespace UnityEngine
             go.transform.root.gameObject.m_DontDestroyOnLoad = true;
         }
 
-        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-
-        public static Object FindObjectOfType(Type type)
+        public static T FindObjectOfType<T>() where T : Object
         {
-            foreach (var o in Frame.FindObjects(type, true)) return o;
+            foreach (var o in Frame.FindObjects(typeof(T))) return (T)o;
             return null;
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             var list = new List<T>();
-            foreach (var o in Frame.FindObjects(typeof(T), false)) list.Add((T)o);
+            foreach (var o in Frame.FindObjects(typeof(T))) list.Add((T)o);
             return list.ToArray();
         }
-
-        public static Object[] FindObjectsOfType(Type type) { return new List<Object>(Frame.FindObjects(type, false)).ToArray(); }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Instantiate(original, null, null); }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             return (T)Cloner.Instantiate(original, position, rotation);
-        }
-
-        public static Object Instantiate(Object original) { return Cloner.Instantiate(original, null, null); }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Cloner.Instantiate(original, position, rotation);
         }
     }
 
@@ -99,10 +82,7 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-        public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return gameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
@@ -163,9 +143,7 @@ namespace UnityEngine
 
     public class UnityException : Exception
     {
-        public UnityException() { }
         public UnityException(string message) : base(message) { }
-        public UnityException(string message, Exception innerException) : base(message, innerException) { }
     }
 
     public class GameObject : Object

@@ -26,7 +26,6 @@ namespace UnityEngine
     {
         internal volatile bool m_IsDone;
         public bool isDone { get { return m_IsDone; } }
-        public float progress { get { return m_IsDone ? 1f : 0f; } }
     }
 
     // A running routine: a stack of enumerators (a yielded IEnumerator runs nested) and what the top one waits for.

@@ -151,7 +151,7 @@ namespace UnityEngine
         }
 
         // Objects of a type on active objects (components, game objects) or loaded scriptable objects.
-        internal static IEnumerable<Object> FindObjects(Type type, bool firstOnly)
+        internal static IEnumerable<Object> FindObjects(Type type)
         {
             if (typeof(ScriptableObject).IsAssignableFrom(type) || type == typeof(Object))
             {

@@ -135,14 +135,7 @@ namespace UnityEngine
             body.Append(WebUtility.UrlEncode(fieldName)).Append('=').Append(WebUtility.UrlEncode(value ?? ""));
         }
 
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-
         public byte[] data { get { return Encoding.UTF8.GetBytes(body.ToString()); } }
-
-        public Dictionary<string, string> headers
-        {
-            get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; }
-        }
     }
 }
 
@@ -164,7 +157,6 @@ namespace UnityEngine.Networking
     {
         private readonly Dictionary<string, string> headers = new Dictionary<string, string>();
         private readonly CancellationTokenSource cancel = new CancellationTokenSource();
-        private byte[] body;
         private volatile UnityWebRequestAsyncOperation operation;
         private volatile bool done;
 
@@ -181,26 +173,8 @@ namespace UnityEngine.Networking
         public bool isDone { get { return done; } }
         public string error { get; private set; }
         public long responseCode { get; private set; }
-        public bool isNetworkError { get { return done && error != null && responseCode == 0; } }
-        public bool isHttpError { get { return done && responseCode >= 400; } }
 
         public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, "GET"); }
-
-        public static UnityWebRequest Post(string uri, string postData)
-        {
-            var request = new UnityWebRequest(uri, "POST");
-            request.body = Encoding.UTF8.GetBytes(postData ?? "");
-            request.headers["Content-Type"] = "application/x-www-form-urlencoded";
-            return request;
-        }
-
-        public static UnityWebRequest Post(string uri, WWWForm formData)
-        {
-            var request = new UnityWebRequest(uri, "POST");
-            request.body = formData.data;
-            request.headers["Content-Type"] = "application/x-www-form-urlencoded";
-            return request;
-        }
 
         public void SetRequestHeader(string name, string value) { headers[name] = value; }
 
@@ -212,7 +186,7 @@ namespace UnityEngine.Networking
             var copy = new Dictionary<string, string>(headers);
             Task.Run(async () =>
             {
-                var r = await Http.Send(method, url, body, copy, cancel.Token).ConfigureAwait(false);
+                var r = await Http.Send(method, url, null, copy, cancel.Token).ConfigureAwait(false);
                 downloadHandler.m_Data = r.Bytes;
                 responseCode = r.StatusCode;
                 error = r.Error;
@@ -222,9 +196,6 @@ namespace UnityEngine.Networking
             return op;
         }
 
-        public AsyncOperation Send() { return SendWebRequest(); }
-
-        public void Abort() { cancel.Cancel(); }
         public void Dispose() { cancel.Cancel(); }
     }
 }
