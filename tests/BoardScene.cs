@@ -1,14 +1,13 @@
 // Test helper: makes the objects of the battle board scene (and of the screens before it) the way the scene
 // holds them, on the engine stand-in; the editor's serialised values are filled in as the engine fills them.
 using System;
-using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Assets.CthulhuRealms.UI.Scripts;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 public sealed class BoardScene
@@ -37,6 +36,8 @@ public sealed class BoardScene
     public AbilityInput AbilityInput;
     public DragToAttackScript Drag;
     public GameLogUI GameLog;
+    public QualeniaShuffleAnim Shuffle;
+    public List<string> Played = new List<string>();
 
     // The editor's serialised defaults: arrays and lists empty, events and [Serializable] classes made, strings "".
     public static T Serialized<T>(T o) where T : class
@@ -52,7 +53,7 @@ public sealed class BoardScene
                     f.SetValue(o, "");
                 else if (ft.IsArray)
                     f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
-                else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
+                else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
                     f.SetValue(o, Activator.CreateInstance(ft));
                 else if (ft.IsClass && !ft.IsAbstract && ft.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
                     f.SetValue(o, Serialized(Activator.CreateInstance(ft)));
@@ -210,6 +211,12 @@ public sealed class BoardScene
         for (var i = 0; i < Scrollers.Length; i++)
             Scroller(s.Cards.gameObject, Scrollers[i], i);
         s.Board.cardSystem = s.Cards;
+        s.Shuffle = Child<QualeniaShuffleAnim>(root, "DeckShuffle");
+        s.Shuffle.target = s.Cards.GetComponentsInChildren<QualeniaBaseScroller>(true).First(x => x.name == "Local.Deck").gameObject;
+        Go("Base", s.Shuffle.gameObject).transform.position = s.Shuffle.target.transform.position;
+        s.Shuffle.shuffleMaxDelta = new Vector3(0, 0.5f, 0);
+        s.Shuffle.duration = 0.05f;
+        s.Board.moveAnims = new[] { new MoveAnims { reason = CthulhuRealmsCore.MoveReason.Shuffled, anim = s.Shuffle } };
 
         var ui = Go("UI", root);
         s.Board.localPlayerDisplay = Display(ui, "LocalPlayer");
@@ -226,6 +233,7 @@ public sealed class BoardScene
         s.YesNo.NoButton = Button(s.YesNo.gameObject, "No");
         s.YesNo.text = Child<TextMeshProUGUI>(s.YesNo.gameObject, "Text");
         s.Board.yesNoDialog = s.YesNo;
+        s.YesNo.gameObject.SetActive(false);
 
         var timer = Child<TurnTimer>(ui, "Timer");
         Add<CanvasGroup>(timer.gameObject);
@@ -233,7 +241,12 @@ public sealed class BoardScene
         timer.timerText = Text(timer.gameObject);
         timer.timerHolder = Child<Image>(timer.gameObject, "Holder");
         timer.timerActiveCircle = Child<Image>(timer.gameObject, "Circle");
-        timer.addTimePrefab = Prefab("prefabs/AddTime", go => Add<AddTimeManager>(go));
+        timer.addTimePrefab = Prefab("prefabs/AddTime", go =>
+        {
+            var add = Add<AddTimeManager>(go);
+            add.value = Add<Text>(go);
+            add.rt = (RectTransform)go.transform;
+        });
         s.Board.timer = timer;
 
         // input modes: children of the board, found by name
@@ -249,10 +262,13 @@ public sealed class BoardScene
 
         s.PlayButton = Child<PlayCardButton>(ui, "PlayCard");
         s.PlayButton.btn = Go("Button", s.PlayButton.gameObject);
+        s.PlayButton.btn.SetActive(false);
         s.AcquireButton = Child<AcquireCardButton>(ui, "AcquireCard");
         s.AcquireButton.btn = Go("Button", s.AcquireButton.gameObject);
+        s.AcquireButton.btn.SetActive(false);
         s.AttackButton = Child<AttackCardButton>(ui, "AttackCard");
         s.AttackButton.btn = Go("Button", s.AttackButton.gameObject);
+        s.AttackButton.btn.SetActive(false);
         s.AttackButton.invalidText = Text(s.AttackButton.gameObject);
         s.AttackPlayerButton = Child<AttackPlayerButtonScript>(ui, "AttackPlayer");
         s.AttackPlayerButton.board = s.Board;
@@ -263,12 +279,12 @@ public sealed class BoardScene
 
         var icons = Child<AbilityIconScript>(ui, "Icons");
         icons.imageIcon = icons.abjureIcon = icons.acquireAbjuredIcon = icons.destroyLocationIcon = icons.abjureEffect =
-            Prefab("prefabs/Icon", go => Add<RawImage>(go));
+            Prefab("prefabs/Icon", go => Add<Image>(go));
         icons.choiceIcon = Prefab("prefabs/ChoiceIcon", go =>
         {
-            Add<RawImage>(go);
-            Child<RawImage>(go, "A");
-            Child<RawImage>(go, "B");
+            Add<Image>(go);
+            Child<Image>(go, "A");
+            Child<Image>(go, "B");
         });
 
         var select = Mode<SelectCardInputMode>(boardGo, "SelectCardInputMode");
@@ -309,11 +325,7 @@ public sealed class BoardScene
         Assign(std, "CenterRow.Acquire", s.AcquireButton.SetTarget);
         Assign(std, "Initiates.Acquire", s.AcquireButton.SetTarget);
         Assign(std, "Remote.Locations.Attackable", s.AttackButton.SetTarget);
-        Assign(std, "Remote.Locations", s.AttackButton.SetTarget);
         Assign(std, "Played.Activatable", s.AbilityButtons.SetTarget);
-        Assign(std, "Local.Locations.Activatable", s.AbilityButtons.SetTarget);
-        Assign(std, "Played.Abjurable", s.AbilityButtons.SetTarget);
-        Assign(std, "Local.Locations.Abjurable", s.AbilityButtons.SetTarget);
         Assign(select, "Selectable", select.SelectCard);
         Assign(select, "Selected", select.SelectCard);
 
@@ -332,7 +344,7 @@ public sealed class BoardScene
 
         s.Events = Child<CardEventAnimator>(root, "CardEventAnimator");
         foreach (var n in new[] { "LocalAttack", "RemoteAttack", "LocalAttackBig", "RemoteAttackBig" })
-            Anim(s.Events.gameObject, n);
+            Child<QualeniaEventAnim>(Anim(s.Events.gameObject, n).gameObject, "Event").perform.AddListener(() => s.Played.Add(n));
         s.Events.winAnim = Anim(ui, "WinAnim");
         s.Events.loseAnim = Anim(ui, "LoseAnim");
         s.Events.manaPrefab = TextPrefab("prefabs/Mana");
@@ -347,7 +359,6 @@ public sealed class BoardScene
         s.Ai = Child<BattleBoardAi>(root, "BattleBoardAi");
         s.Ai.battleBoard = s.Board;
         s.Ai.aiInputMode = aiMode;
-        s.Ai.fastForward = true;
         s.Ai.statusText = Child<StatusText>(ui, "Status");
         s.Ai.statusText.text = Child<TextMeshProUGUI>(s.Ai.statusText.gameObject, "Text");
         s.Ai.statusText.minTime = 0.05f;

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using CthulhuRealmsCore;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -12,17 +14,25 @@ public class BoardTests : IDisposable
 {
     BoardScene scene;
     UiNavManager nav;
+    readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
+
+    readonly string data = Path.Combine(Path.GetTempPath(), "board-tests-" + Guid.NewGuid().ToString("N"));
 
     public BoardTests()
     {
         Frame.Reset();
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "board-tests-" + Guid.NewGuid().ToString("N"));
+        Application.persistentDataPath = data;
         Restart();
     }
+
+    readonly List<string> errors = new List<string>();
 
     public void Dispose()
     {
         Frame.Reset();
+        Directory.Delete(data, true);
+        Application.persistentDataPath = null;
+        Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 
     // The program starts again (prefs written at quit), with the battleboard scene built whenever it loads.
@@ -32,10 +42,15 @@ public class BoardTests : IDisposable
         Frame.Reset();
         scene = null;
         nav = Nav();
+        Application.logMessageReceived += (m, st, t) => { if (t == LogType.Error || t == LogType.Exception) errors.Add(m + " " + st); };
         SceneManager.sceneLoaded += (s, m) =>
         {
             if (s.name == "battleboard")
                 scene = Build(nav);
+            else if (!scenes.ContainsKey(s.name))
+                Root(s.name).SetActive(true);
+            else
+                scenes[s.name]();
         };
     }
 
@@ -88,7 +103,7 @@ public class BoardTests : IDisposable
         Assert.True(scene.Settle());
     }
 
-    static string[] Names(System.Collections.Generic.IEnumerable<IGameCard> cards)
+    static string[] Names(IEnumerable<IGameCard> cards)
     {
         return cards.Select(c => c.Card.Name).ToArray();
     }
@@ -100,6 +115,7 @@ public class BoardTests : IDisposable
         var gc = Ready();
 
         Assert.Equal("ai", scene.Board.timer.mode);
+        Assert.True(scene.Board.timer.active);
         Assert.Equal("AI", scene.Board.activer.condition);
         Assert.Equal(new[] { "Player", "EasyAI" }, gc.State.Players.Select(p => p.Name));
         Assert.Same(gc.State.LocalPlayer, gc.State.Players[0]);
@@ -119,10 +135,28 @@ public class BoardTests : IDisposable
         Assert.Equal(CardLocation.Played, card.GetComponent<CardScript>().gameCard.Location);
         Assert.Equal(card.transform.parent, scene.Cards.GetScroller("Played").transform);
 
+        // with enough power, a card of the centre row can be acquired: it goes to the discard pile
+        var row = scene.Cards.GetScroller("CenterRow").elements;
+        row[0].GetComponent<FlexEventTrigger>().FireLeftClick();
+        Assert.Equal(gc.CanAcquireCard(row[0].GetComponent<CardScript>().gameCard), scene.AcquireButton.btn.activeSelf);
+        scene.DevConsole.ConsoleInput("set mana 20");
+        scene.Board.standardInput();
+        Assert.True(scene.Settle());
+        var bought = row[0];
+        bought.GetComponent<FlexEventTrigger>().FireLeftClick();
+        Assert.True(scene.AcquireButton.btn.activeSelf);
+        scene.AcquireButton.AcquireTarget();
+        Assert.True(scene.Settle());
+        Assert.Contains(bought, scene.Cards.GetScroller("Local.Discard").elements);
+        Assert.Equal(5, row.Count);
+
         var turns = gc.State.Turn;
         EndTurn();
         Assert.True(gc.State.Turn >= turns + 2 || gc.State.GameEnded);
         Assert.True(gc.State.CurrentPlayer.IsLocalPlayer);
+        scene.GameLog.gameObject.SetActive(true);
+        Assert.Equal(gc.GetGameLog(), scene.GameLog.logText.text);
+        Assert.Contains("Game started", scene.GameLog.logText.text);
         var saved = new GameStateRepository(true).Load("EasyAI");
         Assert.Equal(Names(gc.State.LocalPlayer.Hand), Names(saved.LocalPlayer.Hand));
     }
@@ -153,6 +187,84 @@ public class BoardTests : IDisposable
         Assert.True(gc.State.CurrentPlayer.IsLocalPlayer || gc.State.GameEnded);
     }
 
+    [Fact]
+    public void WithoutFastForwardTheComputerMovesWhenAsked()
+    {
+        NextTurnSettings next = null;
+        var screen = Menu<SelectAiScreen>((root, s) =>
+        {
+            s.Activer = Activer(root);
+            s.enableTimerCheckbox = Child<Toggle>(root, "Timer");
+            next = Child<NextTurnSettings>(root, "NextTurn");
+            next.fastForward = Child<Toggle>(root, "FastForward");
+        });
+        Assert.False(next.fastForward.isOn);
+        next.fastForward.isOn = true;
+        next.ValueChanged();
+        screen.StartEasy();
+        Assert.True(Frame.RunUntil(() => scene?.Board.gameController != null && !scene.Anims.IsAnimating && scene.IsMode("AiInputMode", "StandardInputMode"), 3000));
+        if (scene.IsMode("AiInputMode"))
+            scene.Ai.FastForward();
+        var gc = Ready();
+        scene.Board.PlayAll();
+        Assert.True(scene.Settle());
+        scene.Board.ForceEndTurn();
+        Assert.True(Frame.RunUntil(() => scene.IsMode("AiInputMode") && !scene.Anims.IsAnimating, 2000));
+        var log = gc.GetGameLog();
+        Frame.Run(100);
+        Assert.Equal(log, gc.GetGameLog());
+        scene.Ai.ExecuteNextMove();
+        Assert.True(Frame.RunUntil(() => scene.IsMode("AiInputMode") && !scene.Anims.IsAnimating || gc.State.CurrentPlayer.IsLocalPlayer, 2000));
+        Assert.NotEqual(log, gc.GetGameLog());
+        scene.Ai.FastForward();
+        Assert.True(scene.Settle());
+    }
+
+    [Fact]
+    public void PilesOpenForViewingAndClose()
+    {
+        AiScreen().StartEasy();
+        var gc = Ready();
+        var show = scene.Board.showCardsHelper;
+        scene.Board.ShowLocalDeck();
+        Assert.True(show.baseShow.activeSelf);
+        var copies = show.scroller.elements.ToList();
+        Assert.Equal(gc.State.LocalPlayer.Deck.Count, copies.Count);
+        Assert.All(copies, c => Assert.True(c.GetComponent<CardScript>().IsCardCopy));
+        scene.Board.nullInput();
+        Frame.Run(5);
+        Assert.False(show.baseShow.activeSelf);
+        Assert.All(copies, c => Assert.False(c));
+
+        scene.Board.standardInput();
+        scene.DevConsole.ConsoleInput("cd20 Goon");
+        Assert.True(scene.Settle());
+        var pile = scene.Cards.GetScroller("Local.Discard");
+        scene.Board.ShowLocalDiscard();
+        Frame.Run(10);
+        Assert.Equal(pile.elements, show.scroller.elements);
+        Assert.InRange(Vector3.Distance(show.scroller.GetLoc(3).position, pile.elements[3].transform.position), 0, 0.01f);
+        show.ZoomOut();
+        Frame.Run(10);
+        Assert.Empty(show.scroller.elements);
+        Assert.InRange(Vector3.Distance(pile.GetLoc(3).position, pile.elements[3].transform.position), 0, 0.01f);
+    }
+
+    [Fact]
+    public void ShufflingShakesTheDeckAndPutsItBack()
+    {
+        AiScreen().StartEasy();
+        Ready();
+        var deck = scene.Shuffle.target.transform;
+        var home = deck.position;
+        var heights = new HashSet<float>();
+        Frame.Updating += () => heights.Add(deck.position.y);
+        EndTurn();
+        EndTurn();
+        Assert.True(heights.Count > 2);
+        Assert.Equal(home, deck.position);
+    }
+
     PassAndPlay PassAndPlayScreen()
     {
         return Menu<PassAndPlay>((root, s) =>
@@ -178,10 +290,20 @@ public class BoardTests : IDisposable
         var first = gc.State.CurrentPlayer;
         Assert.Equal(first.Name, scene.Board.localPlayerDisplay.playerText.text);
 
+        // the first player makes the other discard a card before the other's turn
+        scene.DevConsole.ConsoleInput("c The King in Yellow");
         EndTurn();
         Assert.NotSame(first, gc.State.CurrentPlayer);
         Assert.Same(gc.State.CurrentPlayer, gc.State.LocalPlayer);
         Assert.Equal(gc.State.LocalPlayer.Name, scene.Board.localPlayerDisplay.playerText.text);
+        Assert.True(scene.IsMode("SelectCardInputMode"));
+        Assert.Equal("Discard 1 Cards", scene.Board.selectCardInputMode.textDesc.text);
+        var card = gc.State.LocalPlayer.Hand[0];
+        View(card).GetComponent<FlexEventTrigger>().FireLeftClick();
+        scene.Board.selectCardInputMode.Select();
+        Assert.True(scene.Settle());
+        Assert.True(scene.IsMode("StandardInputMode"));
+        Assert.Equal(CardLocation.DiscardPile, card.Location);
         var hand = Names(gc.State.LocalPlayer.Hand);
 
         Restart();
@@ -196,7 +318,7 @@ public class BoardTests : IDisposable
     [Fact]
     public void ConsoleLinesChangeTheGame()
     {
-        AiScreen().StartEasy();
+        AiScreen(timer: true).StartEasy();
         var gc = Ready();
         var me = gc.State.CurrentPlayer;
         var sanity = me.Sanity;
@@ -212,6 +334,26 @@ public class BoardTests : IDisposable
         Assert.Equal(me.Discard.Count, scene.Cards.GetScroller("Local.Discard").elements.Count);
         Assert.Equal(hand + 3, scene.Cards.GetScroller("Local.Hand").elements.Count);
         Assert.Equal((sanity + 3).ToString(), scene.Board.localPlayerDisplay.sanityText.text);
+
+        scene.DevConsole.ConsoleInput("discard");
+        Frame.Run(2);
+        var select = scene.Board.selectCardInputMode;
+        Assert.True(scene.IsMode("SelectCardInputMode"));
+        Assert.Equal("Discard 1 Cards", select.textDesc.text);
+        Assert.False(select.cancelButton.gameObject.activeSelf);
+        var card = me.Hand[0];
+        View(card).GetComponent<FlexEventTrigger>().FireLeftClick();
+        select.Select();
+        Assert.True(scene.Settle());
+        Assert.Equal(CardLocation.DiscardPile, card.Location);
+        Assert.Contains(View(card), scene.Cards.GetScroller("Local.Discard").elements);
+
+        scene.DevConsole.ConsoleInput("timer; add_time; playevent RemoteAttack; test_status");
+        Assert.True(scene.Settle());
+        Frame.Run(60);
+        Assert.InRange((scene.Board.timer.endTime - DateTime.UtcNow).TotalSeconds, 20, 25);
+        Assert.Contains("RemoteAttack", scene.Played);
+        Assert.Equal("Hello", scene.Ai.statusText.text.text);
 
         scene.DevConsole.ConsoleInput("test_nullinput");
         Frame.Run(2);
@@ -252,6 +394,56 @@ public class BoardTests : IDisposable
         gallery.ScrollLeft();
         gallery.ScrollLeft();
         Assert.Same(scroller.elements[0], zoom.target);
+        var writeups = new HashSet<string>();
+        for (var i = 0; i < defs.Count; i++, gallery.ScrollRight())
+            writeups.Add(gallery.writeup.writeup.text);
+        Assert.Equal(defs.Count, writeups.Count);
+        Assert.Same(scroller.elements.Last(), zoom.target);
+        Assert.Contains("Nexus: Blocks other locations from attack", string.Join("", writeups));
+    }
+
+    [Fact]
+    public void GalleryButtonsCountTheCards()
+    {
+        var buttons = new Dictionary<string, Button>();
+        Text text = null;
+        Menu<CardGalleryUI>((root, s) =>
+        {
+            void Set(string field, object value) => typeof(CardGalleryUI).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(s, value);
+            foreach (var f in new[] { "m_coreSetButton", "m_allButton", "m_nextButton", "m_previusButton" })
+                Set(f, buttons[f] = Button(root, f));
+            Set("m_cardText", text = Text(root));
+        });
+        buttons["m_nextButton"].onClick.Invoke();
+        Assert.Equal("2/50", text.text);
+        buttons["m_nextButton"].onClick.Invoke();
+        buttons["m_previusButton"].onClick.Invoke();
+        Assert.Equal("2/50", text.text);
+        buttons["m_previusButton"].onClick.Invoke();
+        buttons["m_previusButton"].onClick.Invoke();
+        Assert.Equal("1/50", text.text);
+    }
+
+    [Fact]
+    public void CreditsScrollAndGoBack()
+    {
+        CreditsScreen credits = null;
+        scenes["credits"] = () =>
+        {
+            var root = Root("credits");
+            credits = Screen<CreditsScreen>(root, nav);
+            credits.text = Child<ScrollRect>(root, "Text");
+            credits.speed = 0.1f;
+            root.SetActive(true);
+        };
+        var menu = Menu<MainSceneUI>((root, s) => s.versionText = Text(root));
+        Assert.Equal(QualeniaVersionNumber.Instance.ToString(), menu.versionText.text);
+        nav.PushScreen("credits");
+        Assert.True(Frame.RunUntil(() => credits != null && credits.text.verticalNormalizedPosition < 1, 1000));
+        Assert.Equal("credits", SceneManager.GetActiveScene().name);
+        Assert.True(Frame.RunUntil(() => SceneManager.GetActiveScene().name == "", 2000));
+        Assert.False(credits);
+        Assert.True(Time.time >= 10);
     }
 
     // The settings screens, as the menu scene holds them with the music manager among its globals.
@@ -336,5 +528,246 @@ public class BoardTests : IDisposable
         Assert.False(s.Notifications.notifications.isOn);
         Assert.False(s.Notifications.vibration.isOn);
         Assert.True(s.Notifications.sound.isOn);
+    }
+
+    GameObject View(IGameCard card)
+    {
+        return (card.ViewObject as CardScript).gameObject;
+    }
+
+    [Fact]
+    public void EndingTheTurnAsksFirstWhenCardsOrCombatAreLeft()
+    {
+        AiScreen().StartEasy();
+        var gc = Ready();
+        var me = gc.State.LocalPlayer;
+
+        scene.Board.EndTurn();
+        Frame.Run(2);
+        Assert.True(scene.IsMode("MsgBox"));
+        Assert.Equal("You still have cards in hand. Do you really want to continue?", scene.MsgBox.text.text);
+        scene.MsgBox.PopInputMode();
+        Assert.True(scene.Settle());
+
+        scene.Board.PlayAll();
+        Assert.True(scene.Settle());
+        Assert.Empty(scene.Cards.GetScroller("Local.Hand").elements);
+        scene.DevConsole.ConsoleInput("att 3");
+        scene.Board.EndTurn();
+        Frame.Run(2);
+        Assert.True(scene.YesNo.gameObject.activeSelf);
+        Assert.Equal("You have unspent sanity loss. Do you want to end your turn?", scene.YesNo.text.text);
+        scene.YesNo.NoButton.onClick.Invoke();
+        Assert.True(scene.Settle());
+        Assert.False(scene.YesNo.gameObject.activeSelf);
+        var turn = me.TurnNumber;
+        Assert.Same(me, gc.State.CurrentPlayer);
+
+        scene.Board.EndTurn();
+        Frame.Run(2);
+        scene.YesNo.YesButton.onClick.Invoke();
+        Assert.True(scene.Settle());
+        Assert.Equal(turn + 1, me.TurnNumber);
+        Assert.Equal("-", scene.Board.localPlayerDisplay.combatText.text);
+    }
+
+    [Fact]
+    public void AttacksNeedTheRightTargetAndEnoughSanityLoss()
+    {
+        AiScreen().StartEasy();
+        var gc = Ready();
+        var them = gc.State.RemotePlayer;
+        scene.DevConsole.ConsoleInput("col Arkham City; col Ruins");
+        Assert.True(scene.Settle());
+        var city = View(them.Locations.Single(c => c.Card.Name == "Arkham City"));
+        var ruins = View(them.Locations.Single(c => c.Card.Name == "Ruins"));
+        Assert.Contains(city, scene.Cards.GetScroller("Remote.Locations").elements);
+
+        scene.AttackPlayerButton.Activate();
+        Assert.False(scene.AttackPlayerButton.attackBtn.activeSelf);
+        scene.DevConsole.ConsoleInput("att 4");
+        scene.AttackPlayerButton.Activate();
+        Assert.False(scene.AttackPlayerButton.attackBtn.activeSelf);
+        Assert.Equal("Must attack sanctuary first", scene.AttackPlayerButton.invalidText.text);
+        scene.AttackButton.SetTarget(ruins);
+        Assert.Equal("Must attack nexus first", scene.AttackButton.invalidText.text);
+        scene.AttackButton.SetTarget(city);
+        Assert.Equal("Need more sanity loss", scene.AttackButton.invalidText.text);
+        Assert.False(scene.AttackButton.btn.activeSelf);
+
+        scene.DevConsole.ConsoleInput("att 1");
+        scene.Board.standardInput();
+        Assert.True(scene.Settle());
+        city.GetComponent<FlexEventTrigger>().FireLeftClick();
+        Assert.True(scene.AttackButton.btn.activeSelf);
+        Assert.Equal("", scene.AttackButton.invalidText.text);
+        scene.AttackButton.AttackTarget();
+        Assert.True(scene.Settle());
+        Assert.Contains(city, scene.Cards.GetScroller("Remote.Discard").elements);
+
+        // dragging: onto the sanctuary, then onto the opponent
+        scene.DevConsole.ConsoleInput("att 6");
+        scene.Drag.SetupDropzones();
+        Assert.Equal(new[] { ruins }, scene.Drag.handler.dropZones);
+        scene.Drag.handler.activeDropZone = ruins;
+        scene.Drag.HandleDrop();
+        Assert.True(scene.Settle());
+        Assert.Contains(ruins, scene.Cards.GetScroller("Remote.Discard").elements);
+        var sanity = them.Sanity;
+        var attack = gc.State.LocalPlayer.Attack;
+        scene.Played.Clear();
+        scene.Drag.SetupDropzones();
+        Assert.Equal(new[] { scene.Drag.remoteAvatar }, scene.Drag.handler.dropZones);
+        scene.Drag.handler.activeDropZone = scene.Drag.remoteAvatar;
+        scene.Drag.HandleDrop();
+        Assert.True(scene.Settle());
+        Assert.Equal(sanity - attack, them.Sanity);
+        Assert.Equal(them.Sanity.ToString(), scene.Board.remotePlayerDisplay.sanityText.text);
+        Assert.Equal(new[] { "LocalAttack" }, scene.Played);
+    }
+
+    [Fact]
+    public void AbilitiesAskForTheirTargetOrChoice()
+    {
+        AiScreen().StartEasy();
+        var gc = Ready();
+        var me = gc.State.LocalPlayer;
+        scene.DevConsole.ConsoleInput("c Ghoul; c Initiate");
+        Assert.True(scene.Settle());
+        var ghoul = me.Hand.Single(c => c.Card.Name == "Ghoul" && c == me.Hand[me.Hand.Count - 2]);
+        var initiate = me.Hand.Last();
+        scene.Board.PlayCard(ghoul);
+        Assert.True(scene.Settle());
+        scene.Board.PlayCard(initiate);
+        Assert.True(scene.Settle());
+
+        // a targeted ability: the player picks the card, or cancels
+        View(ghoul).GetComponent<FlexEventTrigger>().FireLeftClick();
+        var abjure = ghoul.AvailableAbilities.FindIndex(a => a is AbjureCardAbility);
+        Assert.True(scene.AbilityButtons.abilityButtons[abjure].gameObject.activeSelf);
+        scene.AbilityButtons.ActivateAbility(abjure);
+        Frame.Run(2);
+        Assert.True(scene.IsMode("SelectCardInputMode"));
+        var select = scene.Board.selectCardInputMode;
+        Assert.Same(select.anchorTop.transform, select.selectCardPanel.transform.parent);
+        select.Cancel();
+        Assert.True(scene.Settle());
+        Assert.True(scene.IsMode("StandardInputMode"));
+
+        scene.AbilityButtons.ActivateAbility(abjure);
+        Frame.Run(2);
+        var target = select.ValidTargets.First(c => c != ghoul && c != initiate);
+        Assert.False(select.selectButton.interactable);
+        View(target).GetComponent<FlexEventTrigger>().FireLeftClick();
+        Frame.Run(2);
+        Assert.True(select.selectButton.interactable);
+        Assert.Equal("Select " + target.Card.Name, select.selectButton.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
+        select.Select();
+        Assert.True(scene.Settle());
+        Assert.Equal(CardLocation.Abjured, target.Location);
+        Assert.Contains(View(target), scene.Cards.GetScroller("Abjured").elements);
+
+        // a choice: the player picks one of the two
+        var mana = me.ConjuringPower;
+        View(initiate).GetComponent<FlexEventTrigger>().FireLeftClick();
+        scene.AbilityButtons.ActivateAbility(initiate.AvailableAbilities.FindIndex(a => a is ChoiceAbility));
+        Frame.Run(2);
+        Assert.True(scene.IsMode("SelectChoiceInputMode"));
+        var choice = scene.AbilityInput.selectChoiceInputMode;
+        Assert.Equal(2, choice.AbChoices.Length);
+        choice.SelectChoice(0);
+        Assert.True(scene.Settle());
+        Assert.Equal(mana + 2, me.ConjuringPower);
+        Assert.Equal(me.ConjuringPower.ToString(), scene.Board.localPlayerDisplay.manaText.text);
+    }
+
+    [Fact]
+    public void AWholeGamePlaysOutOnTheBoard()
+    {
+        AiScreen().StartEasy();
+        var gc = Ready();
+        var brain = new ScriptableAI("HardAI");
+        for (var turn = 0; turn < 200 && !gc.State.GameEnded; turn++)
+        {
+            var moves = brain.BeginTurn(gc);
+            while (moves.MoveNext() && !gc.State.GameEnded)
+            {
+                if (moves.Current == null)
+                    continue;
+                gc.ExecuteMove(moves.Current);
+                Assert.True(scene.Settle());
+                if (moves.Current is EndTurnMove)
+                    break;
+            }
+        }
+        Assert.True(gc.State.GameEnded);
+        Assert.True(scene.IsMode("WinInputMode"));
+        void Same(string scroller, IEnumerable<IGameCard> cards) =>
+            Assert.Equal(cards.Select(View).OrderBy(o => o.name), scene.Cards.GetScroller(scroller).elements.OrderBy(o => o.name));
+        foreach (var p in gc.State.Players)
+        {
+            var side = p.IsLocalPlayer ? "Local." : "Remote.";
+            Same(side + "Hand", p.Hand);
+            Same(side + "Deck", p.Deck);
+            Same(side + "Discard", p.Discard);
+            Same(side + "Locations", p.Locations);
+        }
+        Same("CenterRow", gc.State.Available);
+        Same("Abjured", gc.State.Abjured);
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void TheGameEndsOnTheWinOrLossScreen(bool concede)
+    {
+        AiScreen(timer: true).StartEasy();
+        var gc = Ready();
+        if (concede)
+        {
+            scene.Board.Concede();
+            scene.YesNo.YesButton.onClick.Invoke();
+        }
+        else
+        {
+            scene.DevConsole.ConsoleInput("att 80");
+            scene.Board.AttackPlayer();
+        }
+        Assert.True(scene.Settle());
+        Assert.True(gc.State.GameEnded);
+        Assert.True(scene.IsMode("WinInputMode"));
+        var win = (WinInputMode)scene.Board.inputModes["WinInputMode"];
+        Assert.Equal(concede ? "You have lost..." : "You have won!", win.winTextCommon.text);
+        Assert.Equal("Common", win.activer.condition);
+        Assert.Null(new GameStateRepository(true).Load("EasyAI"));
+        Frame.Run(2);
+        Assert.False(scene.Board.timer);
+        scene.Board.LeaveBattleboard();
+        Assert.True(Frame.RunUntil(() => SceneManager.GetActiveScene().name == "", 1000));
+        Assert.False(scene.Board);
+    }
+
+    [Fact]
+    public void EventsOnTheBoardShowTheirTextOverTheTarget()
+    {
+        AiScreen().StartEasy();
+        var gc = Ready();
+        var them = gc.State.RemotePlayer;
+        var avatar = scene.Board.remotePlayerDisplay.avatar.gameObject;
+        them.SetPlayerVar(PlayerVariable.DiscardCounter, 2, null);
+        Frame.Run(1);
+        var text = avatar.GetComponentInChildren<TextAnim>();
+        Assert.Equal("-2", text.text.text);
+        Assert.True(scene.Settle());
+        Frame.Run(60);
+        Assert.False(text);
+        Assert.True(scene.Board.remotePlayerDisplay.discardInfoCanvas.enabled);
+        Assert.Equal("-2", scene.Board.remotePlayerDisplay.discardInfoValue.text);
+
+        scene.Played.Clear();
+        them.SetPlayerVar(PlayerVariable.Sanity, -12, null);
+        scene.BoardConsole.TestPlayerDisplay();
+        Assert.True(scene.Settle());
+        Assert.Equal(new[] { "LocalAttackBig", "RemoteAttack", "RemoteAttackBig" }, scene.Played);
     }
 }
