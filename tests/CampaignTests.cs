@@ -158,6 +158,20 @@ public class CampaignTests
     [Fact]
     public void MissionDecksAreDealtAsTheirFilesSay()
     {
+        var repo = new MissionDataRepository(new CampaignProgressRepository());
+        foreach (var chapter in new[] { 1, 2 })
+            foreach (var difficulty in new[] { "easy", "hard" })
+            {
+                var list = repo.LoadMissions(chapter, difficulty);
+                Assert.Equal(8, list.Count);
+                foreach (var m in list)
+                {
+                    var started = Start(Mission(chapter, m.MissionId), new View());
+                    Assert.Equal(m.Rules, started.GameRules.GetType().Name);
+                    Assert.Equal(difficulty == "easy" ? "EasyAI" : "HardAI", ((ScriptableAI)started.State.RemotePlayer.AI).AiLevel);
+                    Assert.All(started.State.Players, p => Assert.Equal(p.Deck.Count + p.Hand.Count, m.Players[started.State.Players.IndexOf(p)].Deck.Sum(x => x.Count)));
+                }
+            }
         var c = Start(Mission(1, "Chapter1Mission2Easy", 13), new View());
         var ai = c.State.Players.Single(p => p.AI != null);
         Assert.Single(ai.Deck.Concat(ai.Hand), x => x.Card.Name == "Ghoul");
