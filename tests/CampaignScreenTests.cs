@@ -247,6 +247,11 @@ public class CampaignScreenTests : IDisposable
         Assert.IsType<C1M1HardRules>(gc.GameRules);
         Assert.True(gc.State.Resumed);
         Assert.Equal(hand, gc.State.LocalPlayer.Hand.Select(c => c.Card.Name));
+        scene.BoardConsole.HandleText("unset san 48");
+        scene.BoardConsole.HandleText("att 5");
+        scene.Board.AttackPlayer();
+        Assert.True(scene.Settle());
+        Assert.Null(new GameStateRepository(true).Load("Chapter1Mission1Hard"));
     }
 
     [Theory]

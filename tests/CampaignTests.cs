@@ -102,25 +102,6 @@ public class CampaignTests
             Assert.Equal(a.Earned, repo.LoadMissionData(chapter, id).Achievements.Single(s => s.Id == a.Id).EarnedSaved);
     }
 
-    [Fact]
-    public void SavedMissionResumesAndItsSaveGoesAtTheEnd()
-    {
-        var view = new View();
-        var c = Start(Mission(1, "Chapter1Mission2Easy", 5), view);
-        Play(c, () => c.State.CurrentPlayer.IsLocalPlayer && c.State.LocalPlayer.TurnNumber == 2);
-        var repository = new GameStateRepository(true);
-        var saved = repository.Load("Chapter1Mission2Easy");
-        Assert.True(saved.Resumed);
-        Assert.Equal(c.State.LocalPlayer.Hand.Select(x => x.Card.Name), saved.LocalPlayer.Hand.Select(x => x.Card.Name));
-
-        var resumed = Start(Mission(1, "Chapter1Mission2Easy", saved: saved), view);
-        Assert.IsType<C1M2EasyRules>(resumed.GameRules);
-        Assert.Equal(2, resumed.State.LocalPlayer.TurnNumber);
-        Play(resumed);
-        Assert.True(resumed.State.GameEnded);
-        Assert.Null(repository.Load("Chapter1Mission2Easy"));
-    }
-
     [Theory]
     [InlineData(1, new[] { "Follower", "Goon", null, "The Yellow Sign", null })]
     [InlineData(2, new[] { "Goon", null })]
