@@ -18,22 +18,7 @@ public class StartTutorialGame : StartGameBase
 
     public override IGameController StartGame()
     {
-        var players = new GamePlayerInfo[2];
-        for (var i = 0; i < this.missionData.Players.Count; i++)
-        {
-            var player = this.missionData.Players[i];
-            GamePlayerInfo info;
-            if ( player.Ai )
-            {
-                info = new GamePlayerInfo(player.Name, player.Avatar, player.Sanity);
-            }
-            else
-            {
-                this.playerInfo.Sanity = player.Sanity;
-                info = this.playerInfo;
-            }
-            players[i] = info;
-        }
+        var players = MissionPlayers(this.missionData, this.playerInfo);
 
         var gameState = new GameState(-1);
         rules.View = this.gameView as ITutorialView;
