@@ -24,6 +24,7 @@ public class Net : IDisposable
         Frame.Reset();
         UnityEngine.Purchasing.BillingStandIn.Paid = false;
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "online-tests-" + Guid.NewGuid().ToString("N"));
+        Server.LatencyMs = 50;
         Server.Start();
         ServerWwwCall.ServerUrl = Server.Url;
         Application.logMessageReceived += (text, trace, type) => { lock (Log) Log.Add(text); };

@@ -91,9 +91,9 @@ public class OnlineTests : IDisposable
         net.Screen<UiScreen>(root);
         root.SetActive(true);
         Frame.Run(1);
-        bool open = false;
-        manager.GetComponent<WebSocketUnity>().onOpenEvent += (o, e) => open = true;
-        Assert.True(Until(() => open));
+        var socket = (WebSocketSharp.WebSocket)typeof(WebSocketUnity).GetField("_ws", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .GetValue(manager.GetComponent<WebSocketUnity>());
+        Assert.True(Until(() => socket.ReadyState == WebSocketSharp.WebSocketState.Open));
 
         // the other player accepts the challenge: the server tells the challenger it is their turn
         var other = net.Account("accepter");

@@ -78,7 +78,7 @@ public class ServicesTests : IDisposable
         // paid (tests only): the receipt goes to the server, which refuses it as shipped...
         BillingStandIn.Paid = true;
         screen.Buy();
-        Assert.True(Until(() => SceneManager.GetActiveScene().name == "WwwJsonScreen" && UnityEngine.Object.FindObjectOfType<WwwJsonScreen>() != null
+        Assert.True(Until(() => SceneManager.GetActiveScene().name == "WwwJsonScreen" && !net.Nav.IsLocked() && UnityEngine.Object.FindObjectOfType<WwwJsonScreen>() != null
             && UnityEngine.Object.FindObjectOfType<WwwJsonScreen>().label.text == "Receipt refused"));
         Assert.False(LoginInfo.Instance.Purchased);
 

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 
@@ -71,13 +73,40 @@ namespace qualenia.websockets
                 Raise(onErrorEvent, new ErrorEventArgs(ex.Message, ex));
                 return;
             }
-            ws.OnOpen += (sender, e) => Post(ws, () => Raise(onOpenEvent, e));
+            // WebSocketSharp's open() hands a message that came before OnOpen ended to delegate BeginInvoke, which .NET
+            // does not run: that message is lost and no later one is raised. So OnOpen takes the messages queued so far
+            // and keeps the queue's lock until open() has found the queue empty.
+            object queueLock = typeof(WebSocketSharp.WebSocket).GetField("_forMessageEventQueue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ws);
+            ws.OnOpen += (sender, e) =>
+            {
+                Post(ws, () => Raise(onOpenEvent, e));
+                Monitor.Enter(queueLock);
+                var queue = (Queue<WebSocketSharp.MessageEventArgs>) typeof(WebSocketSharp.WebSocket).GetField("_messageEventQueue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ws);
+                while (queue.Count > 0)
+                {
+                    string data = queue.Dequeue().Data;
+                    Post(ws, () => Raise(onMessageEvent, new MessageEventArgs(data)));
+                }
+            };
             ws.OnMessage += (sender, e) => Post(ws, () => Raise(onMessageEvent, new MessageEventArgs(e.Data)));
             ws.OnError += (sender, e) => Post(ws, () => Raise(onErrorEvent, new ErrorEventArgs(e.Message, e.Exception)));
             ws.OnClose += (sender, e) => Post(ws, () => Raise(onCloseEvent, new CloseEventArgs(e.Code, e.Reason, e.WasClean)));
             _ws = ws;
             // WebSocketSharp's own ...Async methods use delegate BeginInvoke, which .NET does not run
-            Task.Run(() => ws.Connect());
+            Task.Run(() =>
+            {
+                try
+                {
+                    ws.Connect();
+                }
+                finally
+                {
+                    if (Monitor.IsEntered(queueLock))
+                    {
+                        Monitor.Exit(queueLock);
+                    }
+                }
+            });
         }
 
         public void Send(string message)
