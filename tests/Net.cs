@@ -104,6 +104,20 @@ public class Net : IDisposable
         return b;
     }
 
+    // The first scene, with what the test puts on its screen, made each time it loads.
+    public void MainScene(Action<GameObject> setup = null)
+    {
+        Scenes["MainScene"] = () =>
+        {
+            var root = Root("MainScene");
+            Screen<UiScreen>(root);
+            setup?.Invoke(root);
+            root.SetActive(true);
+        };
+        SceneManager.LoadScene("MainScene");
+        Frame.Run(2);
+    }
+
     public T Call<T>(GameObject parent, string endpoint) where T : ServerWwwCall
     {
         var c = Child<T>(parent, endpoint);

@@ -1,6 +1,11 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
+using Assets.CthulhuRealms.UI.Scripts;
+using CthulhuRealmsCore;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using qualenia.notifications;
 using qualenia.websockets;
 using TMPro;
@@ -22,6 +27,93 @@ public class OnlineTests : IDisposable
     WwwCallSettings Settings(string url)
     {
         return new WwwCallSettings { ServerUrl = url };
+    }
+
+    // The other player: a client of the protocol that sends its moves by POST and reads the game socket.
+    class Opponent
+    {
+        public JObject Game;
+        public string Token;
+        public readonly List<string> Payloads = new List<string>();
+        public WebSocketUnity Socket;
+
+        public void Join(JObject game)
+        {
+            Game = game;
+            Token = (string)game["MoveToken"];
+            Socket = Add<WebSocketUnity>(new GameObject("Opponent"));
+            UnityEngine.Object.DontDestroyOnLoad(Socket.gameObject);
+            Socket.onOpenEvent += (o, e) => Socket.Send("{\"game\":\"" + Game["Id"] + "\",\"start_seq\":0}");
+            Socket.onMessageEvent += (o, e) =>
+            {
+                var m = JObject.Parse(((qualenia.websockets.MessageEventArgs)e).Data);
+                Token = (string)m["token"];
+                if (m["payload"] != null) lock (Payloads) Payloads.Add((string)m["payload"]);
+            };
+            Socket.Connect((string)Game["WsUrl"], true);
+        }
+
+        public JObject Send(GameMove move, string action = null)
+        {
+            var hash = new Dictionary<object, object>();
+            move.SaveToHash(hash);
+            var body = new Dictionary<string, object> { { "MoveData", JsonConvert.SerializeObject(hash) }, { "TimerDelta", 0 } };
+            if (action != null) body["ServerAction"] = action;
+            return Post((string)Game["HttpUrl"] + "/game?gameid=" + Game["Id"] + "&MoveToken=" + Token + "&PlayerIdx=0", body);
+        }
+    }
+
+    // StartWsGame and the battle board of a real-time game, made when their scenes load.
+    BoardScene board;
+    StartWsGame wsScreen;
+
+    void RealTimeScenes()
+    {
+        net.Server.TurnSeconds = 600;
+        PlayerPrefs.SetInt("PlayOnlineWarningShowed", 1);
+        net.Scenes["StartWsGame"] = () =>
+        {
+            var root = Root("StartWsGame");
+            wsScreen = net.Screen<StartWsGame>(root);
+            wsScreen.cancelButton = Button(root, "Cancel");
+            wsScreen.statusText = Child<Text>(root, "Status");
+            wsScreen.elapsedTimeText = Child<Text>(root, "Elapsed");
+            wsScreen.estimatedTimeText = Child<Text>(root, "Estimated");
+            wsScreen.warningPopup = new GameObject("Warning");
+            wsScreen.actIndicator = new GameObject("Act");
+            var matcher = net.Call<ServerWwwCall>(root, "match").gameObject.AddComponent<HTTPMatcherConnect>();
+            Ser(matcher).serverCall = matcher.GetComponent<ServerWwwCall>();
+            matcher.sendingTimeout = 10;
+            matcher.sendingDelta = 0.2f;
+            matcher.onGameCreated.AddListener(wsScreen.GameRecieved);
+            wsScreen.matcherConnector = matcher;
+            var connector = Root("GameConnector");
+            var ws = Add<WebSocketUnity>(connector);
+            var game = Add<WsGameConnect>(connector);
+            game.wsUnity = ws;
+            game.onGameInitial.AddListener(wsScreen.StartGame);
+            game.onConnected.AddListener(wsScreen.OnConnected);
+            game.onStopTrying.AddListener(wsScreen.OnStopTrying);
+            wsScreen.gameConnector = game;
+            connector.SetActive(true);
+            root.SetActive(true);
+        };
+        net.Scenes["battleboard"] = () =>
+        {
+            board = BoardScene.Build(net.Nav);
+            var root = board.Board.transform.parent.gameObject;
+            var ws = Child<WsBattleBoard>(root, "WsBattleBoard");
+            ws.board = board.Board;
+            ws.statusText = board.Ai.statusText;
+            ws.sendMoveCall = net.Call<ServerWwwCall>(root, "game");
+            ws.HTTPMoveSender = Child<HTTPMoveSender>(root, "MoveSender");
+            ws.HTTPMoveSender.wsBattleboard = ws;
+        };
+    }
+
+    IGameController Local
+    {
+        get { return board.Board.gameController; }
     }
 
     [Fact]
@@ -122,5 +214,52 @@ public class OnlineTests : IDisposable
         alert = null;
         Until(() => false, 1);
         Assert.True(ReferenceEquals(alert, null));
+    }
+
+    [Fact]
+    public void RealTimeMatchIsPlayedToItsEndBetweenTwoPlayers()
+    {
+        net.Login("local");
+        RealTimeScenes();
+        var other = new Opponent();
+        var otherToken = net.Account("remote");
+        var queued = Post(net.Server.Url + "match", new { token = otherToken, avatar = "follower", matchid = (string)null });
+
+        net.MainScene();
+        net.Nav.PushScreen("StartWsGame");
+        Assert.True(Until(() => board != null && Local != null && Local.State.CurrentPlayer != null, 20));
+        var details = Post(net.Server.Url + "match", new { token = otherToken, avatar = "follower", matchid = (string)queued["Matchid"] })["GameDetails"];
+        other.Join((JObject)details);
+
+        for (int turn = 0; turn < 4; turn++)
+        {
+            if (Local.State.CurrentPlayer.IsLocalPlayer)
+            {
+                Assert.True(board.Settle());
+                int seen = other.Payloads.Count;
+                board.Board.PlayAll();
+                Assert.True(board.Settle());
+                board.Board.EndTurn();
+                Frame.Run(2);
+                if (board.YesNo.gameObject.activeSelf)
+                    board.YesNo.YesButton.onClick.Invoke();
+                // the other player sees the local end of turn
+                Assert.True(Until(() => other.Payloads.Skip(seen).Any(p => p.Contains("EndTurnMove"))));
+            }
+            else
+            {
+                // the local board sees the other player's end of turn
+                Assert.True(Until(() => !net.Nav.IsLocked()));
+                Assert.Equal("OK", (string)other.Send(new EndTurnMove(0))["Result"]);
+                Assert.True(Until(() => Local.State.CurrentPlayer.IsLocalPlayer));
+            }
+        }
+
+        // the other player gives up: the local player has won
+        Assert.True(Until(() => !Local.State.CurrentPlayer.IsLocalPlayer || board.Settle(5)));
+        Assert.Equal("OK", (string)other.Send(new ConcedeMove(0), "Win2")["Result"]);
+        Assert.True(Until(() => Local.State.GameEnded));
+        Assert.True(board.IsMode("WinInputMode") || Until(() => board.IsMode("WinInputMode")));
+        Assert.Same(Local.State.LocalPlayer, Local.State.GameWinner);
     }
 }

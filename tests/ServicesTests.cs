@@ -18,20 +18,6 @@ public class ServicesTests : IDisposable
         net.Dispose();
     }
 
-    // The first scene, with what the test puts on its screen, made each time it loads.
-    void MainScreen(Action<GameObject> setup = null)
-    {
-        net.Scenes["MainScene"] = () =>
-        {
-            var root = Root("MainScene");
-            net.Screen<UiScreen>(root);
-            setup?.Invoke(root);
-            root.SetActive(true);
-        };
-        SceneManager.LoadScene("MainScene");
-        Frame.Run(2);
-    }
-
     [Fact]
     public void FullVersionIsRefusedAsShippedAndBoughtOnlyWhenTheTestPays()
     {
@@ -54,7 +40,7 @@ public class ServicesTests : IDisposable
         };
         PurchaseButton online = null;
         int played = 0;
-        MainScreen(root =>
+        net.MainScene(root =>
         {
             online = Child<PurchaseButton>(root, "PlayOnline");
             online.navManager = net.Nav;
