@@ -111,6 +111,31 @@ public class OnlineTests : IDisposable
         };
     }
 
+    // The matchmaker pairs the other player (waiting first, so P1) with the local one, who goes through StartWsGame.
+    Opponent Match()
+    {
+        net.Login("local");
+        RealTimeScenes();
+        var other = new Opponent();
+        var otherToken = net.Account("remote");
+        var queued = Post(net.Server.Url + "match", new { token = otherToken, avatar = "follower", matchid = (string)null });
+        net.MainScene();
+        net.Nav.PushScreen("StartWsGame");
+        Assert.True(Until(() => board != null && Local != null && Local.State.CurrentPlayer != null, 20));
+        var details = Post(net.Server.Url + "match", new { token = otherToken, avatar = "follower", matchid = (string)queued["Matchid"] })["GameDetails"];
+        other.Join((JObject)details);
+        return other;
+    }
+
+    void LocalTurn(Opponent other)
+    {
+        Assert.True(Until(() => other.Socket != null && !net.Nav.IsLocked()));
+        if (!Local.State.CurrentPlayer.IsLocalPlayer)
+            Assert.Equal("OK", (string)other.Send(new EndTurnMove(0))["Result"]);
+        Assert.True(Until(() => Local.State.CurrentPlayer.IsLocalPlayer));
+        Assert.True(board.Settle());
+    }
+
     IGameController Local
     {
         get { return board.Board.gameController; }
@@ -219,17 +244,7 @@ public class OnlineTests : IDisposable
     [Fact]
     public void RealTimeMatchIsPlayedToItsEndBetweenTwoPlayers()
     {
-        net.Login("local");
-        RealTimeScenes();
-        var other = new Opponent();
-        var otherToken = net.Account("remote");
-        var queued = Post(net.Server.Url + "match", new { token = otherToken, avatar = "follower", matchid = (string)null });
-
-        net.MainScene();
-        net.Nav.PushScreen("StartWsGame");
-        Assert.True(Until(() => board != null && Local != null && Local.State.CurrentPlayer != null, 20));
-        var details = Post(net.Server.Url + "match", new { token = otherToken, avatar = "follower", matchid = (string)queued["Matchid"] })["GameDetails"];
-        other.Join((JObject)details);
+        var other = Match();
 
         for (int turn = 0; turn < 4; turn++)
         {
@@ -261,5 +276,28 @@ public class OnlineTests : IDisposable
         Assert.True(Until(() => Local.State.GameEnded));
         Assert.True(board.IsMode("WinInputMode") || Until(() => board.IsMode("WinInputMode")));
         Assert.Same(Local.State.LocalPlayer, Local.State.GameWinner);
+    }
+
+    [Fact]
+    public void MoveThatTimedOutIsSentAgainWithItsToken()
+    {
+        var other = Match();
+        LocalTurn(other);
+        // the first post of the local move is lost on the way: no answer until the client has given up on it
+        var routes = (Dictionary<string, Func<StandInServer.Call, object>>)typeof(StandInServer.GameServer)
+            .GetField("routes", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(net.Server);
+        var move = routes["/game"];
+        int lost = 0;
+        routes["/game"] = call =>
+        {
+            net.Server.LatencyMs = 50;
+            if (call.Query["PlayerIdx"] != "1" || lost++ > 0) return move(call);
+            net.Server.LatencyMs = 1500;
+            return new { Result = "Err", Message = "lost" };
+        };
+        board.Board.PlayAll();
+        Assert.True(Until(() => other.Payloads.Any(p => p.Contains("PlayAllMove")) || board.IsMode("WinInputMode")));
+        Assert.True(net.Logged("[HTTPMoveSender] reconnecting 1"));
+        Assert.False(board.IsMode("WinInputMode"));
     }
 }

@@ -137,6 +137,7 @@ namespace Assets.CthulhuRealms.UI.Scripts
             moveQueue.RemoveAt(0);
             do
             {
+                wsBattleboard.wsgame.MoveToken = token;
                 sender = new HTTPSendMoveWithTimeout()
                 {
                     www = wsBattleboard.sendMoveCall.CreateWWW(wsBattleboard.wsgame, BuildRequest(move, token)),
