@@ -164,23 +164,15 @@ public sealed class ServerHost : IDisposable
         foreach (var f in target.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
         {
             var value = f.GetValue(target);
-            if (value is Object o ? o : value != null) continue;
             var t = f.FieldType;
+            if (value != null && !(value is Object) && t.IsClass && t.IsSerializable && depth > 0) Fill(value, depth - 1);
+            if (value is Object o ? o : value != null) continue;
             if (t == typeof(UiNavManager)) f.SetValue(target, Nav);
             else if (t == typeof(ServerWwwCall) && Endpoints.ContainsKey(f.Name))
                 f.SetValue(target, Make<ServerWwwCall>(s => s.endpoint = Endpoints[f.Name]));
             else if (t == typeof(GameObject)) f.SetValue(target, new GameObject(f.Name));
-            else if (t == typeof(string)) f.SetValue(target, string.Empty);
-            else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
-            else if (typeof(UnityEventBase).IsAssignableFrom(t) && !t.IsAbstract) f.SetValue(target, Activator.CreateInstance(t));
             else if (depth <= 0 || t.IsAbstract || typeof(UiScreen).IsAssignableFrom(t)) continue;
             else if (typeof(Component).IsAssignableFrom(t)) f.SetValue(target, Make(t, f.Name, depth - 1));
-            else if (t.IsClass && t.IsSerializable && t.GetConstructor(Type.EmptyTypes) != null)
-            {
-                var inner = Activator.CreateInstance(t);
-                Fill(inner, depth - 1);
-                f.SetValue(target, inner);
-            }
         }
     }
 

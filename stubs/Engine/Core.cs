@@ -269,6 +269,7 @@ namespace UnityEngine
             var mb = component as MonoBehaviour;
             if (mb != null)
             {
+                Cloner.SerializedDefaults(mb);
                 Frame.RegisterBehaviour(mb);
                 if (activeInHierarchy) Lifecycle.Activate(mb);
             }
