@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using com.belvaro;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -107,5 +108,53 @@ public class ServicesExtraTests : IDisposable
         Assert.True(Until(() => manager.adImage.texture != first));
         manager.OpenUrl();
         Assert.Equal(net.Server.Url + "uxml/board", Frame.LastOpenedUrl);
+    }
+
+    WwwCall Call(GameObject parent, string endpoint)
+    {
+        var call = Child<WwwCall>(parent, endpoint);
+        call.settings = new WwwCallSettings();
+        call.settings.ServerUrl = net.Server.Url;
+        call.endpoint = endpoint;
+        call.timeout = 10;
+        return call;
+    }
+
+    [Fact]
+    public void TelemetryIsSavedAndSubmittedToTheServer()
+    {
+        // no prefab: the trace is dropped, nothing thrown
+        TelemetrySaver.SaveTraceOnServer("lost", "here", "Test");
+
+        var prefab = new GameObject("TelemetrySaverPrefab");
+        prefab.SetActive(false);
+        var saver = Add<TelemetrySaver>(prefab);
+        saver.wwwEventSaveCall = Call(prefab, "telemetry/event");
+        saver.wwwTraceSaveCall = Call(prefab, "telemetry/trace");
+        Resources.Register("TelemetrySaverPrefab", prefab);
+        TelemetrySaver.SaveTraceOnServer("Server answer with error", "at Call()", "NetworkHelpers.GetWwwText");
+        TelemetrySaver.SaveEventOnServer(new Dictionary<string, object> { { "name", "won" }, { "properties", new Dictionary<string, object>() } });
+        TelemetrySaver.SaveException(new InvalidOperationException("boom"), "Board");
+        Assert.True(Until(() => net.Server.Telemetry.Count == 3 && UnityEngine.Object.FindObjectsOfType<TelemetrySaver>().Length == 0));
+        var got = net.Server.Telemetry.ToDictionary(t => t.Value.Contains("boom") ? "exception" : t.Key, t => JObject.Parse(t.Value));
+        Assert.Equal("M:Server answer with error | ST:at Call()", (string)got["/telemetry/trace"]["message"]);
+        Assert.Equal("NetworkHelpers.GetWwwText", (string)got["/telemetry/trace"]["properties"]["method"]);
+        Assert.Equal(QualeniaVersionNumber.Instance.ToString(), (string)got["/telemetry/event"]["properties"]["appversion"]);
+        Assert.Equal("Board", (string)got["exception"]["source"]);
+
+        // the component: its token first, then each event with it
+        var root = Root("Telemetry");
+        Child<Telemetry>(root, "Telemetry").ServerUrl = net.Server.Url + "telemetry/token";
+        root.SetActive(true);
+        Telemetry.Instance.Submit("early");
+        Assert.True(Until(() => PlayerPrefs.GetString("telemetry.auth") != string.Empty));
+        Telemetry.Instance.Submit("won", "turns", 12, "score", 1.5f);
+        Assert.True(Until(() => net.Server.Telemetry.Count == 4));
+        var sent = JObject.Parse(net.Server.Telemetry[3].Value);
+        Assert.Equal("/telemetry/send", net.Server.Telemetry[3].Key);
+        Assert.Equal("won", (string)sent["event"]);
+        Assert.Equal("12", (string)sent["turns"]);
+        Assert.Equal(1.5, (double)sent["score"]);
+        Assert.Equal(Application.platform.ToString(), (string)sent["Platform"]);
     }
 }
