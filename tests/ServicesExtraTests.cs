@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using qualenia.cardsystem;
 using static Net;
 
 // Issue 8, jobs 2-7: Steam (off), ads, telemetry, bug reports, UXML pages and asset bundles, on the server stand-in.
@@ -16,6 +17,7 @@ public class ServicesExtraTests : IDisposable
 
     public void Dispose()
     {
+        Debug.isDebugBuild = false;
         net.Dispose();
     }
 
@@ -156,5 +158,69 @@ public class ServicesExtraTests : IDisposable
         Assert.Equal("12", (string)sent["turns"]);
         Assert.Equal(1.5, (double)sent["score"]);
         Assert.Equal(Application.platform.ToString(), (string)sent["Platform"]);
+    }
+
+    [Fact]
+    public void BugReportFromTheConsoleGetsItsIdAndAnEmptyOneIsRefused()
+    {
+        Debug.isDebugBuild = true;
+        var prefab = new GameObject("BugReporter");
+        prefab.SetActive(false);
+        var form = Add<BugReporter>(prefab);
+        form.canvasGroup = Add<CanvasGroup>(prefab);
+        form.sendingPanel = Child<BugReporterSendingPanel>(prefab, "Sending");
+        form.sendingPanel.gameObject.SetActive(false);
+        form.sendingPanel.loadingObject = new GameObject("Loading");
+        form.sendingPanel.loadingObject.transform.SetParent(form.sendingPanel.transform);
+        form.sendingPanel.resultText = Child<Text>(form.sendingPanel.gameObject, "Result");
+        form.reporterInput = Child<InputField>(prefab, "Reporter");
+        form.issueDescriptionInput = Child<InputField>(prefab, "Issue");
+        form.stepsToReproduceInput = Child<InputField>(prefab, "Steps");
+        form.systemInfoToggle = Child<Toggle>(prefab, "SystemInfo");
+        form.screenshotToggle = Child<Toggle>(prefab, "Screenshot");
+        form.systemInfoToggle.isOn = form.screenshotToggle.isOn = true;
+        form.wwwCall = Call(prefab, "bugs");
+        Resources.Register("BugReporter", prefab);
+
+        var root = Root("Scene");
+        var console = Child<qualenia.cardsystem.Console>(root, "Console");
+        console.canvasRoot = new GameObject("Canvas");
+        console.canvasRoot.transform.SetParent(root.transform);
+        console.text = Child<Text>(console.canvasRoot, "Text");
+        console.input = Child<InputField>(console.canvasRoot, "Input");
+        console.scrollRect = Child<ScrollRect>(console.canvasRoot, "Scroll");
+        console.bugReporterPrefab = prefab;
+        Child<BugReporterData>(root, "Data");
+        root.SetActive(true);
+        Frame.Run(1);
+        Debug.LogWarning("the card stayed in the hand");
+
+        console.ShowBugReporter();
+        Frame.Run(1);
+        var reporter = UnityEngine.Object.FindObjectOfType<BugReporter>();
+        reporter.reporterInput.text = "tester";
+        reporter.SendClick();
+        Assert.True(Until(() => reporter.sendingPanel.resultText.text != string.Empty));
+        Assert.Equal("Error: Please describe the issue", reporter.sendingPanel.resultText.text);
+        reporter.CloseSenderClick();
+        Assert.False(reporter.sendingPanel.gameObject.activeSelf);
+
+        reporter.issueDescriptionInput.text = "A card stays in the hand";
+        reporter.SendClick();
+        Assert.True(Until(() => reporter.sendingPanel.resultText.text.StartsWith("Bug")));
+        Assert.Equal("Bug ID is \"BUG-1\"", reporter.sendingPanel.resultText.text);
+        var sent = net.Server.BugReports.Single();
+        Assert.Equal("tester", (string)sent["bugsender"]);
+        Assert.Contains("the card stayed in the hand", (string)sent["log"]);
+        Assert.Contains("operatingSystem", (string)sent["systeminfo"]);
+        Assert.NotEmpty((string)sent["screenshot"]);
+        Assert.EndsWith("BugReporterData", (string)sent["dataprovider"]);
+        reporter.CloseSenderClick();
+        Frame.Run(1);
+        Assert.False(reporter);
+
+        console.ShowBugReporter();
+        Frame.Run(1);
+        Assert.Equal("tester", UnityEngine.Object.FindObjectOfType<BugReporter>().reporterInput.text);
     }
 }
