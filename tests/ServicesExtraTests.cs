@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using com.belvaro;
@@ -8,6 +9,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using qualenia.cardsystem;
+using qualenia.uxml;
 using static Net;
 
 // Issue 8, jobs 2-7: Steam (off), ads, telemetry, bug reports, UXML pages and asset bundles, on the server stand-in.
@@ -47,16 +49,21 @@ public class ServicesExtraTests : IDisposable
         return ads;
     }
 
-    [Fact]
-    public void AdsAreFetchedFilteredRotatedAndClicked()
+    void PurchaseScene()
     {
-        net.Login("viewer");
         net.Scenes["PurchaseScreen"] = () =>
         {
             var root = Root("PurchaseScreen");
             net.Screen<UiScreen>(root);
             root.SetActive(true);
         };
+    }
+
+    [Fact]
+    public void AdsAreFetchedFilteredRotatedAndClicked()
+    {
+        net.Login("viewer");
+        PurchaseScene();
         var shown = new List<string>();
         var banner = new QualeniaImageAd[1];
         var ads = AdScene(shown, banner);
@@ -222,5 +229,99 @@ public class ServicesExtraTests : IDisposable
         console.ShowBugReporter();
         Frame.Run(1);
         Assert.Equal("tester", UnityEngine.Object.FindObjectOfType<BugReporter>().reporterInput.text);
+    }
+
+    // A screen with a UXML browser whose context holds one object per tag (its children, as in the editor).
+    UxmlBrowser Browser(string startUrl, string startContent)
+    {
+        UxmlBrowser browser = null;
+        net.Scenes["Board"] = () =>
+        {
+            var root = Root("Board");
+            net.Screen<UiScreen>(root);
+            var context = Child<UxmlContext>(root, "Context");
+            Child<VerticalLayoutGroup>(context.gameObject, "page");
+            Child<Text>(context.gameObject, "text");
+            var input = Child<InputField>(context.gameObject, "input");
+            input.placeholder = Child<Text>(input.gameObject, "Placeholder");
+            Button(context.gameObject, "button");
+            browser = Child<UxmlBrowser>(root, "Browser");
+            browser._context = context;
+            browser._target = Child<RectTransform>(root, "Target").gameObject;
+            browser._statusText = Child<Text>(root, "Status");
+            browser._statusObject = browser._statusText.gameObject;
+            browser.CallSettings = new WwwCallSettings { ServerUrl = net.Server.Url };
+            browser._startUrl = startUrl;
+            browser._startContent = startContent;
+            root.SetActive(true);
+        };
+        net.Nav.PushScreen("Board", new Hashtable());
+        Assert.True(Until(() => browser != null && browser._target.GetComponentsInChildren<Text>().Length > 0 && !net.Nav.IsLocked()));
+        return browser;
+    }
+
+    static string[] Texts(UxmlBrowser b)
+    {
+        return b._target.GetComponentsInChildren<Text>().Select(t => t.text).ToArray();
+    }
+
+    static void Click(UxmlBrowser b, string label)
+    {
+        b._target.GetComponentsInChildren<Button>().Single(x => x.GetComponentInChildren<Text>().text == label).onClick.Invoke();
+    }
+
+    [Fact]
+    public void UxmlPagesAreBuiltInlineAndFromTheServerAndTheirActionsWork()
+    {
+        Debug.isDebugBuild = true;
+        var logged = new List<string>();
+        LogEntryAddedEventHandler onLog = (msg, stack, type) => logged.Add(msg);
+        QualeniaLogger.LogEntryAdded += onLog;
+        try
+        {
+            net.MainScene();
+            PurchaseScene();
+            var b = Browser(null, "<page><text text=\"Hello\" fontsize=\"20\"/><button text=\"Go\" onclick=\"log:clicked|url:http://127.0.0.1/help\"/>"
+                + "<button text=\"Other\" onclick=\"custom\"/><button text=\"Away\" onclick=\"popandpush:PurchaseScreen\"/></page>");
+            Assert.Equal(new[] { "Hello", "Go", "Other", "Away" }, Texts(b));
+            Assert.Equal(20, b._target.GetComponentInChildren<Text>().fontSize);
+            string custom = null;
+            b.ClickHandler = s => custom = s;
+            Click(b, "Go");
+            Click(b, "Other");
+            Assert.Contains("clicked", logged);
+            Assert.Equal("http://127.0.0.1/help", Frame.LastOpenedUrl);
+            Assert.Equal("custom", custom);
+            Click(b, "Away");
+            Assert.True(Until(() => SceneManager.GetActiveScene().name == "PurchaseScreen" && !net.Nav.IsLocked()));
+
+            // the server's page: post: sends the form, go: and postempty: load again, popscreen goes back
+            b = Browser("uxml/board", null);
+            var loads = 0;
+            b.WwwLoaded += w => loads++;
+            Assert.Equal(new[] { "0 messages", "Your message", "Post", "Refresh", "Back" }, Texts(b));
+            b._target.GetComponentInChildren<InputField>().text = "hello board";
+            Click(b, "Post");
+            Assert.True(Until(() => Texts(b)[0] == "1 messages"));
+            Assert.Equal("hello board", Texts(b)[1]);
+            Click(b, "Refresh");
+            Assert.True(Until(() => loads == 2 && Texts(b).Length == 6));
+            b.LoadDocument("<page><button text=\"Missing\" onclick=\"go:" + net.Server.Url + "uxml/none\"/></page>");
+            Click(b, "Missing");
+            Assert.True(Until(() => b._statusObject.activeSelf));
+            Assert.Contains("404", b._statusText.text);
+            Assert.False(b._target.activeSelf);
+            b.LoadDocument("<page><button text=\"Again\" onclick=\"postempty:" + net.Server.Url + "uxml/board\"/></page>");
+            Assert.False(b._statusObject.activeSelf);
+            Click(b, "Again");
+            Assert.True(Until(() => loads == 3 && Texts(b).Length == 6));
+            Assert.Equal("1 messages", Texts(b)[0]);
+            Click(b, "Back");
+            Assert.True(Until(() => SceneManager.GetActiveScene().name == "PurchaseScreen" && !net.Nav.IsLocked()));
+        }
+        finally
+        {
+            QualeniaLogger.LogEntryAdded -= onLog;
+        }
     }
 }
