@@ -324,4 +324,31 @@ public class ServicesExtraTests : IDisposable
             QualeniaLogger.LogEntryAdded -= onLog;
         }
     }
+
+    [Fact]
+    public void WithoutSteamPlayOnlineGoesToTheLoginAndTheSteamLoginStopsAtItsError()
+    {
+        PurchaseScene();
+        net.Scenes["LoginUI"] = net.Scenes["PurchaseScreen"];
+        SteamLoginScript steam = null;
+        net.Scenes["SteamLoginScreen"] = () =>
+        {
+            var root = Root("SteamLoginScreen");
+            steam = net.Screen<SteamLoginScript>(root);
+            steam.statusText = Child<Text>(root, "Status");
+            steam.cancelButton = Button(root, "Cancel").gameObject;
+            steam.loginWwwCall = net.Call<ServerWwwCall>(root, "login");
+            root.SetActive(true);
+        };
+        AdScene(new List<string>());
+        UnityEngine.Object.FindObjectOfType<MainSceneUI>().PlayOnline();
+        Assert.True(Until(() => SceneManager.GetActiveScene().name == "LoginUI" && !net.Nav.IsLocked()));
+
+        // as a Steam build would: the login screen finds no running client and offers to cancel
+        net.Nav.PopAndPushScreen("SteamLoginScreen", new Hashtable());
+        Assert.True(Until(() => steam != null && steam.statusText.text == "Error: Steam not initialized" && !net.Nav.IsLocked()));
+        Assert.True(steam.cancelButton.activeSelf);
+        steam.CancelLogin();
+        Assert.True(Until(() => SceneManager.GetActiveScene().name == "MainScene"));
+    }
 }
