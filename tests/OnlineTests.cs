@@ -36,11 +36,12 @@ public class OnlineTests : IDisposable
         public string Token;
         public readonly List<string> Payloads = new List<string>();
         public WebSocketUnity Socket;
+        public bool Joined;
 
         public void Join(JObject game)
         {
             Game = game;
-            Token = (string)game["MoveToken"];
+            Joined = false;
             Socket = Add<WebSocketUnity>(new GameObject("Opponent"));
             UnityEngine.Object.DontDestroyOnLoad(Socket.gameObject);
             Socket.onOpenEvent += (o, e) => Socket.Send("{\"game\":\"" + Game["Id"] + "\",\"start_seq\":0}");
@@ -48,7 +49,8 @@ public class OnlineTests : IDisposable
             {
                 var m = JObject.Parse(((qualenia.websockets.MessageEventArgs)e).Data);
                 Token = (string)m["token"];
-                if (m["payload"] != null) lock (Payloads) Payloads.Add((string)m["payload"]);
+                Joined = true;
+                if (m["payload"] != null) Payloads.Add((string)m["payload"]);
             };
             Socket.Connect((string)Game["WsUrl"], true);
         }
@@ -129,7 +131,7 @@ public class OnlineTests : IDisposable
 
     void LocalTurn(Opponent other)
     {
-        Assert.True(Until(() => other.Socket != null && !net.Nav.IsLocked()));
+        Assert.True(Until(() => other.Joined && !net.Nav.IsLocked()));
         if (!Local.State.CurrentPlayer.IsLocalPlayer)
             Assert.Equal("OK", (string)other.Send(new EndTurnMove(0))["Result"]);
         Assert.True(Until(() => Local.State.CurrentPlayer.IsLocalPlayer));
@@ -245,7 +247,7 @@ public class OnlineTests : IDisposable
     public void RealTimeMatchIsPlayedToItsEndBetweenTwoPlayers()
     {
         var other = Match();
-
+        Assert.True(Until(() => other.Joined));
         for (int turn = 0; turn < 4; turn++)
         {
             if (Local.State.CurrentPlayer.IsLocalPlayer)
@@ -271,7 +273,8 @@ public class OnlineTests : IDisposable
         }
 
         // the other player gives up: the local player has won
-        Assert.True(Until(() => !Local.State.CurrentPlayer.IsLocalPlayer || board.Settle(5)));
+        if (Local.State.CurrentPlayer.IsLocalPlayer)
+            Assert.True(board.Settle());
         Assert.Equal("OK", (string)other.Send(new ConcedeMove(0), "Win2")["Result"]);
         Assert.True(Until(() => Local.State.GameEnded));
         Assert.True(board.IsMode("WinInputMode") || Until(() => board.IsMode("WinInputMode")));
@@ -299,5 +302,35 @@ public class OnlineTests : IDisposable
         Assert.True(Until(() => other.Payloads.Any(p => p.Contains("PlayAllMove")) || board.IsMode("WinInputMode")));
         Assert.True(net.Logged("[HTTPMoveSender] reconnecting 1"));
         Assert.False(board.IsMode("WinInputMode"));
+    }
+
+    [Fact]
+    public void LostConnectionGoesBackToStartWsGameAndReconnects()
+    {
+        var other = Match();
+        LocalTurn(other);
+        board.Board.PlayAll();
+        Assert.True(Until(() => other.Payloads.Any(p => p.Contains("PlayAllMove"))));
+        Assert.True(board.Settle());
+        var before = board;
+        int played = Local.State.Played.Count, turn = Local.State.Turn;
+
+        // the connection drops (the server goes away and comes back on its port)
+        net.Server.Stop();
+        net.Server.Start(net.Server.Port);
+        Assert.True(Until(() => before.Board == null && SceneManager.GetActiveScene().name == "battleboard" && board != before
+            && Local != null && Local.State.CurrentPlayer != null, 30));
+        Assert.True(board.Settle());
+        Assert.Equal(turn, Local.State.Turn);
+        Assert.Equal(played, Local.State.Played.Count);
+
+        // the game goes on: the other player, back too, sees the local end of turn
+        other.Join(other.Game);
+        Assert.True(Until(() => other.Joined));
+        board.Board.EndTurn();
+        Frame.Run(2);
+        if (board.YesNo.gameObject.activeSelf)
+            board.YesNo.YesButton.onClick.Invoke();
+        Assert.True(Until(() => other.Payloads.Any(p => p.Contains("EndTurnMove") && p.Contains("\\\"senderid\\\":1"))));
     }
 }
