@@ -138,6 +138,51 @@ public class OnlineTests : IDisposable
         Assert.True(board.Settle());
     }
 
+    // StartServerAsyncGame and the battle board of a turn-by-turn game, made when their scenes load.
+    void TurnByTurnScenes()
+    {
+        net.Scenes["StartServerAsyncGame"] = () =>
+        {
+            var root = Root("StartServerAsyncGame");
+            var screen = net.Screen<StartServerAsyncGame>(root);
+            screen.cancelButton = Button(root, "Cancel");
+            screen.statusText = Child<Text>(root, "Status");
+            screen.listMovesCall = net.Call<ServerWwwCall>(root, "games/moves");
+            root.SetActive(true);
+        };
+        net.Scenes["battleboard"] = () =>
+        {
+            board = BoardScene.Build(net.Nav);
+            var root = board.Board.transform.parent.gameObject;
+            var async = Child<AsyncBattleBoard>(root, "AsyncBattleBoard");
+            async.board = board.Board;
+            async.statusText = board.Ai.statusText;
+            async.waitForInputMode = board.Board.GetComponentsInChildren<QualeniaInputMode>(true).First(m => m.name == "RemoteWaitForInputMode");
+            async.sendMoveCall = net.Call<ServerWwwCall>(root, "games/move");
+            Child<AsyncMoveSender>(root, "MoveSender").battleboard = async;
+        };
+    }
+
+    // A turn-by-turn game of a challenge that the other player accepted: the challenger moves first.
+    int Challenge(string token, string opponent)
+    {
+        var other = net.Account(opponent);
+        var id = Post(net.Server.Url + "challenges/start", new { MmData = "", Opponent = opponent }, token)["ChallengeId"];
+        return (int)Post(net.Server.Url + "challenges/accept", new { ChallengeId = id }, other)["GameId"];
+    }
+
+    void OpenGame(int id, bool replay = false)
+    {
+        board = null;
+        var args = new Hashtable { { "GameId", id } };
+        if (replay) args["FullReplay"] = true;
+        if (net.Nav.ScreensInStack > 1)
+            net.Nav.PopAndPushScreen("StartServerAsyncGame", args);
+        else
+            net.Nav.PushScreen("StartServerAsyncGame", args);
+        Assert.True(Until(() => board != null && Local != null && Local.State.CurrentPlayer != null && !net.Nav.IsLocked(), 20));
+    }
+
     IGameController Local
     {
         get { return board.Board.gameController; }
@@ -332,5 +377,36 @@ public class OnlineTests : IDisposable
         if (board.YesNo.gameObject.activeSelf)
             board.YesNo.YesButton.onClick.Invoke();
         Assert.True(Until(() => other.Payloads.Any(p => p.Contains("EndTurnMove") && p.Contains("\\\"senderid\\\":1"))));
+    }
+
+    [Fact]
+    public void TurnByTurnGameMovesAreSeenByTheOpponentLater()
+    {
+        var token = net.Login("first");
+        TurnByTurnScenes();
+        var id = Challenge(token, "second");
+        net.MainScene();
+        OpenGame(id);
+        Assert.True(board.Settle());
+        Assert.True(Local.State.CurrentPlayer.IsLocalPlayer);
+        board.Board.PlayAll();
+        Assert.True(board.Settle());
+        int played = Local.State.Played.Count;
+        board.Board.EndTurn();
+        Frame.Run(2);
+        if (board.YesNo.gameObject.activeSelf)
+            board.YesNo.YesButton.onClick.Invoke();
+        var moves = (JArray)null;
+        Assert.True(Until(() => (moves = (JArray)Post(net.Server.Url + "games/moves", new { GameId = id }, token)["Moves"]).Any(m => ((string)m).Contains("EndTurnMove"))));
+        Assert.Contains(moves, m => ((string)m).Contains("PlayAllMove"));
+        Assert.True(played > 0);
+
+        // the opponent opens the same game later: it replays the first player's moves, and it is their turn
+        LoginInfo.Instance.RecordLogout();
+        LoginInfo.Instance.RecordLogin("second", (string)Post(net.Server.Url + "login", new { UserName = "second", Password = "pw" })["Token"]);
+        OpenGame(id);
+        Assert.True(board.Settle());
+        Assert.True(Local.State.CurrentPlayer.IsLocalPlayer);
+        Assert.Equal(played, Local.State.RemotePlayer.Discard.Count);
     }
 }
