@@ -409,4 +409,42 @@ public class OnlineTests : IDisposable
         Assert.True(Local.State.CurrentPlayer.IsLocalPlayer);
         Assert.Equal(played, Local.State.RemotePlayer.Discard.Count);
     }
+
+    [Fact]
+    public void FinishedGameIsReplayedInFull()
+    {
+        var token = net.Login("first");
+        TurnByTurnScenes();
+        var id = Challenge(token, "second");
+        net.MainScene();
+        OpenGame(id);
+        Assert.True(board.Settle());
+        board.Board.PlayAll();
+        Assert.True(board.Settle());
+        board.Board.Concede();
+        Frame.Run(2);
+        board.YesNo.YesButton.onClick.Invoke();
+        JObject listed = null;
+        Assert.True(Until(() => (string)(listed = (JObject)Post(net.Server.Url + "games/moves", new { GameId = id }, token)["Game"])["EndReason"] != "InProgress"));
+
+        ReplayScreen replay = null;
+        net.Scenes["ReplayScreen"] = () =>
+        {
+            var root = Root("ReplayScreen");
+            replay = net.Screen<ReplayScreen>(root);
+            replay.playerAvatar = Child<RawImage>(root, "PlayerAvatar");
+            replay.opponentAvatar = Child<RawImage>(root, "OpponentAvatar");
+            replay.playerName = Child<Text>(root, "PlayerName");
+            replay.opponentName = Child<Text>(root, "OpponentName");
+            replay.rematchButton = new GameObject("Rematch");
+            root.SetActive(true);
+        };
+        board = null;
+        net.Nav.PopAndPushScreen("ReplayScreen", new Hashtable { { "netgame", new NetworkGame(listed.ToObject<ListGameItem>()) } });
+        Assert.True(Until(() => replay != null && replay.opponentName.text == "second" && !net.Nav.IsLocked()));
+        Assert.True(replay.rematchButton.activeSelf);
+        replay.ReplayGame(true);
+        Assert.True(Until(() => board != null && Local != null && Local.State.GameEnded, 20));
+        Assert.Equal("second", Local.State.GameWinner.Name);
+    }
 }
