@@ -28,6 +28,7 @@ public class Net : IDisposable
         Server.Start();
         ServerWwwCall.ServerUrl = Server.Url;
         Application.logMessageReceived += (text, trace, type) => { lock (Log) Log.Add(text); };
+        com.belvaro.QualeniaLogger.LogEntryAdded += (text, trace, type) => { lock (Log) Log.Add(text); };
         Nav = Ser(new UiNavManager());
         Nav.fadeInTime = Nav.fadeOutTime = 0.05f;
         var login = new GameObject("LoginInfo");

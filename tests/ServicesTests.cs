@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using com.belvaro;
+using qualenia.cardsystem;
+using qualenia.uxml;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Purchasing;
@@ -78,5 +81,190 @@ public class ServicesTests : IDisposable
         Assert.False(online.locker.activeSelf);
         online.OnPointerClick(new PointerEventData(EventSystem.current));
         Assert.Equal(1, played);
+    }
+
+    [Fact]
+    public void AdsAreFetchedFilteredRotatedAndClicked()
+    {
+        net.MainScene();
+        var root = Root("Ads");
+        var menu = Child<MainSceneUI>(new GameObject("Menu"), "MainSceneUI");
+        menu.gameObject.SetActive(false);
+        menu.navManager = net.Nav;
+        var image = Child<QualeniaImageAd>(root, "ImageAd");
+        image.adButton = Child<Image>(image.gameObject, "Button");
+        var ads = Child<QualeniaAdScript>(root, "AdScript");
+        ads.AdUrl = net.Server.Url + "ads/list";
+        ads.noAdTime = 0.1f;
+        ads.defaultShowAdTime = 0.2f;
+        ads.FilterAd.AddListener(menu.FilterAd);
+        ads.HandleCustomAdClick.AddListener(menu.HandleCustomAd);
+        ads.HandleShowAd.AddListener(image.ShowAd);
+        ads.HandleHideAd.AddListener(a => image.HideAd());
+        var manager = Child<AdvertisementsManager>(root, "Advertisements");
+        manager.configUrl = net.Server.Url + "ads/data.xml";
+        manager.fader = Child<FadeInOutAlpha>(manager.gameObject, "Fader");
+        manager.fader.target = Add<CanvasGroup>(manager.fader.gameObject);
+        manager.adImage = Child<RawImage>(manager.gameObject, "Image");
+        root.SetActive(true);
+
+        // both ads come round, each with its image
+        var shown = new HashSet<string>();
+        Assert.True(Until(() => ads.ActiveAd != null && image.adButton.sprite != null && shown.Add(ads.ActiveAd.url) && shown.Count == 2));
+        Assert.True(Until(() => manager.adImage.texture != null));
+        manager.OpenUrl();
+        Assert.Contains(Frame.LastOpenedUrl, new[] { "#fullversion", net.Server.Url + "uxml/board" });
+
+        // a click on an ad opens its page; on the full version ad, the purchase screen
+        Assert.True(Until(() => ads.ActiveAd.url != "#fullversion"));
+        ads.OnAdClick();
+        Assert.Equal(net.Server.Url + "uxml/board", Frame.LastOpenedUrl);
+        Assert.True(Until(() => ads.ActiveAd.url == "#fullversion"));
+        ads.OnAdClick();
+        Assert.True(Until(() => SceneManager.GetActiveScene().name == "PurchaseScreen"));
+    }
+
+    [Fact]
+    public void AdForTheFullVersionIsHiddenOnceBought()
+    {
+        net.Login("owner");
+        new PurchaseRepository().SetPurchased(true);
+        var menu = Child<MainSceneUI>(new GameObject("Menu"), "MainSceneUI");
+        menu.gameObject.SetActive(false);
+        var root = Root("Ads");
+        var ads = Child<QualeniaAdScript>(root, "AdScript");
+        ads.AdUrl = net.Server.Url + "ads/list";
+        ads.FilterAd.AddListener(menu.FilterAd);
+        root.SetActive(true);
+        Assert.True(Until(() => ads.ActiveAd != null));
+        Until(() => ads.ActiveAd.url == "#fullversion", 2);
+        Assert.Equal(net.Server.Url + "uxml/board", ads.ActiveAd.url);
+    }
+
+    [Fact]
+    public void TelemetryIsPostedToTheServer()
+    {
+        var prefab = new GameObject("TelemetrySaverPrefab");
+        var saver = Add<TelemetrySaver>(prefab);
+        saver.wwwEventSaveCall = net.WwwCall("telemetry/event");
+        saver.wwwTraceSaveCall = net.WwwCall("telemetry/trace");
+        Resources.Register("TelemetrySaverPrefab", prefab);
+        TelemetrySaver.SaveTraceOnServer("it broke", "stack", "ServicesTests");
+        TelemetrySaver.SaveEventOnServer(new Dictionary<string, object> { { "name", "opened" }, { "properties", new Dictionary<string, object>() } });
+        TelemetrySaver.SaveException(new InvalidOperationException("bad"), "ServicesTests");
+        Assert.True(Until(() => net.Server.Telemetry.Count == 3));
+        Assert.Contains(net.Server.Telemetry, t => t.Key == "/telemetry/trace" && t.Value.Contains("M:it broke | ST:stack") && t.Value.Contains("appversion"));
+        Assert.Contains(net.Server.Telemetry, t => t.Key == "/telemetry/event" && t.Value.Contains("opened"));
+
+        // the Telemetry component fetches its key, then submits its events with it
+        var go = Root("Telemetry");
+        Add<Telemetry>(go).ServerUrl = net.Server.Url + "telemetry/token";
+        go.SetActive(true);
+        Assert.True(Until(() => PlayerPrefs.GetString("telemetry.auth") != ""));
+        Telemetry.Instance.Submit("start", "level", 3, "speed", 1.5f);
+        Assert.True(Until(() => net.Server.Telemetry.Count == 4));
+        Assert.Equal("/telemetry/send", net.Server.Telemetry[3].Key);
+        Assert.Contains("\"level\":\"3\"", net.Server.Telemetry[3].Value);
+    }
+
+    [Fact]
+    public void BugReportIsSentWithTheLogAndRefusedWithoutADescription()
+    {
+        var prefab = new GameObject("BugReporter");
+        var reporter = Add<BugReporter>(prefab);
+        reporter.canvasGroup = Add<CanvasGroup>(prefab);
+        reporter.sendingPanel = Child<BugReporterSendingPanel>(prefab, "Sending");
+        reporter.sendingPanel.loadingObject = new GameObject("Loading");
+        reporter.sendingPanel.resultText = Child<Text>(reporter.sendingPanel.gameObject, "Result");
+        reporter.reporterInput = Child<InputField>(prefab, "Reporter");
+        reporter.issueDescriptionInput = Child<InputField>(prefab, "Description");
+        reporter.stepsToReproduceInput = Child<InputField>(prefab, "Steps");
+        reporter.systemInfoToggle = Child<Toggle>(prefab, "SystemInfo");
+        reporter.screenshotToggle = Child<Toggle>(prefab, "Screenshot");
+        reporter.systemInfoToggle.isOn = true;
+        reporter.screenshotToggle.isOn = false;
+        reporter.wwwCall = net.WwwCall("bugs");
+        prefab.SetActive(false);
+        var console = Add<qualenia.cardsystem.Console>(new GameObject("Console"));
+        console.canvasRoot = new GameObject("Canvas");
+        console.text = Child<Text>(console.canvasRoot, "Text");
+        console.input = Child<InputField>(console.canvasRoot, "Input");
+        console.scrollRect = Child<ScrollRect>(console.canvasRoot, "Scroll");
+        console.bugReporterPrefab = prefab;
+        Debug.isDebugBuild = true;
+        Frame.Run(2);
+        Debug.Log("the card flew off the table");
+        prefab.SetActive(true);
+        console.ShowBugReporter();
+        var report = UnityEngine.Object.FindObjectsOfType<BugReporter>().First(b => b.gameObject != prefab);
+        prefab.SetActive(false);
+        report.reporterInput.text = "tester";
+
+        report.SendClick();
+        Assert.True(Until(() => report.sendingPanel.resultText.text != ""));
+        Assert.Equal("Error: Please describe the issue", report.sendingPanel.resultText.text);
+        Assert.Empty(net.Server.BugReports);
+
+        report.issueDescriptionInput.text = "A card flew away";
+        report.SendClick();
+        Assert.True(Until(() => report.sendingPanel.resultText.text.StartsWith("Bug ID")));
+        Assert.Equal("Bug ID is \"BUG-1\"", report.sendingPanel.resultText.text);
+        var sent = net.Server.BugReports.Single();
+        Assert.Equal("tester", (string)sent["bugsender"]);
+        Assert.Contains("the card flew off the table", (string)sent["log"]);
+        Assert.NotNull(sent["systeminfo"]);
+    }
+
+    [Fact]
+    public void UxmlPageIsFetchedBuiltAndItsActionsWork()
+    {
+        net.MainScene();
+        UxmlBrowser browser = null;
+        net.Scenes["Board"] = () =>
+        {
+            var root = Root("Board");
+            net.Screen<UiScreen>(root);
+            var context = Child<UxmlContext>(root, "Context");
+            Child<RectTransform>(context.gameObject, "page");
+            Child<Text>(context.gameObject, "text");
+            var input = Child<InputField>(context.gameObject, "input");
+            input.placeholder = Child<Text>(input.gameObject, "Placeholder");
+            Child<Text>(Button(context.gameObject, "button").gameObject, "Text");
+            context.gameObject.SetActive(false);
+            browser = Child<UxmlBrowser>(root, "Browser");
+            browser._context = context;
+            browser._target = new GameObject("Target");
+            browser._target.transform.SetParent(root.transform);
+            browser._statusText = Child<Text>(root, "Status");
+            browser._statusObject = browser._statusText.gameObject;
+            browser.CallSettings = new WwwCallSettings { ServerUrl = net.Server.Url };
+            browser._startUrl = "uxml/board";
+            context.gameObject.SetActive(true);
+            root.SetActive(true);
+        };
+        net.Nav.PushScreen("Board");
+        Func<string[]> texts = () => browser._target.GetComponentsInChildren<Text>().Select(t => t.text).ToArray();
+        Func<string, Button> button = label => browser._target.GetComponentsInChildren<Button>().First(b => b.GetComponentInChildren<Text>().text == label);
+        Assert.True(Until(() => browser != null && texts().Contains("0 messages")));
+
+        // post: sends the form; go: loads the page again
+        browser._target.GetComponentInChildren<InputField>().text = "hello board";
+        button("Post").onClick.Invoke();
+        Assert.True(Until(() => texts().Contains("1 messages") && texts().Contains("hello board")));
+        button("Refresh").onClick.Invoke();
+        Assert.True(Until(() => texts().Contains("1 messages")));
+
+        // an inline page: log: and url: in one click
+        browser.LoadText("<page><button text=\"Both\" onclick=\"log:uxml says hi|url:" + net.Server.Url + "x\"/></page>");
+        Assert.True(Until(() => texts().Contains("Both")));
+        button("Both").onClick.Invoke();
+        Assert.Equal(net.Server.Url + "x", Frame.LastOpenedUrl);
+        Assert.True(Until(() => net.Logged("uxml says hi")));
+
+        // popscreen goes back
+        browser.LoadText("<page><button text=\"Back\" onclick=\"popscreen\"/></page>");
+        Assert.True(Until(() => texts().Contains("Back")));
+        button("Back").onClick.Invoke();
+        Assert.True(Until(() => SceneManager.GetActiveScene().name == "MainScene"));
     }
 }
