@@ -267,4 +267,26 @@ public class ServicesTests : IDisposable
         button("Back").onClick.Invoke();
         Assert.True(Until(() => SceneManager.GetActiveScene().name == "MainScene"));
     }
+
+    [Fact]
+    public void SteamLoginStopsWhereSteamIsNotRunning()
+    {
+        Assert.False(SteamInterface.IsSteamBuild);
+        net.MainScene();
+        SteamLoginScript login = null;
+        net.Scenes["SteamLogin"] = () =>
+        {
+            var root = Root("SteamLogin");
+            login = net.Screen<SteamLoginScript>(root);
+            login.statusText = Child<Text>(root, "Status");
+            login.cancelButton = new GameObject("Cancel");
+            login.cancelButton.SetActive(false);
+            login.loginWwwCall = net.Call<ServerWwwCall>(root, "login");
+            root.SetActive(true);
+        };
+        net.Nav.PushScreen("SteamLogin");
+        Assert.True(Until(() => login != null && login.cancelButton.activeSelf));
+        Assert.Equal("Error: Steam not initialized", login.statusText.text);
+        Assert.False(LoginInfo.Instance.IsLoggedIn);
+    }
 }
