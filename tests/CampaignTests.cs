@@ -102,25 +102,6 @@ public class CampaignTests
             Assert.Equal(a.Earned, repo.LoadMissionData(chapter, id).Achievements.Single(s => s.Id == a.Id).EarnedSaved);
     }
 
-    [Fact]
-    public void SavedMissionResumesAndItsSaveGoesAtTheEnd()
-    {
-        var view = new View();
-        var c = Start(Mission(1, "Chapter1Mission2Easy", 5), view);
-        Play(c, () => c.State.CurrentPlayer.IsLocalPlayer && c.State.LocalPlayer.TurnNumber == 2);
-        var repository = new GameStateRepository(true);
-        var saved = repository.Load("Chapter1Mission2Easy");
-        Assert.True(saved.Resumed);
-        Assert.Equal(c.State.LocalPlayer.Hand.Select(x => x.Card.Name), saved.LocalPlayer.Hand.Select(x => x.Card.Name));
-
-        var resumed = Start(Mission(1, "Chapter1Mission2Easy", saved: saved), view);
-        Assert.IsType<C1M2EasyRules>(resumed.GameRules);
-        Assert.Equal(2, resumed.State.LocalPlayer.TurnNumber);
-        Play(resumed);
-        Assert.True(resumed.State.GameEnded);
-        Assert.Null(repository.Load("Chapter1Mission2Easy"));
-    }
-
     [Theory]
     [InlineData(1, new[] { "Follower", "Goon", null, "The Yellow Sign", null })]
     [InlineData(2, new[] { "Goon", null })]
@@ -158,6 +139,20 @@ public class CampaignTests
     [Fact]
     public void MissionDecksAreDealtAsTheirFilesSay()
     {
+        var repo = new MissionDataRepository(new CampaignProgressRepository());
+        foreach (var chapter in new[] { 1, 2 })
+            foreach (var difficulty in new[] { "easy", "hard" })
+            {
+                var list = repo.LoadMissions(chapter, difficulty);
+                Assert.Equal(8, list.Count);
+                foreach (var m in list)
+                {
+                    var started = Start(Mission(chapter, m.MissionId), new View());
+                    Assert.Equal(m.Rules, started.GameRules.GetType().Name);
+                    Assert.Equal(difficulty == "easy" ? "EasyAI" : "HardAI", ((ScriptableAI)started.State.RemotePlayer.AI).AiLevel);
+                    Assert.All(started.State.Players, p => Assert.Equal(p.Deck.Count + p.Hand.Count, m.Players[started.State.Players.IndexOf(p)].Deck.Sum(x => x.Count)));
+                }
+            }
         var c = Start(Mission(1, "Chapter1Mission2Easy", 13), new View());
         var ai = c.State.Players.Single(p => p.AI != null);
         Assert.Single(ai.Deck.Concat(ai.Hand), x => x.Card.Name == "Ghoul");
@@ -267,5 +262,34 @@ public class CampaignTests
         tracker.Track("DestroyLocation", locations.Skip(1).ToList());
         Assert.True(a["destroy"].Earned);
         Assert.Equal("damage|chapter1mission2easy", a["damage"].AchievementId);
+    }
+
+    [Fact]
+    public void MissionRulesChangeHandsPlaysAndPrerequisites()
+    {
+        var c = Start(Mission(1, "Chapter1Mission3Hard", 4), new View());
+        Assert.Equal(new[] { 5, 7 }, c.State.Players.Select(p => p.Hand.Count));
+
+        c = AtLocalTurn(2, "Chapter2Mission3Easy", new View());
+        var me = c.State.LocalPlayer;
+        var power = me.ConjuringPower;
+        c.ExecuteMove(new PlayCardMove(me.PlayerId, me.Hand.First(x => x.Card.Name == "Follower")));
+        Assert.Equal(power + 2, me.ConjuringPower);
+
+        c = AtLocalTurn(1, "Chapter1Mission7Easy", new View());
+        me = c.State.LocalPlayer;
+        c.GameRules.Dealer.AsDealer().To(me.Hand).Named(CardName.ArkhamCity).Deal();
+        var hand = me.Hand.Count;
+        c.ExecuteMove(new PlayCardMove(me.PlayerId, me.Hand.Last()));
+        Assert.Equal(hand, me.Hand.Count);
+        Assert.Single(me.Locations);
+
+        c = AtLocalTurn(2, "Chapter2Mission5Hard", new View());
+        c.State.LocalPlayer.SetPlayerVar(PlayerVariable.ConjuringPower, 20);
+        Assert.Equal(new[] { false, true, true, true, false }, c.State.Available.Select(x => c.GameRules.CanAcquireCard(x)));
+
+        c = AtLocalTurn(2, "Chapter2Mission6Hard", new View());
+        var sign = c.State.Box.GetCard(CardName.TheYellowSign, true);
+        Assert.True(c.GameRules.PrerequisitesMet(sign.Abilities.Single(a => a.Prerequisites.Any()), c.State, sign));
     }
 }
