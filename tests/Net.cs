@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
-using System.Reflection;
 using System.Text;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -29,7 +28,7 @@ public class Net : IDisposable
         ServerWwwCall.ServerUrl = Server.Url;
         Application.logMessageReceived += (text, trace, type) => { lock (Log) Log.Add(text); };
         com.belvaro.QualeniaLogger.LogEntryAdded += (text, trace, type) => { lock (Log) Log.Add(text); };
-        Nav = Ser(new UiNavManager());
+        Nav = new UiNavManager { StandaloneLevels = new string[0], globals = new GameObject[0], psGlobals = new PlatformSpecificInst[0] };
         Nav.fadeInTime = Nav.fadeOutTime = 0.05f;
         var login = new GameObject("LoginInfo");
         Add<LoginInfo>(login);
@@ -48,31 +47,9 @@ public class Net : IDisposable
         Server.Stop();
     }
 
-    // The editor's serialised defaults: events and [Serializable] classes made, strings "", arrays empty.
-    public static T Ser<T>(T o) where T : class
-    {
-        for (var t = o.GetType(); t != null && t.Assembly != typeof(UnityEngine.Object).Assembly; t = t.BaseType)
-        {
-            foreach (var f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
-            {
-                if (f.IsNotSerialized || f.IsInitOnly || f.GetValue(o) != null || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null))
-                    continue;
-                var ft = f.FieldType;
-                if (ft == typeof(string))
-                    f.SetValue(o, "");
-                else if (ft.IsArray)
-                    f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
-                else if (ft.IsClass && !ft.IsAbstract && ft.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
-                    f.SetValue(o, Ser(Activator.CreateInstance(ft)));
-            }
-        }
-        return o;
-    }
-
     public static T Add<T>(GameObject go) where T : Component
     {
-        var c = go.AddComponent<T>();
-        return c is MonoBehaviour ? Ser(c) : c;
+        return go.AddComponent<T>();
     }
 
     public static T Child<T>(GameObject parent, string name) where T : Component
@@ -130,7 +107,7 @@ public class Net : IDisposable
     {
         var settings = new WwwCallSettings();
         settings.ServerUrl = Server.Url;
-        return Ser(new WwwCall { settings = settings, endpoint = endpoint, timeout = 10 });
+        return new WwwCall { settings = settings, endpoint = endpoint, timeout = 10 };
     }
 
     // The wait screen of a JSON call, made when its scene loads.

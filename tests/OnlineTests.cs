@@ -84,7 +84,7 @@ public class OnlineTests : IDisposable
             wsScreen.warningPopup = new GameObject("Warning");
             wsScreen.actIndicator = new GameObject("Act");
             var matcher = net.Call<ServerWwwCall>(root, "match").gameObject.AddComponent<HTTPMatcherConnect>();
-            Ser(matcher).serverCall = matcher.GetComponent<ServerWwwCall>();
+            matcher.serverCall = matcher.GetComponent<ServerWwwCall>();
             matcher.sendingTimeout = 10;
             matcher.sendingDelta = 0.2f;
             matcher.onGameCreated.AddListener(wsScreen.GameRecieved);
