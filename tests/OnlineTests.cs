@@ -36,11 +36,12 @@ public class OnlineTests : IDisposable
         public string Token;
         public readonly List<string> Payloads = new List<string>();
         public WebSocketUnity Socket;
+        public bool Joined;
 
         public void Join(JObject game)
         {
             Game = game;
-            Token = (string)game["MoveToken"];
+            Joined = false;
             Socket = Add<WebSocketUnity>(new GameObject("Opponent"));
             UnityEngine.Object.DontDestroyOnLoad(Socket.gameObject);
             Socket.onOpenEvent += (o, e) => Socket.Send("{\"game\":\"" + Game["Id"] + "\",\"start_seq\":0}");
@@ -48,7 +49,8 @@ public class OnlineTests : IDisposable
             {
                 var m = JObject.Parse(((qualenia.websockets.MessageEventArgs)e).Data);
                 Token = (string)m["token"];
-                if (m["payload"] != null) lock (Payloads) Payloads.Add((string)m["payload"]);
+                Joined = true;
+                if (m["payload"] != null) Payloads.Add((string)m["payload"]);
             };
             Socket.Connect((string)Game["WsUrl"], true);
         }
@@ -82,7 +84,7 @@ public class OnlineTests : IDisposable
             wsScreen.warningPopup = new GameObject("Warning");
             wsScreen.actIndicator = new GameObject("Act");
             var matcher = net.Call<ServerWwwCall>(root, "match").gameObject.AddComponent<HTTPMatcherConnect>();
-            Ser(matcher).serverCall = matcher.GetComponent<ServerWwwCall>();
+            matcher.serverCall = matcher.GetComponent<ServerWwwCall>();
             matcher.sendingTimeout = 10;
             matcher.sendingDelta = 0.2f;
             matcher.onGameCreated.AddListener(wsScreen.GameRecieved);
@@ -129,11 +131,56 @@ public class OnlineTests : IDisposable
 
     void LocalTurn(Opponent other)
     {
-        Assert.True(Until(() => other.Socket != null && !net.Nav.IsLocked()));
+        Assert.True(Until(() => other.Joined && !net.Nav.IsLocked()));
         if (!Local.State.CurrentPlayer.IsLocalPlayer)
             Assert.Equal("OK", (string)other.Send(new EndTurnMove(0))["Result"]);
         Assert.True(Until(() => Local.State.CurrentPlayer.IsLocalPlayer));
         Assert.True(board.Settle());
+    }
+
+    // StartServerAsyncGame and the battle board of a turn-by-turn game, made when their scenes load.
+    void TurnByTurnScenes()
+    {
+        net.Scenes["StartServerAsyncGame"] = () =>
+        {
+            var root = Root("StartServerAsyncGame");
+            var screen = net.Screen<StartServerAsyncGame>(root);
+            screen.cancelButton = Button(root, "Cancel");
+            screen.statusText = Child<Text>(root, "Status");
+            screen.listMovesCall = net.Call<ServerWwwCall>(root, "games/moves");
+            root.SetActive(true);
+        };
+        net.Scenes["battleboard"] = () =>
+        {
+            board = BoardScene.Build(net.Nav);
+            var root = board.Board.transform.parent.gameObject;
+            var async = Child<AsyncBattleBoard>(root, "AsyncBattleBoard");
+            async.board = board.Board;
+            async.statusText = board.Ai.statusText;
+            async.waitForInputMode = board.Board.GetComponentsInChildren<QualeniaInputMode>(true).First(m => m.name == "RemoteWaitForInputMode");
+            async.sendMoveCall = net.Call<ServerWwwCall>(root, "games/move");
+            Child<AsyncMoveSender>(root, "MoveSender").battleboard = async;
+        };
+    }
+
+    // A turn-by-turn game of a challenge that the other player accepted: the challenger moves first.
+    int Challenge(string token, string opponent)
+    {
+        var other = net.Account(opponent);
+        var id = Post(net.Server.Url + "challenges/start", new { MmData = "", Opponent = opponent }, token)["ChallengeId"];
+        return (int)Post(net.Server.Url + "challenges/accept", new { ChallengeId = id }, other)["GameId"];
+    }
+
+    void OpenGame(int id, bool replay = false)
+    {
+        board = null;
+        var args = new Hashtable { { "GameId", id } };
+        if (replay) args["FullReplay"] = true;
+        if (net.Nav.ScreensInStack > 1)
+            net.Nav.PopAndPushScreen("StartServerAsyncGame", args);
+        else
+            net.Nav.PushScreen("StartServerAsyncGame", args);
+        Assert.True(Until(() => board != null && Local != null && Local.State.CurrentPlayer != null && !net.Nav.IsLocked(), 20));
     }
 
     IGameController Local
@@ -245,7 +292,7 @@ public class OnlineTests : IDisposable
     public void RealTimeMatchIsPlayedToItsEndBetweenTwoPlayers()
     {
         var other = Match();
-
+        Assert.True(Until(() => other.Joined));
         for (int turn = 0; turn < 4; turn++)
         {
             if (Local.State.CurrentPlayer.IsLocalPlayer)
@@ -271,7 +318,8 @@ public class OnlineTests : IDisposable
         }
 
         // the other player gives up: the local player has won
-        Assert.True(Until(() => !Local.State.CurrentPlayer.IsLocalPlayer || board.Settle(5)));
+        if (Local.State.CurrentPlayer.IsLocalPlayer)
+            Assert.True(board.Settle());
         Assert.Equal("OK", (string)other.Send(new ConcedeMove(0), "Win2")["Result"]);
         Assert.True(Until(() => Local.State.GameEnded));
         Assert.True(board.IsMode("WinInputMode") || Until(() => board.IsMode("WinInputMode")));
@@ -299,5 +347,104 @@ public class OnlineTests : IDisposable
         Assert.True(Until(() => other.Payloads.Any(p => p.Contains("PlayAllMove")) || board.IsMode("WinInputMode")));
         Assert.True(net.Logged("[HTTPMoveSender] reconnecting 1"));
         Assert.False(board.IsMode("WinInputMode"));
+    }
+
+    [Fact]
+    public void LostConnectionGoesBackToStartWsGameAndReconnects()
+    {
+        var other = Match();
+        LocalTurn(other);
+        board.Board.PlayAll();
+        Assert.True(Until(() => other.Payloads.Any(p => p.Contains("PlayAllMove"))));
+        Assert.True(board.Settle());
+        var before = board;
+        int played = Local.State.Played.Count, turn = Local.State.Turn;
+
+        // the connection drops (the server goes away and comes back on its port)
+        net.Server.Stop();
+        net.Server.Start(net.Server.Port);
+        Assert.True(Until(() => before.Board == null && SceneManager.GetActiveScene().name == "battleboard" && board != before
+            && Local != null && Local.State.CurrentPlayer != null, 30));
+        Assert.True(board.Settle());
+        Assert.Equal(turn, Local.State.Turn);
+        Assert.Equal(played, Local.State.Played.Count);
+
+        // the game goes on: the other player, back too, sees the local end of turn
+        other.Join(other.Game);
+        Assert.True(Until(() => other.Joined));
+        board.Board.EndTurn();
+        Frame.Run(2);
+        if (board.YesNo.gameObject.activeSelf)
+            board.YesNo.YesButton.onClick.Invoke();
+        Assert.True(Until(() => other.Payloads.Any(p => p.Contains("EndTurnMove") && p.Contains("\\\"senderid\\\":1"))));
+    }
+
+    [Fact]
+    public void TurnByTurnGameMovesAreSeenByTheOpponentLater()
+    {
+        var token = net.Login("first");
+        TurnByTurnScenes();
+        var id = Challenge(token, "second");
+        net.MainScene();
+        OpenGame(id);
+        Assert.True(board.Settle());
+        Assert.True(Local.State.CurrentPlayer.IsLocalPlayer);
+        board.Board.PlayAll();
+        Assert.True(board.Settle());
+        int played = Local.State.Played.Count;
+        board.Board.EndTurn();
+        Frame.Run(2);
+        if (board.YesNo.gameObject.activeSelf)
+            board.YesNo.YesButton.onClick.Invoke();
+        var moves = (JArray)null;
+        Assert.True(Until(() => (moves = (JArray)Post(net.Server.Url + "games/moves", new { GameId = id }, token)["Moves"]).Any(m => ((string)m).Contains("EndTurnMove"))));
+        Assert.Contains(moves, m => ((string)m).Contains("PlayAllMove"));
+        Assert.True(played > 0);
+
+        // the opponent opens the same game later: it replays the first player's moves, and it is their turn
+        LoginInfo.Instance.RecordLogout();
+        LoginInfo.Instance.RecordLogin("second", (string)Post(net.Server.Url + "login", new { UserName = "second", Password = "pw" })["Token"]);
+        OpenGame(id);
+        Assert.True(board.Settle());
+        Assert.True(Local.State.CurrentPlayer.IsLocalPlayer);
+        Assert.Equal(played, Local.State.RemotePlayer.Discard.Count);
+    }
+
+    [Fact]
+    public void FinishedGameIsReplayedInFull()
+    {
+        var token = net.Login("first");
+        TurnByTurnScenes();
+        var id = Challenge(token, "second");
+        net.MainScene();
+        OpenGame(id);
+        Assert.True(board.Settle());
+        board.Board.PlayAll();
+        Assert.True(board.Settle());
+        board.Board.Concede();
+        Frame.Run(2);
+        board.YesNo.YesButton.onClick.Invoke();
+        JObject listed = null;
+        Assert.True(Until(() => (string)(listed = (JObject)Post(net.Server.Url + "games/moves", new { GameId = id }, token)["Game"])["EndReason"] != "InProgress"));
+
+        ReplayScreen replay = null;
+        net.Scenes["ReplayScreen"] = () =>
+        {
+            var root = Root("ReplayScreen");
+            replay = net.Screen<ReplayScreen>(root);
+            replay.playerAvatar = Child<RawImage>(root, "PlayerAvatar");
+            replay.opponentAvatar = Child<RawImage>(root, "OpponentAvatar");
+            replay.playerName = Child<Text>(root, "PlayerName");
+            replay.opponentName = Child<Text>(root, "OpponentName");
+            replay.rematchButton = new GameObject("Rematch");
+            root.SetActive(true);
+        };
+        board = null;
+        net.Nav.PopAndPushScreen("ReplayScreen", new Hashtable { { "netgame", new NetworkGame(listed.ToObject<ListGameItem>()) } });
+        Assert.True(Until(() => replay != null && replay.opponentName.text == "second" && !net.Nav.IsLocked()));
+        Assert.True(replay.rematchButton.activeSelf);
+        replay.ReplayGame(true);
+        Assert.True(Until(() => board != null && Local != null && Local.State.GameEnded, 20));
+        Assert.Equal("second", Local.State.GameWinner.Name);
     }
 }
