@@ -156,13 +156,14 @@ public class ServicesExtraTests : IDisposable
             var context = Child<UxmlContext>(root, "Context");
             Child<VerticalLayoutGroup>(context.gameObject, "page");
             Child<Text>(context.gameObject, "text");
+            Child<Image>(context.gameObject, "image");
             Button(context.gameObject, "button");
             b = Child<UxmlBrowser>(root, "Browser");
             b._context = context;
             b._target = Child<RectTransform>(root, "Target").gameObject;
             b._statusText = Child<Text>(root, "Status");
             b._statusObject = b._statusText.gameObject;
-            b._startContent = "<page><text text=\"Hello\" fontsize=\"20\"/><button text=\"Own\" onclick=\"own\"/>"
+            b._startContent = "<page><text text=\"Hello\" fontsize=\"20\"/><image name=\"Pic\" image=\"" + net.Server.Url + "ads/0.png\"/><button text=\"Own\" onclick=\"own\"/>"
                 + "<button text=\"Again\" onclick=\"postempty:" + net.Server.Url + "uxml/board\"/>"
                 + "<button text=\"Missing\" onclick=\"go:" + net.Server.Url + "uxml/none\"/>"
                 + "<button text=\"Away\" onclick=\"popandpush:PurchaseScreen\"/></page>";
@@ -172,6 +173,7 @@ public class ServicesExtraTests : IDisposable
         Assert.True(Until(() => b != null && Texts(b).Length > 0 && !net.Nav.IsLocked()));
         Assert.Equal(new[] { "Hello", "Own", "Again", "Missing", "Away" }, Texts(b));
         Assert.Equal(20, b._target.GetComponentInChildren<Text>().fontSize);
+        Assert.NotNull(b._target.GetComponentsInChildren<Image>().Single(i => i.name == "Pic").sprite);
         string own = null;
         b.ClickHandler = s => own = s;
         Click(b, "Own");
