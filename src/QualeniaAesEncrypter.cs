@@ -92,7 +92,7 @@ public class QualeniaAesEncrypter : QualeniaEncrypter
                 var headerstr = System.Text.Encoding.ASCII.GetString(header);
                 var len = Int32.Parse(headerstr, System.Globalization.NumberStyles.HexNumber);
                 var tmp = new byte[len];
-                cryptreader.ReadExactly(tmp, 0, len);
+                cryptreader.Read(tmp, 0, len);
                 return tmp;
             }
         }

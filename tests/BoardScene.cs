@@ -72,8 +72,7 @@ public sealed class BoardScene
 
     public static T Add<T>(GameObject go) where T : Component
     {
-        var c = go.AddComponent<T>();
-        return c is MonoBehaviour ? Serialized(c) : c;
+        return go.AddComponent<T>();
     }
 
     public static T Child<T>(GameObject parent, string name) where T : Component

@@ -51,15 +51,12 @@ namespace UnityEngine.EventSystems
     {
         protected readonly EventSystem m_EventSystem;
         public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
-        public GameObject selectedObject { get; set; }
     }
 
     public struct RaycastResult
     {
         public GameObject gameObject { get; set; }
         public float distance;
-        public Vector3 worldPosition;
-        public Vector2 screenPosition;
     }
 
     public class PointerEventData : BaseEventData
@@ -78,6 +75,5 @@ namespace UnityEngine.EventSystems
         public Vector2 pressPosition { get; set; }
         public bool dragging { get; set; }
         public InputButton button { get; set; }
-        public int clickCount { get; set; }
     }
 }

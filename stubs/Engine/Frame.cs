@@ -16,7 +16,6 @@ namespace UnityEngine
         // Game time: advances by Frame.TimeStep each frame, so runs repeat.
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; } = Frame.TimeStep;
-        public static int frameCount { get { return Frame.count; } }
 
         // Wall-clock seconds (the time a reply from a server takes is real).
         public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }

@@ -141,61 +141,11 @@ namespace UnityEngine
 
 namespace UnityEngine.Networking
 {
-    public class DownloadHandler
-    {
-        internal byte[] m_Data = new byte[0];
-        public byte[] data { get { return m_Data; } }
-        public string text { get { return Encoding.UTF8.GetString(m_Data); } }
-    }
-
-    public class UnityWebRequestAsyncOperation : AsyncOperation
-    {
-        public UnityWebRequest webRequest { get; internal set; }
-    }
-
-    public class UnityWebRequest : IDisposable
+    // A web request as the code hands it to a set-up callback: it holds the headers set on it.
+    public class UnityWebRequest
     {
         private readonly Dictionary<string, string> headers = new Dictionary<string, string>();
-        private readonly CancellationTokenSource cancel = new CancellationTokenSource();
-        private volatile UnityWebRequestAsyncOperation operation;
-        private volatile bool done;
-
-        public UnityWebRequest(string url, string method)
-        {
-            this.url = url;
-            this.method = method;
-            downloadHandler = new DownloadHandler();
-        }
-
-        public string url { get; set; }
-        public string method { get; set; }
-        public DownloadHandler downloadHandler { get; set; }
-        public bool isDone { get { return done; } }
-        public string error { get; private set; }
-        public long responseCode { get; private set; }
-
-        public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, "GET"); }
 
         public void SetRequestHeader(string name, string value) { headers[name] = value; }
-
-        public UnityWebRequestAsyncOperation SendWebRequest()
-        {
-            if (operation != null) return operation;
-            var op = new UnityWebRequestAsyncOperation { webRequest = this };
-            operation = op;
-            var copy = new Dictionary<string, string>(headers);
-            Task.Run(async () =>
-            {
-                var r = await Http.Send(method, url, null, copy, cancel.Token).ConfigureAwait(false);
-                downloadHandler.m_Data = r.Bytes;
-                responseCode = r.StatusCode;
-                error = r.Error;
-                done = true;
-                op.m_IsDone = true;
-            });
-            return op;
-        }
-
-        public void Dispose() { cancel.Cancel(); }
     }
 }

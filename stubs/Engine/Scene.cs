@@ -15,7 +15,6 @@ namespace UnityEngine.SceneManagement
 
         public string name { get { return m_Name; } }
         public bool isLoaded { get { return m_Name != null && SceneManager.loaded.Contains(m_Name); } }
-        public bool IsValid() { return m_Name != null; }
     }
 
     public static class SceneManager

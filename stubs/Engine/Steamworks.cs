@@ -7,7 +7,6 @@ namespace Steamworks
 
     public struct HAuthTicket
     {
-        public uint m_HAuthTicket;
     }
 
     public struct AppId_t
@@ -26,7 +25,6 @@ namespace Steamworks
 
     public struct GetAuthSessionTicketResponse_t
     {
-        public HAuthTicket m_hAuthTicket;
         public EResult m_eResult;
     }
 

@@ -33,7 +33,6 @@ namespace UnityEngine
         public Vector3 position;
         public Vector3 normal;
         public Color32 color;
-        public Vector2 uv0;
     }
 
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }

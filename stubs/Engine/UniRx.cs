@@ -49,7 +49,6 @@ namespace UniRx
         private readonly List<IDisposable> items = new List<IDisposable>();
         private bool disposed;
 
-        public bool IsDisposed { get { lock (items) return disposed; } }
 
         public void Add(IDisposable item)
         {
