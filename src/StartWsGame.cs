@@ -85,6 +85,16 @@ public class StartWsGame : UiScreen
     {
         Debug.Log("[StartWsGame] [StartGame] initialMoves = " + initialMoves);
         StartWsOnlineGame startMessage = new StartWsOnlineGame(_gameItem, initialMoves);
+        StartCoroutine(PushBattleboard(startMessage));
+    }
+
+    // On a reconnect the game's history can come while this screen is still being shown, when the nav takes no screen
+    private IEnumerator PushBattleboard(StartWsOnlineGame startMessage)
+    {
+        while (this.navManager.IsLocked())
+        {
+            yield return null;
+        }
 
         this.navManager.PopAndPushScreen("battleboard", new Hashtable
         {

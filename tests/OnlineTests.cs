@@ -133,7 +133,11 @@ public class OnlineTests : IDisposable
     {
         Assert.True(Until(() => other.Joined && !net.Nav.IsLocked()));
         if (!Local.State.CurrentPlayer.IsLocalPlayer)
+        {
+            // the other player ends its turn once it has seen the local end of turn
+            Assert.True(Until(() => other.Payloads.Count == 0 || other.Payloads.Last().Contains("EndTurnMove") && other.Payloads.Last().Contains("\\\"senderid\\\":1")));
             Assert.Equal("OK", (string)other.Send(new EndTurnMove(0))["Result"]);
+        }
         Assert.True(Until(() => Local.State.CurrentPlayer.IsLocalPlayer));
         Assert.True(board.Settle());
     }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Threading;
-using System.Threading.Tasks;
 using UnityEngine;
 
 namespace qualenia.websockets
@@ -92,8 +91,9 @@ namespace qualenia.websockets
             ws.OnError += (sender, e) => Post(ws, () => Raise(onErrorEvent, new ErrorEventArgs(e.Message, e.Exception)));
             ws.OnClose += (sender, e) => Post(ws, () => Raise(onCloseEvent, new CloseEventArgs(e.Code, e.Reason, e.WasClean)));
             _ws = ws;
-            // WebSocketSharp's own ...Async methods use delegate BeginInvoke, which .NET does not run
-            Task.Run(() =>
+            // WebSocketSharp's own ...Async methods use delegate BeginInvoke, which .NET does not run: its blocking
+            // calls run on a thread of their own
+            Background(() =>
             {
                 try
                 {
@@ -134,7 +134,7 @@ namespace qualenia.websockets
             }
             if (ws != null)
             {
-                Task.Run(() => ws.Close());
+                Background(() => ws.Close());
             }
         }
 
@@ -177,6 +177,11 @@ namespace qualenia.websockets
                 }
                 raise();
             }
+        }
+
+        private static void Background(Action run)
+        {
+            new Thread(() => run()) { IsBackground = true }.Start();
         }
 
         private void Raise(EventHandler handler, EventArgs args)
