@@ -79,7 +79,7 @@ public class StartWsOnlineGame : StartGameBase
             {
                 if (jMove["payload"].ToString().StartsWith("Win"))
                 {
-                    int winner = jMove["payload"].ToString() == "Win1" ? 0 : 1;
+                    int winner = jMove["payload"].ToString() == "Win1" ? 1 : 0;
                     gameMoves.Add(new ConcedeMove(winner));
                     break;
                 }

@@ -52,12 +52,12 @@ public class WsBattleBoard : MonoBehaviour
         if (mAborted || underlyingGameController.State.GameEnded)
             return;
 
-        if (move.ToLower() == "win0")
+        if (move.ToLower() == "win1")
         {
             board.EndGame(underlyingGameController.State.Players[0], EndGameReason.Concede);
             return;
         }
-        if (move.ToLower() == "win1")
+        if (move.ToLower() == "win2")
         {
             board.EndGame(underlyingGameController.State.Players[1], EndGameReason.Concede);
             return;

@@ -21,6 +21,7 @@ public class Net : IDisposable
     public Net()
     {
         Frame.Reset();
+        System.Threading.ThreadPool.SetMinThreads(32, 32);
         UnityEngine.Purchasing.BillingStandIn.Paid = false;
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "online-tests-" + Guid.NewGuid().ToString("N"));
         Server.LatencyMs = 50;
@@ -42,6 +43,7 @@ public class Net : IDisposable
 
     public void Dispose()
     {
+        Frame.TimeStep = 1f / 60;
         UnityEngine.Purchasing.BillingStandIn.Paid = false;
         Frame.Reset();
         Server.Stop();

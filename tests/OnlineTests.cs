@@ -136,7 +136,7 @@ public class OnlineTests : IDisposable
         {
             // the other player ends its turn once it has seen the local end of turn
             Assert.True(Until(() => other.Payloads.Count == 0 || other.Payloads.Last().Contains("EndTurnMove") && other.Payloads.Last().Contains("\\\"senderid\\\":1")));
-            Assert.Equal("OK", (string)other.Send(new EndTurnMove(0))["Result"]);
+            Assert.True(Until(() => (string)other.Send(new EndTurnMove(0))["Result"] == "OK"));
         }
         Assert.True(Until(() => Local.State.CurrentPlayer.IsLocalPlayer));
         Assert.True(board.Settle());
@@ -450,5 +450,47 @@ public class OnlineTests : IDisposable
         replay.ReplayGame(true);
         Assert.True(Until(() => board != null && Local != null && Local.State.GameEnded, 20));
         Assert.Equal("second", Local.State.GameWinner.Name);
+    }
+
+    [Fact]
+    public void RealTimeGameWonOnSanityIsStillWonWhenOpenedAgain()
+    {
+        // many moves: no wait on the replies, which time out after 5 s of game time, and game time at real speed
+        net.Server.LatencyMs = 0;
+        Frame.TimeStep = 1f / 1000;
+        var other = Match();
+        Assert.True(Until(() => other.Joined));
+        int turns = 0;
+        while (!Local.State.GameEnded && turns++ < 200)
+        {
+            LocalTurn(other);
+            board.Board.PlayAll();
+            Assert.True(board.Settle());
+            bool canAttack;
+            Local.GetValidAttacks(out canAttack);
+            if (canAttack && Local.State.CurrentPlayer.Attack > 0)
+            {
+                board.Board.AttackPlayer();
+                Assert.True(board.Settle());
+            }
+            if (Local.State.GameEnded) break;
+            board.Board.EndTurn();
+            Frame.Run(2);
+            if (board.YesNo.gameObject.activeSelf)
+                board.YesNo.YesButton.onClick.Invoke();
+            Assert.True(Until(() => !Local.State.CurrentPlayer.IsLocalPlayer));
+        }
+        // the winner (P2) is sent as "Win2"
+        Assert.Same(Local.State.LocalPlayer, Local.State.GameWinner);
+        Assert.True(Until(() => other.Payloads.Contains("Win2")));
+
+        // opened again as after a lost connection (WsBattleBoard.LeaveScene): the replayed history ends with "Win2"
+        var before = board;
+        var item = UnityEngine.Object.FindObjectOfType<WsBattleBoard>().wsgame;
+        Assert.True(Until(() => !net.Nav.IsLocked()));
+        net.Nav.PopAndPushScreen("StartWsGame", new Hashtable { { "wsgame", item } });
+        Assert.True(Until(() => board != before && Local != null && Local.State.GameEnded, 30));
+        Assert.True(board.Settle());
+        Assert.Same(Local.State.LocalPlayer, Local.State.GameWinner);
     }
 }
