@@ -18,7 +18,6 @@ public class ServicesExtraTests : IDisposable
 
     public void Dispose()
     {
-        Debug.isDebugBuild = false;
         net.Dispose();
     }
 

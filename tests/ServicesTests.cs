@@ -218,6 +218,7 @@ public class ServicesTests : IDisposable
     [Fact]
     public void UxmlPageIsFetchedBuiltAndItsActionsWork()
     {
+        Debug.isDebugBuild = true; // log: writes through QualeniaLogger, which only a development build keeps
         net.MainScene();
         UxmlBrowser browser = null;
         net.Scenes["Board"] = () =>

@@ -101,7 +101,7 @@ namespace UnityEngine
         }
 
         // Destroys every object and clears scene state, invokes, coroutines, registered resources, loaded prefs,
-        // log listeners and the quit flag; restores Time.
+        // log listeners and the quit flag; restores Time and the release build flag.
         public static void Reset()
         {
             mainThread = Environment.CurrentManagedThreadId;
@@ -128,6 +128,7 @@ namespace UnityEngine
             quitDelivered = false;
             OpenedUrls.Clear();
             Time.Reset();
+            Debug.isDebugBuild = false;
             Random.Reset();
             SceneManager.Reset();
             Resources.Reset();
@@ -245,6 +246,20 @@ namespace UnityEngine
             catch (Exception e)
             {
                 Debug.LogException(e);
+            }
+        }
+
+        // After a level is loaded, scripts that ask for it hear of it (OnLevelWasLoaded), as the engine tells them.
+        internal static void DeliverLevelLoaded(int level)
+        {
+            foreach (var mb in behaviours.ToArray())
+            {
+                var m = mb.m_Destroyed || !mb.m_EnabledState ? null : mb.GetType().GetMethod("OnLevelWasLoaded",
+                    System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic,
+                    null, new[] { typeof(int) }, null);
+                if (m == null) continue;
+                try { m.Invoke(mb, new object[] { level }); }
+                catch (System.Reflection.TargetInvocationException e) { Debug.LogException(e.InnerException); }
             }
         }
 

@@ -97,11 +97,11 @@ namespace UnityEngine.SceneManagement
             }
             if (!loaded.Contains(sceneName)) loaded.Add(sceneName);
             var handler = sceneLoaded;
-            if (handler == null) return;
             creating = sceneName;
             try
             {
-                handler(new Scene(sceneName), mode);
+                if (handler != null) handler(new Scene(sceneName), mode);
+                if (mode == LoadSceneMode.Single) Frame.DeliverLevelLoaded(0);
             }
             catch (Exception e)
             {
