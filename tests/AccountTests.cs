@@ -6,6 +6,7 @@ using CthulhuRealmsCore;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Net;
 
 // Accounts and the online hub against the server stand-in: sign-up, log-in, password, profile and avatar, the list of
 // games and challenges, campaign progress sync, device registration; then the refusals and failures.
@@ -14,8 +15,9 @@ public class AccountTests
     [Fact]
     public void SignUpPassesTheEulaAndLogsInThenLogInOpensTheHub()
     {
-        using (var host = new ServerHost())
+        using (var host = new Net())
         {
+            host.MainScene();
             var signup = host.Open<Signup>("SignUp");
             var eula = host.Make<EulaManager>(e =>
             {
@@ -34,8 +36,8 @@ public class AccountTests
             signup.name.text = "Ann";
             signup.password.text = "secret";
             signup.checkSignUp();
-            ServerHost.Waiting(w => w.label.text == "Account created!").Cancel();
-            ServerHost.Run(() => LoginInfo.Instance.IsLoggedIn);
+            Waiting(w => w.label.text == "Account created!").Cancel();
+            Run(() => LoginInfo.Instance.IsLoggedIn);
             Assert.Equal("Ann", LoginInfo.Instance.Username);
             Assert.False(LoginInfo.Instance.Purchased);
 
@@ -44,8 +46,8 @@ public class AccountTests
             login.name.text = "ann";
             login.password.text = "secret";
             login.checkLogIn();
-            ServerHost.Shown<OnlineMainMenu>();
-            Assert.Equal("OnlineMainMenu", ServerHost.ActiveScene);
+            Shown<OnlineMainMenu>();
+            Assert.Equal("OnlineMainMenu", ActiveScene);
             Assert.Equal("Ann", LoginInfo.Instance.Username);
             Assert.False(string.IsNullOrEmpty(LoginInfo.Instance.UserToken));
         }
@@ -54,43 +56,45 @@ public class AccountTests
     [Fact]
     public void PasswordChangesAfterTheLocalChecksAndLogoutForgetsTheUser()
     {
-        using (var host = new ServerHost())
+        using (var host = new Net())
         {
-            host.Account("ann", "old");
+            host.MainScene();
+            host.Login("ann", "old");
             host.Scene<ChangePasswordUI>("ChangePassword");
             host.Nav.PushScreen("OnlineMainMenu");
             host.Hub();
             host.Open<ProfileScreen>("Profile").ChangePassword();
-            var change = ServerHost.Shown<ChangePasswordUI>();
+            var change = Shown<ChangePasswordUI>();
             change.DoChangePassword();
-            ServerHost.Run(() => change.cpErrorMessage.text.text == "Please enter your current password.");
+            Run(() => change.cpErrorMessage.text.text == "Please enter your current password.");
             change.currentPassword.text = "old";
             change.newPassword1.text = "new";
             change.newPassword2.text = "other";
             change.DoChangePassword();
-            ServerHost.Run(() => change.npErrorMessage.text.text == "New password does not match the confirm password");
-            Assert.Null(ServerHost.Find<WwwJsonScreen>());
+            Run(() => change.npErrorMessage.text.text == "New password does not match the confirm password");
+            Assert.Null(Find<WwwJsonScreen>());
 
             change.newPassword2.text = "new";
             change.DoChangePassword();
-            var profile = ServerHost.Shown<ProfileScreen>();
-            Assert.Equal("Err", (string)host.Post("login", new { UserName = "ann", Password = "old" })["Result"]);
-            Assert.Equal("OK", (string)host.Post("login", new { UserName = "ann", Password = "new" })["Result"]);
+            var profile = Shown<ProfileScreen>();
+            Assert.Equal("Err", (string)Post("login", new { UserName = "ann", Password = "old" })["Result"]);
+            Assert.Equal("OK", (string)Post("login", new { UserName = "ann", Password = "new" })["Result"]);
 
             profile.Logout();
             Assert.False(LoginInfo.Instance.IsLoggedIn);
             Assert.Null(LoginInfo.Instance.UserToken);
-            ServerHost.Shown<UiScreen>();
-            Assert.Equal("MainScene", ServerHost.ActiveScene);
+            Shown<UiScreen>();
+            Assert.Equal("MainScene", ActiveScene);
         }
     }
 
     [Fact]
     public void ProfileShowsTheStatsAndOnlyUnlockedAvatarsCanBeSet()
     {
-        using (var host = new ServerHost())
+        using (var host = new Net())
         {
-            host.Account("ann");
+            host.MainScene();
+            host.Login("ann");
             host.Nav.PushScreen("OnlineMainMenu");
             host.Hub();
             var profile = host.Open<ProfileScreen>("Profile");
@@ -99,19 +103,19 @@ public class AccountTests
 
             var select = host.Open<SelectAvatarScreen>("SelectAvatar", null);
             var avatars = new[] { "Follower", "Initiate", "Occultist", "Yithian", "Ghoul" };
-            ServerHost.Run(() => select.scrollList.underlyingList.Cast<AvatarInfo>().Any(a => a.unlocked));
+            Run(() => select.scrollList.underlyingList.Cast<AvatarInfo>().Any(a => a.unlocked));
             Assert.Equal(avatars, select.scrollList.underlyingList.Cast<AvatarInfo>().Select(a => a.Name));
             Assert.Equal(new[] { "Follower" }, select.scrollList.underlyingList.Cast<AvatarInfo>().Where(a => a.unlocked).Select(a => a.Name));
 
             var pick = new GameObject("pick").AddComponent<Text>();
             pick.text = "Ghoul";
             select.SelectAvatar(pick.gameObject);
-            ServerHost.Run(() => select.userMessage.text == "Win an online game.");
-            Assert.Null(ServerHost.Find<WwwJsonScreen>());
+            Run(() => select.userMessage.text == "Win an online game.");
+            Assert.Null(Find<WwwJsonScreen>());
 
             pick.text = "Follower";
             select.SelectAvatar(pick.gameObject);
-            ServerHost.Shown<ProfileScreen>();
+            Shown<ProfileScreen>();
             Assert.Equal("Follower", LoginInfo.Instance.Profile.Avatar);
         }
     }
@@ -119,17 +123,18 @@ public class AccountTests
     [Fact]
     public void HubListsChallengesThatAreAcceptedIntoGamesOrRejected()
     {
-        using (var host = new ServerHost())
+        using (var host = new Net())
         {
+            host.MainScene();
             var bob = host.Account("bob");
-            var ann = host.Account("ann");
+            var ann = host.Login("ann");
             host.Scene<ChallengeScreen>("ChallengeScreen");
             host.Nav.PushScreen("OnlineMainMenu");
             var hub = host.Hub();
             var challenger = host.Make<ChallengeManager>(c => c.mainMenu = hub);
             challenger.SendChallengeRequest();
-            ServerHost.Run(() => challenger.userMessage.text.text == "Please enter player's in-game name.");
-            Assert.Null(ServerHost.Find<WwwJsonScreen>());
+            Run(() => challenger.userMessage.text.text == "Please enter player's in-game name.");
+            Assert.Null(Find<WwwJsonScreen>());
             for (int i = 0; i < 2; i++)
             {
                 challenger.userName.text = "bob";
@@ -141,12 +146,12 @@ public class AccountTests
 
             LoginInfo.Instance.RecordLogin("bob", bob);
             hub.Refresh();
-            ServerHost.Run(() => Slots(hub, 1)[0] == "Challengee");
+            Run(() => Slots(hub, 1)[0] == "Challengee");
             hub.SelectGame(hub.gameList.mainView.viewObjects[0]);
-            ServerHost.Shown<ChallengeScreen>().AcceptChallenge();
+            Shown<ChallengeScreen>().AcceptChallenge();
             hub = host.Hub();
             hub.SelectGame(hub.gameList.mainView.viewObjects[0]);
-            var challenge = ServerHost.Shown<ChallengeScreen>();
+            var challenge = Shown<ChallengeScreen>();
             Assert.Equal("ann", challenge.opponentName.text);
             challenge.RejectChallenge();
             hub = host.Hub();
@@ -156,7 +161,7 @@ public class AccountTests
 
             LoginInfo.Instance.RecordLogin("ann", ann);
             hub.Refresh();
-            ServerHost.Run(() => Slots(hub, 1)[0] == "YourTurn");
+            Run(() => Slots(hub, 1)[0] == "YourTurn");
             Assert.Equal(new[] { "YourTurn", "Rejected" }, Slots(hub, 2));
             var replay = host.Open<ReplayScreen>("ReplayScreen", new Hashtable { { "netgame", hub.gamesData.Games[0] } });
             replay.StartChallenge();
@@ -166,22 +171,23 @@ public class AccountTests
             // back from a finished game, the hub opens the next game that waits for the player
             host.Nav.ResetNav("MainScene");
             host.Nav.PushScreen("OnlineMainMenu", new Hashtable { { "NextGame", true } });
-            ServerHost.Run(() => ServerHost.ActiveScene == "StartServerAsyncGame");
+            Run(() => ActiveScene == "StartServerAsyncGame");
         }
     }
 
     static string[] Slots(OnlineMainMenu hub, int count)
     {
-        return hub.gameList.mainView.viewObjects.Take(count).Select(ServerHost.Shows).ToArray();
+        return hub.gameList.mainView.viewObjects.Take(count).Select(Shows).ToArray();
     }
 
     [Fact]
     public void WonMissionsAndAchievementsSyncBothWays()
     {
-        using (var host = new ServerHost())
+        using (var host = new Net())
         {
-            var token = host.Account("ann");
-            host.Post("progress/sync", new { missions = new[] { "Chapter1Mission2Easy" }, achievements = new string[0] }, token);
+            host.MainScene();
+            var token = host.Login("ann");
+            Post("progress/sync", new { missions = new[] { "Chapter1Mission2Easy" }, achievements = new string[0] }, token);
             var repo = new CampaignProgressRepository();
             repo.SetMissionCompleted("Chapter1Mission1Easy");
             var missions = new MissionDataRepository(repo);
@@ -190,9 +196,9 @@ public class AccountTests
             var sync = host.Make<SyncProgressOnline>();
             Frame.Run(1);
             sync.StartSync();
-            ServerHost.Run(() => !sync.Syncing);
+            Run(() => !sync.Syncing);
             Assert.True(repo.IsMissionCompleted("Chapter1Mission2Easy"));
-            var server = host.Post("progress/sync", new { missions = new string[0], achievements = new string[0] }, token);
+            var server = Post("progress/sync", new { missions = new string[0], achievements = new string[0] }, token);
             Assert.Equal(new[] { "Chapter1Mission1Easy", "Chapter1Mission2Easy" }, server["Progress"].Select(m => (string)m).OrderBy(m => m));
             Assert.Single(server["Achievements"]);
         }
@@ -201,11 +207,12 @@ public class AccountTests
     [Fact]
     public void DeviceRegistersOnceForNotifications()
     {
-        using (var host = new ServerHost())
+        using (var host = new Net())
         {
-            host.Account("ann");
+            host.MainScene();
+            host.Login("ann");
             var manager = host.Make<NotifyRegistrationManager>();
-            ServerHost.Run(() => !string.IsNullOrEmpty(manager.RegistrationId));
+            Run(() => !string.IsNullOrEmpty(manager.RegistrationId));
             var id = manager.RegistrationId;
             Object.Destroy(WwwManager.Find().gameObject);
             Assert.Equal(id, host.Make<NotifyRegistrationManager>().RegistrationId);
@@ -215,31 +222,32 @@ public class AccountTests
     [Fact]
     public void WaitScreenShowsTheServersRefusalOrTheFailureAndCallsNothingBack()
     {
-        using (var host = new ServerHost())
+        using (var host = new Net())
         {
-            host.Account("ann");
+            host.MainScene();
+            host.Login("ann");
             LoginInfo.Instance.RecordLogout();
             var login = host.Open<LoginUI>("LoginUI");
             login.name.text = "ann";
             login.password.text = "wrong";
             login.checkLogIn();
-            ServerHost.Waiting(w => w.label.text == "Wrong user name or password");
+            Waiting(w => w.label.text == "Wrong user name or password");
             Assert.False(LoginInfo.Instance.IsLoggedIn);
 
             var signup = host.Open<Signup>("SignUp");
             signup.name.text = "ANN";
             signup.password.text = "pw";
             signup.checkSignUp();
-            ServerHost.Waiting(w => w.label.text == "User name is already taken");
+            Waiting(w => w.label.text == "User name is already taken");
 
             host.Server.Stop();
             login = host.Open<LoginUI>("LoginUI");
             login.checkLogIn();
-            var wait = ServerHost.Waiting(w => w.www != null && w.www.isDone && w.label.text != "Logging in");
+            var wait = Waiting(w => w.www != null && w.www.isDone && w.label.text != "Logging in");
             Assert.Equal(wait.www.error, wait.label.text);
             Assert.False(LoginInfo.Instance.IsLoggedIn);
             wait.Cancel();
-            ServerHost.Shown<LoginUI>();
+            Shown<LoginUI>();
         }
     }
 }

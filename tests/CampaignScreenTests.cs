@@ -289,20 +289,21 @@ public class CampaignScreenTests : IDisposable
     [Fact]
     public void WonMissionOfALoggedInPlayerReachesTheServer()
     {
-        using (var host = new ServerHost())
+        using (var host = new Net())
         {
+            host.MainScene();
             nav = host.Nav;
             host.Scenes["battleboard"] = Board;
             syncCall = host.Make<ServerWwwCall>(c => c.endpoint = "progress/sync");
             UnityEngine.Object.DontDestroyOnLoad(syncCall.gameObject);
-            var token = host.Account("player1");
+            var token = host.Login("player1");
             nav.PushScreen("battleboard", new System.Collections.Hashtable { { "start", new StartCampaignGame(1, "Chapter1Mission3Easy") { playerInfo = new GamePlayerInfo("Player", "Follower", 50) } } });
             Ready();
             scene.BoardConsole.HandleText("unset san 38");
             scene.BoardConsole.HandleText("att 5");
             scene.Board.AttackPlayer();
-            ServerHost.Run(() => scene.Board.progressSync.Syncing == false && scene.IsMode("WinInputMode"));
-            var progress = host.Post("progress/sync", new { }, token);
+            Net.Run(() => scene.Board.progressSync.Syncing == false && scene.IsMode("WinInputMode"));
+            var progress = Net.Post("progress/sync", new { }, token);
             Assert.Equal(new[] { "Chapter1Mission3Easy" }, progress["Progress"].Select(m => (string)m));
             Assert.Equal(new[] { "swift|chapter1mission3easy" }, progress["Achievements"].Select(a => (string)a));
         }

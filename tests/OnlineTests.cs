@@ -120,11 +120,11 @@ public class OnlineTests : IDisposable
         RealTimeScenes();
         var other = new Opponent();
         var otherToken = net.Account("remote");
-        var queued = Post(net.Server.Url + "match", new { token = otherToken, avatar = "follower", matchid = (string)null });
+        var queued = Post("match", new { token = otherToken, avatar = "follower", matchid = (string)null });
         net.MainScene();
         net.Nav.PushScreen("StartWsGame");
         Assert.True(Until(() => board != null && Local != null && Local.State.CurrentPlayer != null, 20));
-        var details = Post(net.Server.Url + "match", new { token = otherToken, avatar = "follower", matchid = (string)queued["Matchid"] })["GameDetails"];
+        var details = Post("match", new { token = otherToken, avatar = "follower", matchid = (string)queued["Matchid"] })["GameDetails"];
         other.Join((JObject)details);
         return other;
     }
@@ -171,8 +171,8 @@ public class OnlineTests : IDisposable
     int Challenge(string token, string opponent)
     {
         var other = net.Account(opponent);
-        var id = Post(net.Server.Url + "challenges/start", new { MmData = "", Opponent = opponent }, token)["ChallengeId"];
-        return (int)Post(net.Server.Url + "challenges/accept", new { ChallengeId = id }, other)["GameId"];
+        var id = Post("challenges/start", new { MmData = "", Opponent = opponent }, token)["ChallengeId"];
+        return (int)Post("challenges/accept", new { ChallengeId = id }, other)["GameId"];
     }
 
     void OpenGame(int id, bool replay = false)
@@ -222,7 +222,7 @@ public class OnlineTests : IDisposable
 
         // another player asks the matchmaker for a game
         var other = net.Account("searcher");
-        Post(net.Server.Url + "match", new { token = other, avatar = "follower", matchid = (string)null });
+        Post("match", new { token = other, avatar = "follower", matchid = (string)null });
         Assert.True(Until(() => informer.activeCircle.enabled));
     }
 
@@ -265,9 +265,9 @@ public class OnlineTests : IDisposable
 
         // the other player accepts the challenge: the server tells the challenger it is their turn
         var other = net.Account("accepter");
-        var id = Post(net.Server.Url + "challenges/start", new { MmData = "", Opponent = "accepter" }, token)["ChallengeId"];
+        var id = Post("challenges/start", new { MmData = "", Opponent = "accepter" }, token)["ChallengeId"];
         Frame.Run(5);
-        Post(net.Server.Url + "challenges/accept", new { ChallengeId = id }, other);
+        Post("challenges/accept", new { ChallengeId = id }, other);
         Assert.True(Until(() => !ReferenceEquals(alert, null)));
         Assert.Contains("accepted your challenge", alert.text.text);
 
@@ -286,7 +286,7 @@ public class OnlineTests : IDisposable
         // logged out, no more notifications come
         LoginInfo.Instance.RecordLogout();
         Frame.Run(5);
-        Post(net.Server.Url + "challenges/start", new { MmData = "", Opponent = "challenger" }, other);
+        Post("challenges/start", new { MmData = "", Opponent = "challenger" }, other);
         alert = null;
         Until(() => false, 1);
         Assert.True(ReferenceEquals(alert, null));
@@ -401,13 +401,13 @@ public class OnlineTests : IDisposable
         if (board.YesNo.gameObject.activeSelf)
             board.YesNo.YesButton.onClick.Invoke();
         var moves = (JArray)null;
-        Assert.True(Until(() => (moves = (JArray)Post(net.Server.Url + "games/moves", new { GameId = id }, token)["Moves"]).Any(m => ((string)m).Contains("EndTurnMove"))));
+        Assert.True(Until(() => (moves = (JArray)Post("games/moves", new { GameId = id }, token)["Moves"]).Any(m => ((string)m).Contains("EndTurnMove"))));
         Assert.Contains(moves, m => ((string)m).Contains("PlayAllMove"));
         Assert.True(played > 0);
 
         // the opponent opens the same game later: it replays the first player's moves, and it is their turn
         LoginInfo.Instance.RecordLogout();
-        LoginInfo.Instance.RecordLogin("second", (string)Post(net.Server.Url + "login", new { UserName = "second", Password = "pw" })["Token"]);
+        LoginInfo.Instance.RecordLogin("second", (string)Post("login", new { UserName = "second", Password = "pw" })["Token"]);
         OpenGame(id);
         Assert.True(board.Settle());
         Assert.True(Local.State.CurrentPlayer.IsLocalPlayer);
@@ -429,7 +429,7 @@ public class OnlineTests : IDisposable
         Frame.Run(2);
         board.YesNo.YesButton.onClick.Invoke();
         JObject listed = null;
-        Assert.True(Until(() => (string)(listed = (JObject)Post(net.Server.Url + "games/moves", new { GameId = id }, token)["Game"])["EndReason"] != "InProgress"));
+        Assert.True(Until(() => (string)(listed = (JObject)Post("games/moves", new { GameId = id }, token)["Game"])["EndReason"] != "InProgress"));
 
         ReplayScreen replay = null;
         net.Scenes["ReplayScreen"] = () =>
