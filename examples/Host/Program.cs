@@ -29,14 +29,13 @@ public static class Host
     public static UiNavManager Boot(string server)
     {
         ServerWwwCall.ServerUrl = server;
-        var settings = new WwwCallSettings();
-        settings.ServerUrl = server;
-        settings.DevServerUrl = server;
 
         var nav = new UiNavManager();
         nav.name = "UiNavManager";
         nav.StandaloneLevels = new[] { "MainScene", "battleboard" };
         nav.backdropLevel = "Backdrop";
+        nav.fadeInPrefab = Fader("FadeIn", FullScreenFader.StartMode.FadeIn);
+        nav.fadeOutPrefab = Fader("FadeOut", FullScreenFader.StartMode.FadeOut);
         nav.globals = new[] { Prefab<LoginInfo>("LoginInfo").gameObject };
         var music = Prefab<com.belvaro.MusicManager>("MusicManager");
         music.source = music.gameObject.AddComponent<AudioSource>();
@@ -64,6 +63,16 @@ public static class Host
         boot.AddComponent<AssetLoading>().googlePlayDownloader = boot.AddComponent<GooglePlayDownloader>();
         boot.SetActive(true);
         return nav;
+    }
+
+    // The screens that do nothing except fade, as the nav manager's asset holds them.
+    private static GameObject Fader(string name, FullScreenFader.StartMode mode)
+    {
+        var fader = Prefab<FullScreenFader>(name);
+        fader.startMode = mode;
+        fader.image = fader.gameObject.AddComponent<Image>();
+        fader.canvasGroup = fader.gameObject.AddComponent<CanvasGroup>();
+        return fader.gameObject;
     }
 
     private static T Prefab<T>(string name) where T : Component
