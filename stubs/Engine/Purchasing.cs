@@ -15,7 +15,7 @@ namespace UnityEngine.Purchasing
     // The one switch of the billing stand-in. It answers unpaid; only code in tests/ may set Paid.
     public static class BillingStandIn
     {
-        public static bool Paid;
+        internal static bool Paid;
     }
 
     public enum ProductType { Consumable, NonConsumable, Subscription }

@@ -93,7 +93,7 @@ namespace StandInServer
         private int nextId;
 
         /// <summary>Checks a store receipt (source, receipt). The stand-in refuses every receipt; only tests may set it to pay.</summary>
-        public Func<string, string, bool> ReceiptValidator = (source, receipt) => false;
+        internal Func<string, string, bool> ReceiptValidator = (source, receipt) => false;
 
         /// <summary>Length of a real-time turn in seconds.</summary>
         public float TurnSeconds = 30;
