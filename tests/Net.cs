@@ -42,7 +42,6 @@ public class Net : IDisposable
         System.Threading.ThreadPool.SetMinThreads(32, 32);
         UnityEngine.Purchasing.BillingStandIn.Paid = false;
         Application.persistentDataPath = data;
-        Server.LatencyMs = 50;
         Server.Start();
         ServerWwwCall.ServerUrl = Server.Url;
         Application.logMessageReceived += (text, trace, type) => { lock (Log) Log.Add(text); };

@@ -101,7 +101,7 @@ namespace StandInServer
         public Action<string> Log = s => { };
 
         /// <summary>Milliseconds each HTTP reply waits before it goes out, as over a real network.</summary>
-        public int LatencyMs;
+        public int LatencyMs = 50;
 
         /// <summary>Base address, e.g. http://127.0.0.1:5000/ (with the trailing slash the client's settings expect).</summary>
         public string Url { get; private set; }
