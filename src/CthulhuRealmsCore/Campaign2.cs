@@ -37,7 +37,8 @@ namespace CthulhuRealmsCore
             if (!CanAcquireCard(gameCard))
                 return;
 
-            DeckEmpty();
+            if (DeckEmpty())
+                return;
             tracker.Track("AcquireCard", gameCard);
             Dealer
                 .AsBatch()
@@ -156,7 +157,8 @@ namespace CthulhuRealmsCore
             if (!CanAcquireCard(gameCard))
                 return;
 
-            DeckEmpty();
+            if (DeckEmpty())
+                return;
             tracker.Track("AcquireCard", gameCard);
             Dealer
                 .AsBatch()
@@ -203,7 +205,8 @@ namespace CthulhuRealmsCore
             if (!(CanAcquireCard(gameCard) || !State.CurrentPlayer.IsLocalPlayer))
                 return;
 
-            DeckEmpty();
+            if (DeckEmpty())
+                return;
             Dealer
                 .AsBatch()
                 .Acquire(gameCard)
@@ -315,7 +318,8 @@ namespace CthulhuRealmsCore
             if (!(CanAcquireCard(gameCard) || !State.CurrentPlayer.IsLocalPlayer))
                 return;
 
-            DeckEmpty();
+            if (DeckEmpty())
+                return;
             Dealer
                 .AsBatch()
                 .Acquire(gameCard)
