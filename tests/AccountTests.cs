@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Linq;
+using System.Threading;
 using Assets.CthulhuRealms.Network;
 using Assets.CthulhuRealms.UI.Scripts;
 using CthulhuRealmsCore;
@@ -211,11 +212,16 @@ public class AccountTests
         {
             host.MainScene();
             host.Login("ann");
+            int registrations = 0;
+            host.Server.Log = line => { if (line.StartsWith("POST /notify/register")) Interlocked.Increment(ref registrations); };
             var manager = host.Make<NotifyRegistrationManager>();
             Run(() => !string.IsNullOrEmpty(manager.RegistrationId));
             var id = manager.RegistrationId;
             Object.Destroy(WwwManager.Find().gameObject);
-            Assert.Equal(id, host.Make<NotifyRegistrationManager>().RegistrationId);
+            host.Make<NotifyRegistrationManager>();
+            Assert.False(Until(() => Volatile.Read(ref registrations) > 1, 2));
+            Assert.Equal(1, registrations);
+            Assert.Equal(id, manager.RegistrationId);
         }
     }
 
