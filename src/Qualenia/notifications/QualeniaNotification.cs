@@ -29,11 +29,9 @@ namespace qualenia.notifications
     {
         public QualeniaNotificationEvent onShowAlert;
         public QualeniaNotificationEvent onClick;
-        public float reconnectSecs = 5f;
 
         private Func<string> _standaloneSocketUrl;
         private WebSocketUnity _socket;
-        private bool _loggedIn;
 
         public void StandardInitialize(string mobileRegisterUrl, Action<UnityWebRequest> setupRequest, Func<string> standaloneSocketUrl)
         {
@@ -43,19 +41,19 @@ namespace qualenia.notifications
             {
                 _socket = gameObject.AddComponent<WebSocketUnity>();
                 _socket.onMessageEvent += OnSocketMessage;
-                _socket.onCloseEvent += OnSocketClose;
             }
         }
 
         public void Login()
         {
-            _loggedIn = true;
-            Connect();
+            if (_socket != null)
+            {
+                _socket.Connect(_standaloneSocketUrl(), true);
+            }
         }
 
         public void Logout()
         {
-            _loggedIn = false;
             if (_socket != null)
             {
                 _socket.OnDisable();
@@ -79,40 +77,9 @@ namespace qualenia.notifications
             onClick.Invoke(notification);
         }
 
-        private void Connect()
-        {
-            if (_loggedIn && _socket != null)
-            {
-                _socket.Connect(_standaloneSocketUrl(), true);
-            }
-        }
-
         private void OnSocketMessage(object sender, EventArgs e)
         {
-            string data = ((MessageEventArgs) e).Data;
-            QualeniaNotification notification;
-            try
-            {
-                notification = JsonConvert.DeserializeObject<QualeniaNotification>(data);
-            }
-            catch (JsonException ex)
-            {
-                Debug.LogWarning("[QualeniaNotificationManager] cannot parse " + data + ": " + ex.Message);
-                return;
-            }
-            if (notification == null || string.IsNullOrEmpty(notification.message))
-            {
-                return;
-            }
-            ReceiveNotification(notification);
-        }
-
-        private void OnSocketClose(object sender, EventArgs e)
-        {
-            if (_loggedIn)
-            {
-                Invoke("Connect", reconnectSecs);
-            }
+            ReceiveNotification(JsonConvert.DeserializeObject<QualeniaNotification>(((MessageEventArgs) e).Data));
         }
     }
 
