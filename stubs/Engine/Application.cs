@@ -39,14 +39,12 @@ namespace UnityEngine
 
         private static string dataPath;
 
-        // The folder for saved data: this setting, else the PERSISTENT_DATA_PATH environment variable, else a folder
-        // under the temp folder. Created when asked for.
+        // The folder for saved data: this setting, else a folder under the temp folder. Created when asked for.
         public static string persistentDataPath
         {
             get
             {
                 var path = dataPath;
-                if (string.IsNullOrEmpty(path)) path = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
                 if (string.IsNullOrEmpty(path)) path = Path.Combine(Path.GetTempPath(), "game-persistent-data");
                 Directory.CreateDirectory(path);
                 return path;

@@ -40,9 +40,7 @@ namespace UnityEngine.EventSystems
 
         public int pixelDragThreshold { get; set; } = 10;
 
-        public GameObject currentSelectedGameObject { get; private set; }
-
-        public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
+        public void SetSelectedGameObject(GameObject selected) { }
 
         protected virtual void OnEnable() { current_ = this; }
     }

@@ -69,8 +69,7 @@ namespace UnityEngine.Purchasing
 
         internal class GooglePlayConfiguration : IGooglePlayConfiguration
         {
-            public string PublicKey { get; private set; }
-            public void SetPublicKey(string key) { PublicKey = key; }
+            public void SetPublicKey(string key) { }
         }
     }
 

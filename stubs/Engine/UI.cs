@@ -88,9 +88,6 @@ namespace UnityEngine.UI
         public Color normalColor { get; set; }
         public Color highlightedColor { get; set; }
         public Color pressedColor { get; set; }
-        public Color disabledColor { get; set; }
-        public float colorMultiplier { get; set; }
-        public float fadeDuration { get; set; }
 
         public static ColorBlock defaultColorBlock
         {
@@ -100,10 +97,7 @@ namespace UnityEngine.UI
                 {
                     normalColor = Color.white,
                     highlightedColor = new Color(0.9607843f, 0.9607843f, 0.9607843f, 1f),
-                    pressedColor = new Color(0.7843137f, 0.7843137f, 0.7843137f, 1f),
-                    disabledColor = new Color(0.7843137f, 0.7843137f, 0.7843137f, 0.5019608f),
-                    colorMultiplier = 1f,
-                    fadeDuration = 0.1f
+                    pressedColor = new Color(0.7843137f, 0.7843137f, 0.7843137f, 1f)
                 };
             }
         }
@@ -176,8 +170,6 @@ namespace UnityEngine.UI
     public class ToggleGroup : UIBehaviour
     {
         private readonly List<Toggle> m_Toggles = new List<Toggle>();
-
-        public bool allowSwitchOff { get; set; }
 
         internal void RegisterToggle(Toggle toggle) { if (!m_Toggles.Contains(toggle)) m_Toggles.Add(toggle); }
 

@@ -352,7 +352,6 @@ namespace StandInServer
             var msg = new JObject
             {
                 { "Message", new JObject { { "searching", matches.Values.Any(m => m.Game == null) } } },
-                { "Online", informers.Count },
             }.ToString(Formatting.None);
             foreach (var s in informers) s.Send(msg);
         }

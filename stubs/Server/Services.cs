@@ -90,7 +90,7 @@ namespace StandInServer
             return Ok(new { Count = Telemetry.Count });
         }
 
-        // GET /ads/<name>.xml -> <ads><ad url image title showTime>text</ad></ads>
+        // GET /ads/<name>.xml -> <ads><ad url image title>text</ad></ads>
         // GET /ads/data.xml   -> <Data><Advertisement><Image/><Url/></Advertisement></Data>
         // GET /ads/<n>.png    -> the blank image of ad n
         private object Ads(Call call)
