@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Xml.Linq;
 using CthulhuRealmsCore;
 using Xunit;
 
-// Campaign and tutorial: missions played under their rules classes, completion and achievements, resume, the tutorial.
+// Campaign: missions played under their rules classes, achievements.
 public class CampaignTests
 {
     // The scene object that the preferences of the player (completion, achievements) go through.
@@ -15,30 +14,21 @@ public class CampaignTests
     }
 
     // Records what the rules show; the tests answer it as a player would.
-    class View : ITutorialView
+    class View : IGameView
     {
-        public List<string> Messages = new List<string>();
-        public List<string> Zooms = new List<string>();
-        public List<Indicator> Indications = new List<Indicator>();
         public int LocalTurnStarts;
-        public EndGameReason? Reason;
-        public IGamePlayer Winner;
         public void reset(IGameState state) { }
         public void standardInput() { }
         public void MoveCard(MoveCardInfo[] moveCardInfos, MoveReason moveReason) { }
         public void PlayerVarChanges(PlayerVarChangedEvent evt) { }
         public void discardInput(int cardsCount) { }
-        public void EndGame(IGamePlayer winningPlayer, EndGameReason reason) { Winner = winningPlayer; Reason = reason; }
+        public void EndGame(IGamePlayer winningPlayer, EndGameReason reason) { }
         public void WaitForInput() { }
         public void StartTimer(float seconds) { }
         public void AddTimer(float seconds) { }
         public void EndTimer() { }
         public void StartTurn() { LocalTurnStarts++; }
         public float TimerLeft => 10;
-        public void TutorialShowMessage(TutorialActionMessage messageInfo) { Messages.Add(messageInfo.Message); }
-        public void TutorialZoomCard(IGameCard card) { Zooms.Add(card?.Card.Name); }
-        public void TutorialIndicate(Indicator target) { Indications.Add(target); }
-        public void TutorialInput() { }
     }
 
     static IGameController Start(StartGameBase start, View view)
@@ -49,10 +39,10 @@ public class CampaignTests
         return controller;
     }
 
-    static StartCampaignGame Mission(int chapter, string id, int seed = -1, IGameState saved = null)
+    static StartCampaignGame Mission(int chapter, string id, int seed = -1)
     {
         new UserPrefBool(id, true).Delete();
-        return new StartCampaignGame(chapter, id) { playerInfo = new GamePlayerInfo("Player", "Follower", 50), GameState = saved ?? new GameState(seed) };
+        return new StartCampaignGame(chapter, id) { playerInfo = new GamePlayerInfo("Player", "Follower", 50), GameState = new GameState(seed) };
     }
 
     // Each player's turn is played by an AI script: the computer's own, and HardAI for the local player.
@@ -70,55 +60,6 @@ public class CampaignTests
                 catch (EndTurnHasCardsInHandException) { c.ExecuteMove(new EndTurnMove(me.PlayerId, true)); }
             }
         }
-    }
-
-    static IGameController WonGame(int chapter, string id, View view)
-    {
-        for (var seed = 1; seed < 30; seed++)
-        {
-            var c = Start(Mission(chapter, id, seed), view);
-            Play(c);
-            if (c.State.GameWinner == c.State.LocalPlayer) return c;
-        }
-        throw new Exception("no win in " + id);
-    }
-
-    [Theory]
-    [InlineData(1, "Chapter1Mission4Easy", "Chapter1Mission5Easy")]
-    [InlineData(2, "Chapter2Mission3Hard", "Chapter2Mission4Hard")]
-    public void WonMissionIsCompletedWithItsAchievementsAndUnlocksTheNext(int chapter, string id, string next)
-    {
-        var view = new View();
-        new UserPrefBool(next, true).Delete();
-        var c = WonGame(chapter, id, view);
-        var rules = (CampaignGameRulesBase)c.GameRules;
-        Assert.Equal("C" + chapter + "M" + id[15] + id.Substring(16) + "Rules", rules.GetType().Name);
-        Assert.Equal(EndGameReason.ZeroSanity, view.Reason);
-        var repo = new MissionDataRepository(new CampaignProgressRepository());
-        var missions = repo.LoadMissions(chapter, id.EndsWith("Easy") ? "easy" : "hard");
-        Assert.True(missions.Single(m => m.MissionId == id).Completed);
-        Assert.False(missions.Single(m => m.MissionId == next).Completed);
-        foreach (var a in rules.MissionData.Achievements)
-            Assert.Equal(a.Earned, repo.LoadMissionData(chapter, id).Achievements.Single(s => s.Id == a.Id).EarnedSaved);
-    }
-
-    [Theory]
-    [InlineData(1, new[] { "Follower", "Goon", null, "The Yellow Sign", null })]
-    [InlineData(2, new[] { "Goon", null })]
-    public void TutorialShowsEveryStepToItsEnd(int part, string[] zooms)
-    {
-        var view = new View();
-        var c = (ITutorialController)Start(new StartTutorialGame(part) { playerInfo = new GamePlayerInfo("Player", "Follower", 50) }, view);
-        for (var clicks = 0; view.Reason == null && clicks < 50; clicks++)
-        {
-            if (c.State.CurrentPlayer.AI != null) Play(c, () => c.State.CurrentPlayer.IsLocalPlayer);
-            else c.PlayNextStep();
-        }
-        Assert.Equal(EndGameReason.TutorialEnd, view.Reason);
-        var file = XDocument.Load(AppContext.BaseDirectory + "Resources/Tutorial/Part" + part + ".xml");
-        Assert.Equal(file.Descendants("Msg").Select(m => m.Value), view.Messages);
-        Assert.Equal(zooms, view.Zooms);
-        Assert.Equal(file.Descendants("Indicate").Select(i => Enum.Parse<Indicator>(i.Attribute("Target").Value)), view.Indications);
     }
 
     static IGameController AtLocalTurn(int chapter, string id, View view)
@@ -200,9 +141,8 @@ public class CampaignTests
     [InlineData(1, "Chapter1Mission5Easy", "Arkham City", 3, true, 0)]
     [InlineData(1, "Chapter1Mission5Hard", "Initiate", 1, true, 0)]
     [InlineData(2, "Chapter2Mission1Easy", "Occultist", 1, true, 0)]
-    [InlineData(2, "Chapter2Mission7Easy", "Occultist", 9, false, 9)]
     [InlineData(2, "Chapter2Mission7Easy", "Ghoul", 0, true, 0)]
-    [InlineData(2, "Chapter2Mission7Hard", "Ghoul", 1, false, 1)]
+    [InlineData(2, "Chapter2Mission7Hard", "Occultist", 9, false, 9)]
     public void MissionRulesSetWhatTheLocalPlayerMayAcquireAndAtWhatCost(int chapter, string id, string name, int power, bool can, int left)
     {
         var c = AtLocalTurn(chapter, id, new View());

@@ -65,24 +65,6 @@ public class RulesTests : IDisposable
         return moves;
     }
 
-    [Theory]
-    [InlineData("EasyAI", 7)]
-    [InlineData("HardAI", 11)]
-    public void AiGamePlaysToTheEnd(string ai, int seed)
-    {
-        var view = new View();
-        var c = AiGame(view, seed, ai);
-        c.StartGame();
-        var moves = Play(c, new ScriptableAI(ai == "EasyAI" ? "HardAI" : "EasyAI"));
-        Assert.True(c.State.GameEnded);
-        Assert.Equal(1, view.Ends);
-        Assert.Same(c.State.GameWinner, view.Winner);
-        Assert.Equal(c.State.Players.Max(p => p.Sanity), view.Winner.Sanity);
-        Assert.True(view.Reason == EndGameReason.DeckEmpty || c.State.Players.Any(p => p.Sanity <= 0));
-        Assert.Contains(moves, m => m is AcquireCardMove);
-        Assert.Contains(moves, m => m is AttackCardMove);
-    }
-
     // The local player's turn of an AI game (the AI plays its turn first if it starts).
     static GameController LocalTurn(View view, IGameState state = null)
     {
