@@ -259,9 +259,9 @@ public class OnlineTests : IDisposable
         net.Screen<UiScreen>(root);
         root.SetActive(true);
         Frame.Run(1);
-        var socket = (WebSocketSharp.WebSocket)typeof(WebSocketUnity).GetField("_ws", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+        var socket = (System.Net.WebSockets.WebSocket)typeof(WebSocketUnity).GetField("_ws", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
             .GetValue(manager.GetComponent<WebSocketUnity>());
-        Assert.True(Until(() => socket.ReadyState == WebSocketSharp.WebSocketState.Open));
+        Assert.True(Until(() => socket.State == System.Net.WebSockets.WebSocketState.Open));
 
         // the other player accepts the challenge: the server tells the challenger it is their turn
         var other = net.Account("accepter");

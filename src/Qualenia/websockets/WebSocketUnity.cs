@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
+using System.IO;
+using System.Net.WebSockets;
+using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using UnityEngine;
 
 namespace qualenia.websockets
@@ -43,8 +46,7 @@ namespace qualenia.websockets
     }
 
     /// <summary>
-    /// A websocket (WebSocketSharp) whose events are handed to the listeners on the main thread:
-    /// with isPoolWs the socket's events are queued and raised from Update, else raised on the socket's thread.
+    /// A websocket whose events are queued and raised from Update, on the main thread.
     /// </summary>
     public class WebSocketUnity : MonoBehaviour
     {
@@ -53,70 +55,24 @@ namespace qualenia.websockets
         public event EventHandler onErrorEvent;
         public event EventHandler onCloseEvent;
 
-        private WebSocketSharp.WebSocket _ws;
-        private bool _isPoolWs;
+        private ClientWebSocket _ws;
+        private Task _sending = Task.CompletedTask;
         private readonly Queue<Action> _events = new Queue<Action>();
 
         public void Connect(string url, bool isPoolWs)
         {
             Close();
-            _isPoolWs = isPoolWs;
-
-            WebSocketSharp.WebSocket ws;
-            try
-            {
-                ws = new WebSocketSharp.WebSocket(url);
-            }
-            catch (Exception ex)
-            {
-                Raise(onErrorEvent, new ErrorEventArgs(ex.Message, ex));
-                return;
-            }
-            // WebSocketSharp's open() hands a message that came before OnOpen ended to delegate BeginInvoke, which .NET
-            // does not run: that message is lost and no later one is raised. So OnOpen takes the messages queued so far
-            // and keeps the queue's lock until open() has found the queue empty.
-            object queueLock = typeof(WebSocketSharp.WebSocket).GetField("_forMessageEventQueue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ws);
-            ws.OnOpen += (sender, e) =>
-            {
-                Post(ws, () => Raise(onOpenEvent, e));
-                Monitor.Enter(queueLock);
-                var queue = (Queue<WebSocketSharp.MessageEventArgs>) typeof(WebSocketSharp.WebSocket).GetField("_messageEventQueue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ws);
-                while (queue.Count > 0)
-                {
-                    string data = queue.Dequeue().Data;
-                    Post(ws, () => Raise(onMessageEvent, new MessageEventArgs(data)));
-                }
-            };
-            ws.OnMessage += (sender, e) => Post(ws, () => Raise(onMessageEvent, new MessageEventArgs(e.Data)));
-            ws.OnError += (sender, e) => Post(ws, () => Raise(onErrorEvent, new ErrorEventArgs(e.Message, e.Exception)));
-            ws.OnClose += (sender, e) => Post(ws, () => Raise(onCloseEvent, new CloseEventArgs(e.Code, e.Reason, e.WasClean)));
+            var ws = new ClientWebSocket();
             _ws = ws;
-            // WebSocketSharp's own ...Async methods use delegate BeginInvoke, which .NET does not run: its blocking
-            // calls run on a thread of their own
-            Background(() =>
-            {
-                try
-                {
-                    ws.Connect();
-                }
-                finally
-                {
-                    if (Monitor.IsEntered(queueLock))
-                    {
-                        Monitor.Exit(queueLock);
-                    }
-                }
-            });
+            Task.Run(() => Receive(ws, url));
         }
 
+        // one send at a time, in the order called
         public void Send(string message)
         {
-            if (_ws == null)
-            {
-                Raise(onErrorEvent, new ErrorEventArgs("Send without a connection", null));
-                return;
-            }
-            _ws.Send(message);
+            ClientWebSocket ws = _ws;
+            var bytes = new ArraySegment<byte>(Encoding.UTF8.GetBytes(message));
+            _sending = _sending.ContinueWith(t => ws.SendAsync(bytes, WebSocketMessageType.Text, true, CancellationToken.None)).Unwrap();
         }
 
         public void OnDisable()
@@ -126,7 +82,7 @@ namespace qualenia.websockets
 
         private void Close()
         {
-            WebSocketSharp.WebSocket ws = _ws;
+            ClientWebSocket ws = _ws;
             _ws = null;
             lock (_events)
             {
@@ -134,21 +90,54 @@ namespace qualenia.websockets
             }
             if (ws != null)
             {
-                Background(() => ws.Close());
+                // after the sends; a socket still connecting, or unanswered for a second, is aborted
+                _sending.ContinueWith(t => ws.CloseAsync(WebSocketCloseStatus.NormalClosure, "", new CancellationTokenSource(1000).Token)).Unwrap().ContinueWith(t => ws.Dispose());
+                _sending = Task.CompletedTask;
             }
         }
 
-        // on the socket's thread: the events of a socket that was closed or replaced are dropped
-        private void Post(WebSocketSharp.WebSocket ws, Action raise)
+        // on a pool thread; a message may span several frames
+        private async Task Receive(ClientWebSocket ws, string url)
         {
-            if (!_isPoolWs)
+            try
             {
-                if (ws == _ws)
+                await ws.ConnectAsync(new Uri(url), CancellationToken.None);
+                Post(ws, () => Raise(onOpenEvent, EventArgs.Empty));
+                var buffer = new byte[8192];
+                var message = new MemoryStream();
+                while (true)
                 {
-                    raise();
+                    WebSocketReceiveResult result = await ws.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None);
+                    if (result.MessageType == WebSocketMessageType.Close)
+                    {
+                        if (ws.State == WebSocketState.CloseReceived)
+                        {
+                            await ws.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None);
+                        }
+                        var closed = new CloseEventArgs((ushort) (result.CloseStatus ?? WebSocketCloseStatus.Empty), result.CloseStatusDescription, true);
+                        Post(ws, () => Raise(onCloseEvent, closed));
+                        return;
+                    }
+                    message.Write(buffer, 0, result.Count);
+                    if (result.EndOfMessage)
+                    {
+                        var received = new MessageEventArgs(Encoding.UTF8.GetString(message.ToArray()));
+                        message.SetLength(0);
+                        Post(ws, () => Raise(onMessageEvent, received));
+                    }
                 }
-                return;
             }
+            catch (Exception ex)
+            {
+                // as in WebSocketSharp, a close follows (callers reconnect on it)
+                Post(ws, () => Raise(onErrorEvent, new ErrorEventArgs(ex.Message, ex)));
+                Post(ws, () => Raise(onCloseEvent, new CloseEventArgs(1006, ex.Message, false)));
+            }
+        }
+
+        // the events of a socket that was closed or replaced are dropped
+        private void Post(ClientWebSocket ws, Action raise)
+        {
             lock (_events)
             {
                 _events.Enqueue(() =>
@@ -177,11 +166,6 @@ namespace qualenia.websockets
                 }
                 raise();
             }
-        }
-
-        private static void Background(Action run)
-        {
-            new Thread(() => run()) { IsBackground = true }.Start();
         }
 
         private void Raise(EventHandler handler, EventArgs args)
