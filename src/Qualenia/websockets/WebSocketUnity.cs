@@ -129,7 +129,7 @@ namespace qualenia.websockets
             }
             catch (Exception ex)
             {
-                // as in WebSocketSharp, a close follows (callers reconnect on it)
+                // as in WebSocketSharp, a close follows (callers act on it)
                 Post(ws, () => Raise(onErrorEvent, new ErrorEventArgs(ex.Message, ex)));
                 Post(ws, () => Raise(onCloseEvent, new CloseEventArgs(1006, ex.Message, false)));
             }
