@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using com.belvaro;
@@ -170,34 +169,13 @@ public class ServicesTests : IDisposable
     [Fact]
     public void BugReportIsSentWithTheLogAndRefusedWithoutADescription()
     {
-        var prefab = new GameObject("BugReporter");
-        var reporter = Add<BugReporter>(prefab);
-        reporter.canvasGroup = Add<CanvasGroup>(prefab);
-        reporter.sendingPanel = Child<BugReporterSendingPanel>(prefab, "Sending");
-        reporter.sendingPanel.loadingObject = new GameObject("Loading");
-        reporter.sendingPanel.resultText = Child<Text>(reporter.sendingPanel.gameObject, "Result");
-        reporter.reporterInput = Child<InputField>(prefab, "Reporter");
-        reporter.issueDescriptionInput = Child<InputField>(prefab, "Description");
-        reporter.stepsToReproduceInput = Child<InputField>(prefab, "Steps");
-        reporter.systemInfoToggle = Child<Toggle>(prefab, "SystemInfo");
-        reporter.screenshotToggle = Child<Toggle>(prefab, "Screenshot");
-        reporter.systemInfoToggle.isOn = true;
-        reporter.screenshotToggle.isOn = false;
-        reporter.wwwCall = net.WwwCall("bugs");
-        prefab.SetActive(false);
-        var console = Add<qualenia.cardsystem.Console>(new GameObject("Console"));
-        console.canvasRoot = new GameObject("Canvas");
-        console.text = Child<Text>(console.canvasRoot, "Text");
-        console.input = Child<InputField>(console.canvasRoot, "Input");
-        console.scrollRect = Child<ScrollRect>(console.canvasRoot, "Scroll");
-        console.bugReporterPrefab = prefab;
         Debug.isDebugBuild = true;
+        var console = BugReporterConsole();
+        console.bugReporterPrefab.GetComponent<BugReporter>().systemInfoToggle.isOn = true;
         Frame.Run(2);
         Debug.Log("the card flew off the table");
-        prefab.SetActive(true);
         console.ShowBugReporter();
-        var report = UnityEngine.Object.FindObjectsOfType<BugReporter>().First(b => b.gameObject != prefab);
-        prefab.SetActive(false);
+        var report = UnityEngine.Object.FindObjectOfType<BugReporter>();
         report.reporterInput.text = "tester";
 
         report.SendClick();
@@ -220,52 +198,31 @@ public class ServicesTests : IDisposable
     {
         Debug.isDebugBuild = true; // log: writes through QualeniaLogger, which only a development build keeps
         net.MainScene();
-        UxmlBrowser browser = null;
-        net.Scenes["Board"] = () =>
+        var browser = UxmlBoard(b =>
         {
-            var root = Root("Board");
-            net.Screen<UiScreen>(root);
-            var context = Child<UxmlContext>(root, "Context");
-            Child<RectTransform>(context.gameObject, "page");
-            Child<Text>(context.gameObject, "text");
-            var input = Child<InputField>(context.gameObject, "input");
-            input.placeholder = Child<Text>(input.gameObject, "Placeholder");
-            Child<Text>(Button(context.gameObject, "button").gameObject, "Text");
-            context.gameObject.SetActive(false);
-            browser = Child<UxmlBrowser>(root, "Browser");
-            browser._context = context;
-            browser._target = new GameObject("Target");
-            browser._target.transform.SetParent(root.transform);
-            browser._statusText = Child<Text>(root, "Status");
-            browser._statusObject = browser._statusText.gameObject;
-            browser.CallSettings = new WwwCallSettings { ServerUrl = net.Server.Url };
-            browser._startUrl = "uxml/board";
-            context.gameObject.SetActive(true);
-            root.SetActive(true);
-        };
-        net.Nav.PushScreen("Board");
-        Func<string[]> texts = () => browser._target.GetComponentsInChildren<Text>().Select(t => t.text).ToArray();
-        Func<string, Button> button = label => browser._target.GetComponentsInChildren<Button>().First(b => b.GetComponentInChildren<Text>().text == label);
-        Assert.True(Until(() => browser != null && texts().Contains("0 messages")));
+            b.CallSettings = new WwwCallSettings { ServerUrl = net.Server.Url };
+            b._startUrl = "uxml/board";
+        });
+        Assert.True(Until(() => Texts(browser).Contains("0 messages")));
 
         // post: sends the form; go: loads the page again
         browser._target.GetComponentInChildren<InputField>().text = "hello board";
-        button("Post").onClick.Invoke();
-        Assert.True(Until(() => texts().Contains("1 messages") && texts().Contains("hello board")));
-        button("Refresh").onClick.Invoke();
-        Assert.True(Until(() => texts().Contains("1 messages")));
+        Click(browser, "Post");
+        Assert.True(Until(() => Texts(browser).Contains("1 messages") && Texts(browser).Contains("hello board")));
+        Click(browser, "Refresh");
+        Assert.True(Until(() => Texts(browser).Contains("1 messages")));
 
         // an inline page: log: and url: in one click
         browser.LoadText("<page><button text=\"Both\" onclick=\"log:uxml says hi|url:" + net.Server.Url + "x\"/></page>");
-        Assert.True(Until(() => texts().Contains("Both")));
-        button("Both").onClick.Invoke();
+        Assert.True(Until(() => Texts(browser).Contains("Both")));
+        Click(browser, "Both");
         Assert.Equal(net.Server.Url + "x", Frame.LastOpenedUrl);
         Assert.True(Until(() => net.Logged("uxml says hi")));
 
         // popscreen goes back
         browser.LoadText("<page><button text=\"Back\" onclick=\"popscreen\"/></page>");
-        Assert.True(Until(() => texts().Contains("Back")));
-        button("Back").onClick.Invoke();
+        Assert.True(Until(() => Texts(browser).Contains("Back")));
+        Click(browser, "Back");
         Assert.True(Until(() => SceneManager.GetActiveScene().name == "MainScene"));
     }
 
@@ -343,34 +300,8 @@ public class ServicesTests : IDisposable
     public void BugReporterStaysOpenAfterAFailureClosesAfterASendAndRemembersTheSender()
     {
         Debug.isDebugBuild = true;
-        var prefab = new GameObject("BugReporter");
-        prefab.SetActive(false);
-        var form = Add<BugReporter>(prefab);
-        form.canvasGroup = Add<CanvasGroup>(prefab);
-        form.sendingPanel = Child<BugReporterSendingPanel>(prefab, "Sending");
-        form.sendingPanel.gameObject.SetActive(false);
-        form.sendingPanel.loadingObject = new GameObject("Loading");
-        form.sendingPanel.loadingObject.transform.SetParent(form.sendingPanel.transform);
-        form.sendingPanel.resultText = Child<Text>(form.sendingPanel.gameObject, "Result");
-        form.reporterInput = Child<InputField>(prefab, "Reporter");
-        form.issueDescriptionInput = Child<InputField>(prefab, "Issue");
-        form.stepsToReproduceInput = Child<InputField>(prefab, "Steps");
-        form.systemInfoToggle = Child<Toggle>(prefab, "SystemInfo");
-        form.screenshotToggle = Child<Toggle>(prefab, "Screenshot");
-        form.screenshotToggle.isOn = true;
-        form.wwwCall = net.WwwCall("bugs");
-        Resources.Register("BugReporter", prefab);
-
-        var root = Root("Scene");
-        var console = Child<qualenia.cardsystem.Console>(root, "Console");
-        console.canvasRoot = new GameObject("Canvas");
-        console.canvasRoot.transform.SetParent(root.transform);
-        console.text = Child<Text>(console.canvasRoot, "Text");
-        console.input = Child<InputField>(console.canvasRoot, "Input");
-        console.scrollRect = Child<ScrollRect>(console.canvasRoot, "Scroll");
-        console.bugReporterPrefab = prefab;
-        Child<BugReporterData>(root, "Data");
-        root.SetActive(true);
+        var console = BugReporterConsole();
+        console.bugReporterPrefab.GetComponent<BugReporter>().screenshotToggle.isOn = true;
         Frame.Run(1);
 
         console.ShowBugReporter();
@@ -398,6 +329,68 @@ public class ServicesTests : IDisposable
         Assert.Equal("tester", UnityEngine.Object.FindObjectOfType<BugReporter>().reporterInput.text);
     }
 
+    // A scene's developer console and the bug reporter prefab it opens, registered as the editor holds it.
+    qualenia.cardsystem.Console BugReporterConsole()
+    {
+        var prefab = new GameObject("BugReporter");
+        prefab.SetActive(false);
+        var form = Add<BugReporter>(prefab);
+        form.canvasGroup = Add<CanvasGroup>(prefab);
+        form.sendingPanel = Child<BugReporterSendingPanel>(prefab, "Sending");
+        form.sendingPanel.gameObject.SetActive(false);
+        form.sendingPanel.loadingObject = new GameObject("Loading");
+        form.sendingPanel.loadingObject.transform.SetParent(form.sendingPanel.transform);
+        form.sendingPanel.resultText = Child<Text>(form.sendingPanel.gameObject, "Result");
+        form.reporterInput = Child<InputField>(prefab, "Reporter");
+        form.issueDescriptionInput = Child<InputField>(prefab, "Issue");
+        form.stepsToReproduceInput = Child<InputField>(prefab, "Steps");
+        form.systemInfoToggle = Child<Toggle>(prefab, "SystemInfo");
+        form.screenshotToggle = Child<Toggle>(prefab, "Screenshot");
+        form.wwwCall = net.WwwCall("bugs");
+        Resources.Register("BugReporter", prefab);
+
+        var root = Root("Scene");
+        var console = Child<qualenia.cardsystem.Console>(root, "Console");
+        console.canvasRoot = new GameObject("Canvas");
+        console.canvasRoot.transform.SetParent(root.transform);
+        console.text = Child<Text>(console.canvasRoot, "Text");
+        console.input = Child<InputField>(console.canvasRoot, "Input");
+        console.scrollRect = Child<ScrollRect>(console.canvasRoot, "Scroll");
+        console.bugReporterPrefab = prefab;
+        Child<BugReporterData>(root, "Data");
+        root.SetActive(true);
+        return console;
+    }
+
+    // The board screen: a UXML browser with the templates its pages use, its first page set by setup; pushed, and
+    // returned once the screen's scene holds it.
+    UxmlBrowser UxmlBoard(Action<UxmlBrowser> setup)
+    {
+        UxmlBrowser browser = null;
+        net.Scenes["Board"] = () =>
+        {
+            var root = Root("Board");
+            net.Screen<UiScreen>(root);
+            var context = Child<UxmlContext>(root, "Context");
+            Child<VerticalLayoutGroup>(context.gameObject, "page");
+            Child<Text>(context.gameObject, "text");
+            Child<Image>(context.gameObject, "image");
+            var input = Child<InputField>(context.gameObject, "input");
+            input.placeholder = Child<Text>(input.gameObject, "Placeholder");
+            Button(context.gameObject, "button");
+            browser = Child<UxmlBrowser>(root, "Browser");
+            browser._context = context;
+            browser._target = Child<RectTransform>(root, "Target").gameObject;
+            browser._statusText = Child<Text>(root, "Status");
+            browser._statusObject = browser._statusText.gameObject;
+            setup(browser);
+            root.SetActive(true);
+        };
+        net.Nav.PushScreen("Board");
+        Assert.True(Until(() => browser != null));
+        return browser;
+    }
+
     static string[] Texts(UxmlBrowser b)
     {
         return b._target.GetComponentsInChildren<Text>().Select(t => t.text).ToArray();
@@ -412,29 +405,11 @@ public class ServicesTests : IDisposable
     public void UxmlPostEmptyPopAndPushOwnHandlerAndAMissingPage()
     {
         net.MainScene();
-        UxmlBrowser b = null;
-        net.Scenes["Board"] = () =>
-        {
-            var root = Root("Board");
-            net.Screen<UiScreen>(root);
-            var context = Child<UxmlContext>(root, "Context");
-            Child<VerticalLayoutGroup>(context.gameObject, "page");
-            Child<Text>(context.gameObject, "text");
-            Child<Image>(context.gameObject, "image");
-            Button(context.gameObject, "button");
-            b = Child<UxmlBrowser>(root, "Browser");
-            b._context = context;
-            b._target = Child<RectTransform>(root, "Target").gameObject;
-            b._statusText = Child<Text>(root, "Status");
-            b._statusObject = b._statusText.gameObject;
-            b._startContent = "<page><text text=\"Hello\" fontsize=\"20\"/><image name=\"Pic\" image=\"" + net.Server.Url + "ads/0.png\"/><button text=\"Own\" onclick=\"own\"/>"
-                + "<button text=\"Again\" onclick=\"postempty:" + net.Server.Url + "uxml/board\"/>"
-                + "<button text=\"Missing\" onclick=\"go:" + net.Server.Url + "uxml/none\"/>"
-                + "<button text=\"Away\" onclick=\"popandpush:PurchaseScreen\"/></page>";
-            root.SetActive(true);
-        };
-        net.Nav.PushScreen("Board", new Hashtable());
-        Assert.True(Until(() => b != null && Texts(b).Length > 0 && !net.Nav.IsLocked()));
+        var b = UxmlBoard(x => x._startContent = "<page><text text=\"Hello\" fontsize=\"20\"/><image name=\"Pic\" image=\"" + net.Server.Url + "ads/0.png\"/><button text=\"Own\" onclick=\"own\"/>"
+            + "<button text=\"Again\" onclick=\"postempty:" + net.Server.Url + "uxml/board\"/>"
+            + "<button text=\"Missing\" onclick=\"go:" + net.Server.Url + "uxml/none\"/>"
+            + "<button text=\"Away\" onclick=\"popandpush:PurchaseScreen\"/></page>");
+        Assert.True(Until(() => Texts(b).Length > 0 && !net.Nav.IsLocked()));
         Assert.Equal(new[] { "Hello", "Own", "Again", "Missing", "Away" }, Texts(b));
         Assert.Equal(20, b._target.GetComponentInChildren<Text>().fontSize);
         Assert.NotNull(b._target.GetComponentsInChildren<Image>().Single(i => i.name == "Pic").sprite);
