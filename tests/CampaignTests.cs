@@ -31,7 +31,7 @@ public class CampaignTests
         public float TimerLeft => 10;
     }
 
-    static IGameController Start(StartGameBase start, View view)
+    static IGameController Start(StartGameBase start, IGameView view)
     {
         start.gameView = view;
         var controller = start.StartGame();
@@ -62,7 +62,7 @@ public class CampaignTests
         }
     }
 
-    static IGameController AtLocalTurn(int chapter, string id, View view)
+    internal static IGameController AtLocalTurn(int chapter, string id, IGameView view)
     {
         var c = Start(Mission(chapter, id, 3), view);
         Play(c, () => c.State.CurrentPlayer.IsLocalPlayer);

@@ -46,7 +46,7 @@ public class RulesTests : IDisposable
 
     // Plays whole turns: the AI of the current player, or the given brain for a local player; each
     // move goes through ExecuteMove, as the battle board does. Returns the moves made.
-    static List<GameMove> Play(IGameController c, AI local, int turns = 1000)
+    static List<GameMove> Play(GameController c, AI local, int turns = 1000)
     {
         var moves = new List<GameMove>();
         for (var t = 0; t < turns && !c.State.GameEnded; t++)
@@ -197,17 +197,6 @@ public class RulesTests : IDisposable
         Assert.Null(new GameStateRepository(true).Load("EasyAI"));
     }
 
-    // The local player's turn of a chapter 2 mission, whose rules acquire in their own way.
-    static IGameController MissionTurn(View view, string mission)
-    {
-        if (!UnityEngine.Object.FindObjectOfType<LoginInfo>()) new UnityEngine.GameObject("LoginInfo").AddComponent<LoginInfo>();
-        var c = new StartCampaignGame(2, mission) { playerInfo = new GamePlayerInfo("Player", "Follower", 50), GameState = new GameState(5), gameView = view }.StartGame();
-        c.StartGame();
-        if (!c.State.CurrentPlayer.IsLocalPlayer)
-            Play(c, null, 1);
-        return c;
-    }
-
     [Theory]
     [InlineData(null)]
     [InlineData("Chapter2Mission1Easy")]
@@ -216,7 +205,9 @@ public class RulesTests : IDisposable
     public void AcquiringWithAnEmptyGeneralDeckEndsTheGame(string mission)
     {
         var view = new View();
-        var c = mission == null ? LocalTurn(view) : MissionTurn(view, mission);
+        // a chapter 2 mission's rules acquire in their own way (the campaign's prefs go through LoginInfo)
+        if (!UnityEngine.Object.FindObjectOfType<LoginInfo>()) new UnityEngine.GameObject("LoginInfo").AddComponent<LoginInfo>();
+        var c = mission == null ? LocalTurn(view) : CampaignTests.AtLocalTurn(2, mission, view);
         var me = c.State.CurrentPlayer;
         c.State.GeneralDeck.Clear();
         me.SetPlayerVar(PlayerVariable.ConjuringPower, 10);

@@ -11,9 +11,10 @@ public class StartTests
         Host.Boot("http://127.0.0.1:1/");
         Frame.Run(30);
         Assert.Equal("MainScene", SceneManager.GetActiveScene().name);
-        Assert.Equal("1.0.0 0000", Object.FindObjectOfType<MainSceneUI>().versionText.text);
+        var main = Object.FindObjectOfType<MainSceneUI>();
+        Assert.Equal("1.0.0 0000", main.versionText.text);
         Assert.NotNull(Object.FindObjectOfType<LoginInfo>());
-        Object.FindObjectOfType<MainSceneUI>().StartVsAi();
+        main.StartVsAi();
         Assert.True(Frame.RunUntil(() => SceneManager.GetActiveScene().name == "battleboard", 600));
     }
 }
