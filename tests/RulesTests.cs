@@ -220,6 +220,17 @@ public class RulesTests : IDisposable
     }
 
     [Fact]
+    public void DealerAcquiresWithAnEmptyGeneralDeckAndLeavesTheSlotEmpty()
+    {
+        var c = LocalTurn(new View());
+        c.State.GeneralDeck.Clear();
+        var card = c.State.Available[2];
+        c.GameRules.Dealer.Acquire(card);
+        Assert.Contains(card, c.State.CurrentPlayer.Discard);
+        Assert.Null(c.State.Available[2]);
+    }
+
+    [Fact]
     public void PassAndPlaySwapsTheLocalPlayerToTheEnd()
     {
         var view = new View();

@@ -445,8 +445,8 @@ namespace CthulhuRealmsCore
 
         /// <summary>
         /// An Initiate goes from the Initiates pile to the discard, and a new Initiate taken from
-        /// the Box refills that pile. Any other card leaves the market row, and the general deck's
-        /// last card takes its place at the returned slot index.
+        /// the Box refills that pile. Any other card leaves the market row, and if the general deck
+        /// is not empty, its last card takes its place at the returned slot index.
         /// </summary>
         IDealerBatchInterface IDealerBatchInterface.Acquire(IGameCard card)
         {
@@ -467,9 +467,12 @@ namespace CthulhuRealmsCore
             state.CurrentPlayer.Discard.AddCard(state.Available.GetCard(card.CardId));
             Batch.Add(card);
 
-            IGameCard a = state.GeneralDeck.LastAndRemove();
-            int i = state.Available.AddCard(a);
-            Batch.Add(a, i);
+            if (state.GeneralDeck.Count > 0)
+            {
+                IGameCard a = state.GeneralDeck.LastAndRemove();
+                int i = state.Available.AddCard(a);
+                Batch.Add(a, i);
+            }
             return this;
         }
 
