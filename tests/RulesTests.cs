@@ -384,6 +384,21 @@ public class RulesTests : IDisposable
     }
 
     [Fact]
+    public void AiStepWithAnOrConditionActsOnlyWhenOneOfItsConditionsHolds()
+    {
+        var c = LocalTurn(new View());
+        c.Debug_CreateCardInHand(c.State.CurrentPlayer, CardName.TheUnspeakableOne);
+        c.PlayCard(c.State.CurrentPlayer.Hand.Last());
+        var ai = new ScriptableAI("HardAI");
+        ai.SetupBeginTurn(c);
+        // the opponent's 50 sanity is out of reach, so canWin is 0
+        var step = new AIStep { ActionType = "GainCombatAbility", abjure = true, IfType = "or", ifevals = new List<AIEval> { new AIEval { Property = "canWin" } } };
+        Assert.All(step.Perform(ai), Assert.Null);
+        step.ifevals.Add(new AIEval { Property = "one" });
+        Assert.IsType<ActivateAbilityMove>(step.Perform(ai).First());
+    }
+
+    [Fact]
     public void CardScoresCountTheAdjustmentsOfTheCurrentPlayer()
     {
         var c = LocalTurn(new View());

@@ -69,8 +69,7 @@ namespace CthulhuRealmsCore
             }
             if ((IfType == "or")&&(ifevals.Count > 0))
             {
-                if (ifevals.Any(x => x.Evaluate(ai, o) >= 0.5f))
-                    return true;
+                return ifevals.Any(x => x.Evaluate(ai, o) >= 0.5f);
             }
             return true;
         }
