@@ -191,9 +191,11 @@ public class RulesTests : IDisposable
         var c = LocalTurn(view);
         var me = c.State.CurrentPlayer;
         Assert.NotNull(new GameStateRepository(true).Load("EasyAI"));
-        c.ExecuteMove(new ConcedeMove(me.PlayerId));
+        var concede = new ConcedeMove(me.PlayerId);
+        c.ExecuteMove(concede);
         Assert.Equal(EndGameReason.Concede, view.Reason);
         Assert.Same(c.State.NextPlayer, view.Winner);
+        Assert.Equal(view.Winner.PlayerId, concede.Winner);
         Assert.Null(new GameStateRepository(true).Load("EasyAI"));
     }
 

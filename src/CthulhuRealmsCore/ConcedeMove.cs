@@ -11,7 +11,6 @@ namespace CthulhuRealmsCore
         public ConcedeMove(int senderId)
             : base(senderId)
         {
-            Winner = senderId;
         }
 
         public int Winner { get; set; }
@@ -19,7 +18,8 @@ namespace CthulhuRealmsCore
         public override void Execute(IGameController gc)
         {
             base.Execute(gc);
-            gc.Concede(gc.State.Players.First(p => p.PlayerId != Sender.PlayerId).PlayerId);
+            Winner = gc.State.Players.First(p => p.PlayerId != Sender.PlayerId).PlayerId;
+            gc.Concede(Winner);
         }
     }
 }
