@@ -53,14 +53,14 @@ namespace LorviNia
         public static T LastAndRemove<T>(this List<T> list)
         {
             var found = list.Last();
-            list.Remove(found);
+            list.RemoveAt(list.Count - 1);
             return found;
         }
 
         public static T LastAndMakeNull<T>(this List<T> list)
         {
             var found = list.Last();
-            int i = list.IndexOf(found);
+            int i = list.Count - 1;
             list[i] = default(T);
             return found;
         }
