@@ -46,14 +46,14 @@ namespace CthulhuRealmsCore
         public static T LastAndRemove<T>(this List<T> list)
         {
             T item = list.Last();
-            list.Remove(item);
+            list.RemoveAt(list.Count - 1);
             return item;
         }
 
         public static T LastAndMakeNull<T>(this List<T> list)
         {
             T item = list.Last();
-            int index = list.IndexOf(item);
+            int index = list.Count - 1;
             list[index] = default(T);
             return item;
         }
