@@ -390,14 +390,14 @@ namespace CthulhuRealmsCore
             if (PropertyLessThan != null)
             {
                 float actualValue = Convert.ToSingle(found_value);
-                var shouldBeGreaterThan = Convert.ToSingle(PropertyLessThan);
+                var shouldBeGreaterThan = Convert.ToSingle(PropertyLessThan, System.Globalization.CultureInfo.InvariantCulture);
                 return actualValue < shouldBeGreaterThan ? final_value(1f) : 0f;
             }
 
             if (PropertyGreaterThan != null)
             {
                 float actualValue = Convert.ToSingle(found_value);
-                var shouldBeLessThan = Convert.ToSingle(PropertyGreaterThan);
+                var shouldBeLessThan = Convert.ToSingle(PropertyGreaterThan, System.Globalization.CultureInfo.InvariantCulture);
                 return actualValue > shouldBeLessThan ? final_value(1f) : 0f;
             }
             return final_value(Convert.ToSingle(found_value));
