@@ -51,7 +51,7 @@ namespace CthulhuRealmsCore
                 {
                     return ((convert < rules.State.AchievementCounters[PropertyLessThan]) ? 1 : 0);
                 }
-                return (convert < Convert.ToSingle(PropertyLessThan)) ? 1 : 0;
+                return (convert < Convert.ToSingle(PropertyLessThan, System.Globalization.CultureInfo.InvariantCulture)) ? 1 : 0;
             }
             if (PropertyGreaterThan != null)
             {
@@ -60,7 +60,7 @@ namespace CthulhuRealmsCore
                 {
                     return ((convert > rules.State.AchievementCounters[PropertyGreaterThan]) ? 1 : 0);
                 }
-                return (convert > Convert.ToSingle(PropertyGreaterThan)) ? 1 : 0;
+                return (convert > Convert.ToSingle(PropertyGreaterThan, System.Globalization.CultureInfo.InvariantCulture)) ? 1 : 0;
             }
             return Convert.ToSingle(value);
         }
