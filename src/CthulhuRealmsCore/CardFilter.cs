@@ -38,8 +38,7 @@ namespace CthulhuRealmsCore
                 return default(T);
             if (l.Count == 1)
                 return l[0];
-            var r = new System.Random();
-            var r1 = r.Next(0, l.Count);
+            var r1 = UnityEngine.Random.Range(0, l.Count);
             return l[r1];
         }
 
