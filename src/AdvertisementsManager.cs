@@ -58,7 +58,9 @@ public class AdvertisementsManager : MonoBehaviour
 
 				if (imageFetcher.error != null)
 				{
-					throw new Exception("Error downloading ad image:" + imageFetcher.error);
+					Debug.LogWarning("Error downloading ad image:" + imageFetcher.error);
+					ads.Remove(ad);
+					continue;
 				}
 
 				if (imageFetcher.texture == null)

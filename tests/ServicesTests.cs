@@ -259,6 +259,8 @@ public class ServicesTests : IDisposable
         manager.fader = Child<FadeInOutAlpha>(root, "Fader");
         manager.fader.target = Child<CanvasGroup>(root, "Group");
         manager.adImage = Child<RawImage>(root, "Image");
+        // an ad whose image fails to download is left out; the others still cycle
+        net.Server.AdList.Insert(0, new StandInServer.GameServer.Ad { Url = "#broken", Image = net.Server.Url + "ads/none" });
         root.SetActive(true);
         Assert.True(Until(() => manager.adImage.texture != null));
         manager.OpenUrl();

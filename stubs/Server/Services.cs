@@ -15,6 +15,7 @@ namespace StandInServer
             public string Url;
             public string Title;
             public string Text;
+            public string Image; // null: this server's blank image
         }
 
         /// <summary>Bug reports received, in order (the bug id is "BUG-" and its position from 1).</summary>
@@ -109,7 +110,7 @@ namespace StandInServer
             var ads = AdList.Select((a, i) => new
             {
                 Url = SecurityElement.Escape(string.IsNullOrEmpty(a.Url) ? Url + "uxml/board" : a.Url),
-                Image = Url + "ads/" + i + ".png",
+                Image = a.Image ?? Url + "ads/" + i + ".png",
                 Title = SecurityElement.Escape(a.Title),
                 Text = SecurityElement.Escape(a.Text),
             }).ToList();
