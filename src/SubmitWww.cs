@@ -23,7 +23,9 @@ public class SubmitWww : MonoBehaviour
 		{
 			www.Dispose();
 		}
-		www = call.CreateWWW();
+		var gen = call.Generate();
+		gen.data = this.mSubmitForm.data;
+		www = gen.CreateWWW();
 		Debug.Log("Submitting " + www.url);
 	}
 
@@ -39,11 +41,13 @@ public class SubmitWww : MonoBehaviour
 			{
 				Debug.LogError(string.Format("Error submitting {0}: {1}", www.url, this.www.error));
 				this.mTry++;
+				www.Dispose();
 				www = null;
 				this.Invoke("Resubmit", this.mTry * this.mTry);
 			} else
 			{
 				Debug.Log("Submitted " + www.url);
+				this.www.Dispose();
 				this.www = null;
 				this.mSubmitForm = null;
 			}

@@ -435,4 +435,19 @@ public class ServicesTests : IDisposable
         Click(b, "Away");
         Assert.True(Until(() => SceneManager.GetActiveScene().name == "PurchaseScreen" && !net.Nav.IsLocked()));
     }
+
+    [Fact]
+    public void SubmitWwwPostsItsForm()
+    {
+        var root = Root("Submit");
+        var submit = Add<SubmitWww>(root);
+        submit.call = net.Call<ServerWwwCall>(root, "uxml/board");
+        root.SetActive(true);
+        var form = new WWWForm();
+        form.AddField("message", "sent in a form");
+        submit.Submit(form);
+        Assert.True(Until(() => net.Logged("Submitted ")));
+        using (var http = new System.Net.Http.HttpClient())
+            Assert.Contains("sent in a form", http.GetStringAsync(net.Server.Url + "uxml/board").Result);
+    }
 }
