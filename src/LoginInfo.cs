@@ -94,7 +94,7 @@ public class LoginInfo : MonoBehaviour
 
         mUsername.StringValue = null;
         mUserToken.StringValue = null;
-        mPlayerProfilePref = null;
+        mPlayerProfilePref = new UserPrefString("profile", true);
         mPlayerProfile = null;
         mLoggedIn = false;
 

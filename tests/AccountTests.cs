@@ -84,6 +84,7 @@ public class AccountTests
             profile.Logout();
             Assert.False(LoginInfo.Instance.IsLoggedIn);
             Assert.Null(LoginInfo.Instance.UserToken);
+            Assert.Equal("Follower", LoginInfo.Instance.Profile.Avatar);
             Shown<UiScreen>();
             Assert.Equal("MainScene", ActiveScene);
         }
