@@ -151,9 +151,11 @@ public class ServicesTests : IDisposable
         TelemetrySaver.SaveTraceOnServer("it broke", "stack", "ServicesTests");
         TelemetrySaver.SaveEventOnServer(new Dictionary<string, object> { { "name", "opened" }, { "properties", new Dictionary<string, object>() } });
         TelemetrySaver.SaveException(new InvalidOperationException("bad"), "ServicesTests");
-        Assert.True(Until(() => net.Server.Telemetry.Count == 3));
+        TelemetrySaver.SaveEvent("closed", new Dictionary<string, string>(), new Dictionary<string, float> { { "seconds", 2 } });
+        Assert.True(Until(() => net.Server.Telemetry.Count == 4));
         Assert.Contains(net.Server.Telemetry, t => t.Key == "/telemetry/trace" && t.Value.Contains("M:it broke | ST:stack") && t.Value.Contains("appversion"));
         Assert.Contains(net.Server.Telemetry, t => t.Key == "/telemetry/event" && t.Value.Contains("opened"));
+        Assert.Contains(net.Server.Telemetry, t => t.Key == "/telemetry/event" && t.Value.Contains("closed"));
 
         // the Telemetry component fetches its key, then submits its events with it
         var go = Root("Telemetry");
@@ -161,9 +163,9 @@ public class ServicesTests : IDisposable
         go.SetActive(true);
         Assert.True(Until(() => PlayerPrefs.GetString("telemetry.auth") != ""));
         Telemetry.Instance.Submit("start", "level", 3, "speed", 1.5f);
-        Assert.True(Until(() => net.Server.Telemetry.Count == 4));
-        Assert.Equal("/telemetry/send", net.Server.Telemetry[3].Key);
-        Assert.Contains("\"level\":\"3\"", net.Server.Telemetry[3].Value);
+        Assert.True(Until(() => net.Server.Telemetry.Count == 5));
+        Assert.Equal("/telemetry/send", net.Server.Telemetry[4].Key);
+        Assert.Contains("\"level\":\"3\"", net.Server.Telemetry[4].Value);
     }
 
     [Fact]

@@ -64,7 +64,7 @@ public class TelemetrySaver : MonoBehaviour {
             TelemetrySaver saver = GetSaverObject();
             if (saver != null) {
                 AddStatsProperties(e);
-                saver.SaveTraceJson(e);
+                saver.SaveEventJson(e);
             }
             else {
                 QualeniaLogger.LogError("[TelemetrySaver] [SaveTraceOnServer] Cannot find component 'WwwJsonSaver' on GameObject");
