@@ -111,13 +111,13 @@ public class TelemetrySaver : MonoBehaviour {
         if (props == null) {
             Dictionary<string, string> stringProps = json["properties"] as Dictionary<string, string>;
             if (stringProps != null) {
-                stringProps.Add("appversion", QualeniaVersionNumber.Instance.ToString());
-                stringProps.Add("platform", Application.platform.ToString());
+                stringProps["appversion"] = QualeniaVersionNumber.Instance.ToString();
+                stringProps["platform"] = Application.platform.ToString();
             }
             return;
         }
-        props.Add("appversion", QualeniaVersionNumber.Instance.ToString());
-        props.Add("platform", Application.platform.ToString());
+        props["appversion"] = QualeniaVersionNumber.Instance.ToString();
+        props["platform"] = Application.platform.ToString();
     }
 
     public void SaveEventJson(Dictionary<string, object> jsoncall) {
