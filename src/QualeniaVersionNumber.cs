@@ -57,8 +57,8 @@ public class QualeniaVersionNumber
             return true;
         }
         var a = this;
-        var asegs = a.mVerStr.Split('.');
-        var bsegs = b.mVerStr.Split('.');
+        var asegs = a.mVerStr.Split(' ')[0].Split('.');
+        var bsegs = b.mVerStr.Split(' ')[0].Split('.');
 
         var max = Math.Max(asegs.Length, bsegs.Length);
 

@@ -438,6 +438,7 @@ public class BoardTests : IDisposable
         };
         var menu = Menu<MainSceneUI>((root, s) => s.versionText = Text(root));
         Assert.Equal(QualeniaVersionNumber.Instance.ToString(), menu.versionText.text);
+        Assert.True(QualeniaVersionNumber.Instance.IsBefore(new QualeniaVersionNumber("1.0.1")));
         nav.PushScreen("credits");
         Assert.True(Frame.RunUntil(() => credits != null && credits.text.verticalNormalizedPosition < 1, 1000));
         Assert.Equal("credits", SceneManager.GetActiveScene().name);
