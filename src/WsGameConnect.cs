@@ -93,6 +93,7 @@ public class WsGameConnect : MonoBehaviour
         if (_reconnectsCounter > 10)
         {
             onStopTrying.Invoke();
+            return;
         }
 
         _inReconnectState = true;

@@ -74,7 +74,7 @@ public class WsMatcherConnect : MonoBehaviour
         if (_reconnectsCounter > 10)
         {
             onStopTrying.Invoke();
-            
+            return;
         }
         _inReconnectState = true;
 

@@ -384,6 +384,31 @@ public class OnlineTests : IDisposable
     }
 
     [Fact]
+    public void ConnectorsStopTryingAfterTenFailedReconnects()
+    {
+        Frame.TimeStep = 1;
+        net.Server.Stop();
+        var root = Root("Connectors");
+        var game = Child<WsGameConnect>(root, "Game");
+        game.wsUnity = Add<WebSocketUnity>(game.gameObject);
+        var matcher = Child<WsMatcherConnect>(root, "Matcher");
+        matcher.wsUnity = Add<WebSocketUnity>(matcher.gameObject);
+        matcher.ServerUrl = net.Server.WsUrl + "matchws";
+        int stops = 0;
+        game.onStopTrying.AddListener(() => stops++);
+        matcher.onStopTrying.AddListener(() => stops++);
+        root.SetActive(true);
+        game.Connect(new WsGameItem { WsGameId = "1", WsUrl = net.Server.WsUrl + "gamews" });
+        matcher.Connect();
+        for (int i = 0; i < 150; i++)
+        {
+            Frame.SkipRealtime(1);
+            Frame.Run(1);
+        }
+        Assert.Equal(2, stops);
+    }
+
+    [Fact]
     public void TurnByTurnGameMovesAreSeenByTheOpponentLater()
     {
         var token = net.Login("first");

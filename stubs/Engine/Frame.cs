@@ -17,14 +17,16 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; } = Frame.TimeStep;
 
-        // Wall-clock seconds (the time a reply from a server takes is real).
-        public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
+        // Wall-clock seconds (the time a reply from a server takes is real), plus what Frame.SkipRealtime skipped.
+        public static float realtimeSinceStartup { get { return (float)(clock.Elapsed.TotalSeconds + skipped); } }
+        internal static double skipped;
 
         internal static void Reset()
         {
             time = 0f;
             deltaTime = Frame.TimeStep;
             clock.Restart();
+            skipped = 0;
         }
     }
 
@@ -70,6 +72,9 @@ namespace UnityEngine
             public float at;
             public int frame;
         }
+
+        // Moves the wall clock (Time.realtimeSinceStartup) on by the seconds, as if they had passed.
+        public static void SkipRealtime(float seconds) { Time.skipped += seconds; }
 
         // Runs an action on the frame loop (at the start of the next frame); callable from any thread.
         public static void Post(Action action) { posted.Enqueue(action); }
