@@ -113,7 +113,7 @@ public class RtWebsocket2 : MonoBehaviour, UniRx.IObservable<string>
     // on main thread
     private void NotifyObservers(string msg)
     {
-        foreach (UniRx.IObserver<string> observer in mObserverList) {
+        foreach (UniRx.IObserver<string> observer in mObserverList.ToArray()) {
             observer.OnNext(msg);
         }
     }
