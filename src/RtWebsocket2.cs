@@ -135,7 +135,7 @@ public class RtWebsocket2 : MonoBehaviour, UniRx.IObservable<string>
     private void StartPingThread(WebSocket socket, TimeSpan sleepTime)
     {
         var thr = new Thread(() => {
-            for (;;)
+            while (socket.ReadyState == WebSocketState.Open)
             {
                 Thread.Sleep(sleepTime);
                 DateTime pingStart = DateTime.Now;
@@ -146,6 +146,7 @@ public class RtWebsocket2 : MonoBehaviour, UniRx.IObservable<string>
                 }
             }
         });
+        thr.IsBackground = true;
         thr.Start();
     }
 
