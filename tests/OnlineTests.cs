@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.CthulhuRealms.UI.Scripts;
+using com.belvaro.rtnetwork;
 using CthulhuRealmsCore;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -406,6 +407,29 @@ public class OnlineTests : IDisposable
             Frame.Run(1);
         }
         Assert.Equal(2, stops);
+    }
+
+    // A link to a server that answers every send as out of sync, as it does a stale tag.
+    class StaleLink : MonoBehaviour, IPoller, IReceiver, ISender, ISendNetworkMessage
+    {
+        public int Sends;
+        public NetworkStatus Status { get { return NetworkStatus.Done; } }
+        public int MessageSequenceNum { get; set; }
+        public Action<ISendNetworkMessage> OnSentAction { get; set; }
+        public NetworkResponse[] Receive() { return null; }
+        public IEnumerator Poll(PollRequest request) { request.status = NetworkStatus.Done; yield break; }
+        public IEnumerator Send(SendRequest request) { Sends++; request.status = NetworkStatus.OutOfSync; yield break; }
+    }
+
+    [Fact]
+    public void SendAnsweredOutOfSyncWaitsBeforeItIsResent()
+    {
+        var network = Add<RTNetworkManager>(new GameObject("Network"));
+        var link = Child<StaleLink>(network.gameObject, "Link");
+        network.StartNetwork("stale", 0);
+        network.Send(link);
+        Frame.Run(30);
+        Assert.Equal(1, link.Sends);
     }
 
     [Fact]

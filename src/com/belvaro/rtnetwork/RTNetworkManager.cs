@@ -275,7 +275,7 @@ namespace com.belvaro.rtnetwork
                     case NetworkStatus.OutOfSync:
                         mLogger.LogWarning("Error sending {0}: {1}", _sendRequest.eTag, _sendRequest.errorMessage);
                         RaiseOutOfSyncError();
-                        break;
+                        goto case NetworkStatus.RetryRequred; // wait, then resend with the tag the receiver or poller brought meanwhile
                     case NetworkStatus.Done:
                         if (tosend.OnSentAction != null)
                             tosend.OnSentAction(tosend);
