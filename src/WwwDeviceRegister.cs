@@ -22,7 +22,7 @@ public class WwwDeviceRegister : MonoBehaviour
 
         if (www.error != null)
         {
-            Debug.Log("Error : " + www.text);
+            Debug.Log("Error : " + www.error);
             Destroy(gameObject);
             nav.PopAndPushScreen("OnlineMainMenu", new System.Collections.Hashtable(), 1);
         }
