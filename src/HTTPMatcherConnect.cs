@@ -83,11 +83,13 @@ public class HTTPMatcherConnect : MonoBehaviour {
 
         if (!string.IsNullOrEmpty(sender.error))
         {
+            sender.www.Dispose();
             UpdateStatusText(sender.error);
             yield break;
         }
 
         JObject data = JsonConvert.DeserializeObject<JObject>(sender.www.text);
+        sender.www.Dispose();
         if (!data.HasValues)
         {
             Debug.LogError("[HTTPMatcherConnect] [SendRequest] cannot parse message from server");

@@ -70,6 +70,7 @@ public class WwwManager : MonoBehaviour
 			if(obj["Result"].ToString() == "OK")
 			{
 				sub.Handler(obj);
+				sub.www.Dispose();
 				return true;
 			}
 			else

@@ -152,6 +152,7 @@ namespace Assets.CthulhuRealms.UI.Scripts
                 {
                     if(sender.error == "timeout")
                     {
+                        sender.www.Dispose();
                         wsBattleboard.OnAbnormalSituation();
                         com.belvaro.QualeniaLogger.LogWarning("Error submitting move {0}", sender.error);
                         reconnectCounter++;
