@@ -26,7 +26,8 @@ namespace qualenia.rtnet2
             var o = Observable.Create<string>(
                 (obs) =>
                 {
-                    ws.OnOpen += (sender, e) => log.Log("Connected");
+                    EventHandler onOpen = (sender, e) => log.Log("Connected");
+                    ws.OnOpen += onOpen;
 
                     var d = new CompositeDisposable();
 
@@ -38,7 +39,9 @@ namespace qualenia.rtnet2
                         ws.CloseAsync();
                     }).AddTo(d);
 
-                    ws.OnMessage += (sender, e) => { obs.OnNext(e.Data); };
+                    EventHandler<WebSocketSharp.MessageEventArgs> onMessage = (sender, e) => { obs.OnNext(e.Data); };
+                    ws.OnMessage += onMessage;
+                    Disposable.Create(() => { ws.OnOpen -= onOpen; ws.OnMessage -= onMessage; }).AddTo(d);
                     log.Log("Connecting...");
                     ws.ConnectAsync();
 
