@@ -46,6 +46,19 @@ namespace com.belvaro.rtnetwork
             wsUnity.onErrorEvent += OnWsError;
             wsUnity.onCloseEvent += OnWsClose;
         }
+
+        private void OnDestroy()
+        {
+            if (wsUnity == null)
+            {
+                return;
+            }
+
+            wsUnity.onOpenEvent -= OnWsOpen;
+            wsUnity.onMessageEvent -= OnWsMessage;
+            wsUnity.onErrorEvent -= OnWsError;
+            wsUnity.onCloseEvent -= OnWsClose;
+        }
         #endregion
 
         public void Connect(string url)
