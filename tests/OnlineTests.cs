@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.CthulhuRealms.UI.Scripts;
+using com.belvaro.rtnetwork;
 using CthulhuRealmsCore;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -381,6 +382,54 @@ public class OnlineTests : IDisposable
         if (board.YesNo.gameObject.activeSelf)
             board.YesNo.YesButton.onClick.Invoke();
         Assert.True(Until(() => other.Payloads.Any(p => p.Contains("EndTurnMove") && p.Contains("\\\"senderid\\\":1"))));
+    }
+
+    [Fact]
+    public void ConnectorsStopTryingAfterTenFailedReconnects()
+    {
+        Frame.TimeStep = 1;
+        net.Server.Stop();
+        var root = Root("Connectors");
+        var game = Child<WsGameConnect>(root, "Game");
+        game.wsUnity = Add<WebSocketUnity>(game.gameObject);
+        var matcher = Child<WsMatcherConnect>(root, "Matcher");
+        matcher.wsUnity = Add<WebSocketUnity>(matcher.gameObject);
+        matcher.ServerUrl = net.Server.WsUrl + "matchws";
+        int stops = 0;
+        game.onStopTrying.AddListener(() => stops++);
+        matcher.onStopTrying.AddListener(() => stops++);
+        root.SetActive(true);
+        game.Connect(new WsGameItem { WsGameId = "1", WsUrl = net.Server.WsUrl + "gamews" });
+        matcher.Connect();
+        for (int i = 0; i < 150; i++)
+        {
+            Frame.SkipRealtime(1);
+            Frame.Run(1);
+        }
+        Assert.Equal(2, stops);
+    }
+
+    // A link to a server that answers every send as out of sync, as it does a stale tag.
+    class StaleLink : MonoBehaviour, IPoller, IReceiver, ISender, ISendNetworkMessage
+    {
+        public int Sends;
+        public NetworkStatus Status { get { return NetworkStatus.Done; } }
+        public int MessageSequenceNum { get; set; }
+        public Action<ISendNetworkMessage> OnSentAction { get; set; }
+        public NetworkResponse[] Receive() { return null; }
+        public IEnumerator Poll(PollRequest request) { request.status = NetworkStatus.Done; yield break; }
+        public IEnumerator Send(SendRequest request) { Sends++; request.status = NetworkStatus.OutOfSync; yield break; }
+    }
+
+    [Fact]
+    public void SendAnsweredOutOfSyncWaitsBeforeItIsResent()
+    {
+        var network = Add<RTNetworkManager>(new GameObject("Network"));
+        var link = Child<StaleLink>(network.gameObject, "Link");
+        network.StartNetwork("stale", 0);
+        network.Send(link);
+        Frame.Run(30);
+        Assert.Equal(1, link.Sends);
     }
 
     [Fact]

@@ -151,9 +151,11 @@ public class ServicesTests : IDisposable
         TelemetrySaver.SaveTraceOnServer("it broke", "stack", "ServicesTests");
         TelemetrySaver.SaveEventOnServer(new Dictionary<string, object> { { "name", "opened" }, { "properties", new Dictionary<string, object>() } });
         TelemetrySaver.SaveException(new InvalidOperationException("bad"), "ServicesTests");
-        Assert.True(Until(() => net.Server.Telemetry.Count == 3));
+        TelemetrySaver.SaveEvent("closed", new Dictionary<string, string>(), new Dictionary<string, float> { { "seconds", 2 } });
+        Assert.True(Until(() => net.Server.Telemetry.Count == 4));
         Assert.Contains(net.Server.Telemetry, t => t.Key == "/telemetry/trace" && t.Value.Contains("M:it broke | ST:stack") && t.Value.Contains("appversion"));
         Assert.Contains(net.Server.Telemetry, t => t.Key == "/telemetry/event" && t.Value.Contains("opened"));
+        Assert.Contains(net.Server.Telemetry, t => t.Key == "/telemetry/event" && t.Value.Contains("closed"));
 
         // the Telemetry component fetches its key, then submits its events with it
         var go = Root("Telemetry");
@@ -161,9 +163,9 @@ public class ServicesTests : IDisposable
         go.SetActive(true);
         Assert.True(Until(() => PlayerPrefs.GetString("telemetry.auth") != ""));
         Telemetry.Instance.Submit("start", "level", 3, "speed", 1.5f);
-        Assert.True(Until(() => net.Server.Telemetry.Count == 4));
-        Assert.Equal("/telemetry/send", net.Server.Telemetry[3].Key);
-        Assert.Contains("\"level\":\"3\"", net.Server.Telemetry[3].Value);
+        Assert.True(Until(() => net.Server.Telemetry.Count == 5));
+        Assert.Equal("/telemetry/send", net.Server.Telemetry[4].Key);
+        Assert.Contains("\"level\":\"3\"", net.Server.Telemetry[4].Value);
     }
 
     [Fact]
@@ -259,6 +261,8 @@ public class ServicesTests : IDisposable
         manager.fader = Child<FadeInOutAlpha>(root, "Fader");
         manager.fader.target = Child<CanvasGroup>(root, "Group");
         manager.adImage = Child<RawImage>(root, "Image");
+        // an ad whose image fails to download is left out; the others still cycle
+        net.Server.AdList.Insert(0, new StandInServer.GameServer.Ad { Url = "#broken", Image = net.Server.Url + "ads/none" });
         root.SetActive(true);
         Assert.True(Until(() => manager.adImage.texture != null));
         manager.OpenUrl();
@@ -432,5 +436,20 @@ public class ServicesTests : IDisposable
         Assert.True(Until(() => Texts(b).Contains("Away")));
         Click(b, "Away");
         Assert.True(Until(() => SceneManager.GetActiveScene().name == "PurchaseScreen" && !net.Nav.IsLocked()));
+    }
+
+    [Fact]
+    public void SubmitWwwPostsItsForm()
+    {
+        var root = Root("Submit");
+        var submit = Add<SubmitWww>(root);
+        submit.call = net.Call<ServerWwwCall>(root, "uxml/board");
+        root.SetActive(true);
+        var form = new WWWForm();
+        form.AddField("message", "sent in a form");
+        submit.Submit(form);
+        Assert.True(Until(() => net.Logged("Submitted ")));
+        using (var http = new System.Net.Http.HttpClient())
+            Assert.Contains("sent in a form", http.GetStringAsync(net.Server.Url + "uxml/board").Result);
     }
 }
