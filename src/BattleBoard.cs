@@ -536,6 +536,7 @@ public class BattleBoard : MonoBehaviour, IGameView, ITutorialView {
 
 					args.Add ("wsgame", gameSearch.wsgame);
 					screen.navManager.PopAndPushScreen ("StartWsGame", args, 1);
+					return;
 				}
 			
 			}
