@@ -58,7 +58,7 @@ public class MissionIntroScreen : UiScreen
         var images = achievements.GetComponentsInChildren<UnityEngine.UI.Image>(true);
         for (int i = 0; i < images.Length; i++)
         {
-            images[i].gameObject.SetActive(data[i].EarnedSaved);
+            images[i].gameObject.SetActive(i < data.Count && data[i].EarnedSaved);
         }
     }
 

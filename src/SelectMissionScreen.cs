@@ -61,7 +61,7 @@ public class SelectMissionScreen : UiScreen
 		Image[] componentsInChildren = o.GetComponentsInChildren<Image>(true);
 		for (int i = 0; i < componentsInChildren.Length; i++)
 		{
-			componentsInChildren[i].gameObject.SetActive(missionData.Achievements[i].EarnedSaved);
+			componentsInChildren[i].gameObject.SetActive(i < missionData.Achievements.Count && missionData.Achievements[i].EarnedSaved);
 		}
 	}
 

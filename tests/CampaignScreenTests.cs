@@ -79,7 +79,8 @@ public class CampaignScreenTests : IDisposable
         var list = missions.scrollList = Child<GuiScrollList>(root, "Missions");
         list.mainView = View(Slots(list.gameObject, "Art", go => Add<RawImage>(go)), missions.SetArt);
         locks = Slots(list.gameObject, "Lock", go => { });
-        marks = Slots(list.gameObject, "Achievements", go => { for (var i = 0; i < 3; i++) Child<Image>(go, "A" + i); });
+        // one achievement image more than a mission's three achievements, here and in the intro
+        marks = Slots(list.gameObject, "Achievements", go => { for (var i = 0; i < 4; i++) Child<Image>(go, "A" + i); });
         list.customViews = new[] { View(locks, missions.SetLock), View(marks, missions.SetAchievements) };
         names = Slots(list.gameObject, "Name", go => Add<Text>(go)).Select(go => go.GetComponent<Text>()).ToArray();
         list.textViews = new[] { new GuiScrollList_TextView { viewObjects = names, textProperty = "MissionName" } };
@@ -96,7 +97,7 @@ public class CampaignScreenTests : IDisposable
         intro.narrator = Child<AudioSource>(root, "Narrator");
         intro.graphic = Child<RawImage>(root, "Graphic");
         intro.achievements = Go("Achievements", root);
-        for (var i = 0; i < 3; i++) Child<Image>(intro.achievements, "A" + i);
+        for (var i = 0; i < 4; i++) Child<Image>(intro.achievements, "A" + i);
         root.SetActive(true);
     }
 
@@ -201,6 +202,7 @@ public class CampaignScreenTests : IDisposable
         Assert.Equal("Purple cards cost you 1 less.", intro.rulesText.text);
         Assert.NotNull(intro.graphic.texture);
         Assert.Equal("c2m1", intro.narrator.clip.name);
+        Assert.All(intro.achievements.GetComponentsInChildren<Image>(true), i => Assert.False(i.gameObject.activeSelf));
 
         intro.StartMission();
         var gc = Ready();
@@ -225,7 +227,7 @@ public class CampaignScreenTests : IDisposable
 
         Back();
         Assert.Equal(new[] { false, false, true }, locks.Take(3).Select(l => l.activeSelf));
-        Assert.Equal(new[] { true, false, false }, marks[0].GetComponentsInChildren<Image>(true).Select(i => i.gameObject.activeSelf));
+        Assert.Equal(new[] { true, false, false, false }, marks[0].GetComponentsInChildren<Image>(true).Select(i => i.gameObject.activeSelf));
     }
 
     [Fact]
