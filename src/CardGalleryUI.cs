@@ -21,7 +21,7 @@ public class CardGalleryUI : UiScreen
     private void OnEnable()
     {
         m_coreSetButton.onClick.AddListener(OnCoreSetButtonClick);
-        m_allButton.onClick.AddListener(OnCoreSetButtonClick);
+        m_allButton.onClick.AddListener(OnAllButtonClick);
 
         m_nextButton.onClick.AddListener(OnNextCardButtonClick);
         m_previusButton.onClick.AddListener(OnPreviousCardButtonClick);
@@ -30,7 +30,7 @@ public class CardGalleryUI : UiScreen
     private void OnDisable()
     {
         m_coreSetButton.onClick.RemoveListener(OnCoreSetButtonClick);
-        m_allButton.onClick.RemoveListener(OnCoreSetButtonClick);
+        m_allButton.onClick.RemoveListener(OnAllButtonClick);
         
         m_nextButton.onClick.RemoveListener(OnNextCardButtonClick);
         m_previusButton.onClick.RemoveListener(OnPreviousCardButtonClick);
@@ -45,6 +45,7 @@ public class CardGalleryUI : UiScreen
         {
             currentCard = totalCard;
         }
+        this.currentCard = currentCard;
 
 
         m_cardText.text = currentCard.ToString() + "/" + totalCard.ToString();

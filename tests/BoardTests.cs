@@ -422,6 +422,8 @@ public class BoardTests : IDisposable
         buttons["m_previusButton"].onClick.Invoke();
         buttons["m_previusButton"].onClick.Invoke();
         Assert.Equal("1/50", text.text);
+        buttons["m_nextButton"].onClick.Invoke();
+        Assert.Equal("2/50", text.text);
     }
 
     [Fact]
