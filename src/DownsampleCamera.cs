@@ -24,6 +24,7 @@ public class DownsampleCamera : MonoBehaviour {
 		quad.GetComponent<Renderer>().material.mainTexture = texture;
 	}
 	void OnDisable () {
+		Destroy(texture);
 		texture = null;
 		cam.targetTexture = null;
 		destObject.SetActive(false);

@@ -427,6 +427,27 @@ public class BoardTests : IDisposable
     }
 
     [Fact]
+    public void ConsoleTogglesDownsamplingAndFreesItsTexture()
+    {
+        DownsampleCamera down = null;
+        var menu = Menu<MainSceneUI>((root, s) =>
+        {
+            s.versionText = Text(root);
+            down = Child<DownsampleCamera>(root, "Downsample");
+            down.cam = Child<Camera>(root, "Camera");
+            down.destObject = Go("Dest", root);
+            down.quad = Go("Quad", root);
+            Add<MeshRenderer>(down.quad);
+        });
+        var texture = down.texture;
+        menu.Console_Downsample();
+        menu.Console_Downsample();
+        Frame.Run(1);
+        Assert.False(texture);
+        Assert.True(down.texture);
+    }
+
+    [Fact]
     public void CreditsScrollAndGoBack()
     {
         CreditsScreen credits = null;
