@@ -72,19 +72,21 @@ public class DragHandler : MonoBehaviour, IFlexDrag, IFlexHandler
         }
     }
 
-    private void ExitDropzone()
+    private void ExitDropzone(bool dropped)
     {
         var target = lastDragTarget.GetComponent<DragTarget>();
         var dz = activeDropZone.GetComponent<DropZone>();
         if (target != null)
         {
-            target.Dropped(activeDropZone);
+            if (dropped)
+                target.Dropped(activeDropZone);
             target.DragExitDropZone(activeDropZone);
         }
 
         if (dz != null)
         {
-            dz.Dropped(lastDragTarget);
+            if (dropped)
+                dz.Dropped(lastDragTarget);
             dz.OnDragExit.Invoke();
         }
 
@@ -97,7 +99,7 @@ public class DragHandler : MonoBehaviour, IFlexDrag, IFlexHandler
         var target = lastDragTarget.GetComponent<DragTarget>();
         if (activeDropZone != null)
         {
-            ExitDropzone();
+            ExitDropzone(true);
         }
 
         SetDropZoneActive(false);
@@ -134,7 +136,7 @@ public class DragHandler : MonoBehaviour, IFlexDrag, IFlexHandler
         
         if (activeDropZone != null && !activeDropZone.gameObject.GetComponent<Collider>().Raycast(ray, out var hit2, float.MaxValue))
         {
-            ExitDropzone();
+            ExitDropzone(false);
             activeDropZone = null;
         }
 

@@ -107,7 +107,7 @@ public class FlexEventTrigger : MonoBehaviour
     bool IsHandlesRightClick()
     {
         return triggers.Any(x => x is IFlexClick && x.gameObject.activeInHierarchy  && (x as IFlexClick)
-            .IsHandlesDoubleClick());
+            .IsHandlesRightClick());
     }
 
     bool IsHandlesDrag()
@@ -175,12 +175,12 @@ public class FlexEventTrigger : MonoBehaviour
     
     public void OnEndDrag (PointerEventData eventData)
     {
-            if (!IsEventsFiring)
-                return;
         if (currentDragPointerId == null || currentDragPointerId != eventData.pointerId) {
             return ;//no drag happening or a different pointer
         }
         currentDragPointerId = null;
+        if (!IsEventsFiring)
+            return;
         this.ForEach<IFlexDrag>(x => x.OnEndDrag(eventData));
     }
     

@@ -649,6 +649,45 @@ public class BoardTests : IDisposable
         Assert.Equal(new[] { "LocalAttack" }, scene.Played);
     }
 
+    // A card dragged through its trigger onto a drop zone and off it; then a drag that ends while the trigger's events are off.
+    [Fact]
+    public void DragOffADropZoneDropsNothingAndADragEndedWhileEventsAreOffLetsTheNextBegin()
+    {
+        var root = Root("drag");
+        Child<Camera>(root, "Camera");
+        var zone = Go("Zone", root);
+        zone.transform.position = new Vector3(0, 0, 5);
+        Add<MeshRenderer>(zone);
+        Add<Collider>(zone);
+        var drops = new List<string>();
+        Serialized(Add<DropZone>(zone)).OnDrop.AddListener(o => drops.Add("zone"));
+        var handler = Serialized(Child<DragHandler>(root, "Handler"));
+        handler.dropZones = new[] { zone };
+        var started = 0;
+        handler.OnDragStarted.AddListener(o => started++);
+        var card = Go("Card", root);
+        Serialized(Add<DragTarget>(card)).onDrop.AddListener(() => drops.Add("card"));
+        var trigger = Add<FlexEventTrigger>(card);
+        trigger.triggers = new MonoBehaviour[] { handler };
+        root.SetActive(true);
+
+        var e = new UnityEngine.EventSystems.PointerEventData(null) { pointerDrag = card, position = new Vector2(UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2) };
+        trigger.OnBeginDrag(e);
+        trigger.OnDrag(e);
+        Assert.Same(zone, handler.activeDropZone);
+        e.position = Vector2.zero;
+        trigger.OnDrag(e);
+        Assert.Null(handler.activeDropZone);
+        Assert.Empty(drops);
+
+        trigger.eventsEnabled = false;
+        trigger.OnEndDrag(e);
+        trigger.eventsEnabled = true;
+        trigger.OnBeginDrag(e);
+        trigger.OnEndDrag(e);
+        Assert.Equal(2, started);
+    }
+
     [Fact]
     public void AbilitiesAskForTheirTargetOrChoice()
     {
