@@ -77,13 +77,13 @@ public class UiElementSwipeCatcher : MonoBehaviour, IBeginDragHandler, IDragHand
         {
             if (targetObjectForMoving != null)
             {
-                // Adds the whole offset from the press point on every drag event, so pointer
-                // offsets of 10 then 20 px move the target 30 px in total.
+                // Places the target at its start position plus the offset from the press point, so
+                // pointer offsets of 10 then 20 px leave it 20 px from where it started.
                 Vector2 newPosition = eventData.position - eventData.pressPosition;
                 newPosition.x *= objectMovingLimits.x;
                 newPosition.y *= objectMovingLimits.y;
                 newPosition = PositionFilter(newPosition);
-                targetObjectForMoving.localPosition += (Vector3)newPosition;
+                targetObjectForMoving.localPosition = (Vector3)(_targetObjectStartPosition + newPosition);
             }
 
             // Once this fires, later drag events stop moving the target.

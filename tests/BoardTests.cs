@@ -689,6 +689,20 @@ public class BoardTests : IDisposable
     }
 
     [Fact]
+    public void SwipedTargetFollowsThePointer()
+    {
+        var swipe = Add<UiElementSwipeCatcher>(Go("Swipe"));
+        swipe.targetObjectForMoving = Go("Target").transform;
+        var e = new UnityEngine.EventSystems.PointerEventData(null);
+        swipe.OnPointerDown(e);
+        e.position = new Vector2(10, 0);
+        swipe.OnDrag(e);
+        e.position = new Vector2(20, 0);
+        swipe.OnDrag(e);
+        Assert.Equal(new Vector3(20, 0, 0), swipe.targetObjectForMoving.localPosition);
+    }
+
+    [Fact]
     public void AbilitiesAskForTheirTargetOrChoice()
     {
         AiScreen().StartEasy();
