@@ -32,6 +32,9 @@ public class ConditionalReparenter : MonoBehaviour {
     }
 
     public void Switch() {
+        if (target == null) {
+            target = this.gameObject;
+        }
         for (int i = 0; i < items.Length; i++) {
             if (target.transform.parent.gameObject == items[i].transform.gameObject) {
                 Reparent(items[(i + 1) % items.Length].condition);
@@ -42,6 +45,9 @@ public class ConditionalReparenter : MonoBehaviour {
 
     public string CurrentCondition {
         get {
+            if (target == null) {
+                target = this.gameObject;
+            }
             var parent = target.transform.parent;
             var item = items.FirstOrDefault((ConditionalReparenterItem c) => c.transform == parent.transform);
             if (item != null) {

@@ -703,6 +703,20 @@ public class BoardTests : IDisposable
     }
 
     [Fact]
+    public void ReparenterWithoutTargetSwitchesItsOwnObject()
+    {
+        var a = Go("A");
+        var b = Go("B");
+        var items = new[] { "a", "b" }.Select(c => new ConditionalReparenter.ConditionalReparenterItem { condition = c, transform = (c == "a" ? a : b).transform }).ToArray();
+        var first = Add<ConditionalReparenter>(Go("First", a));
+        var second = Add<ConditionalReparenter>(Go("Second", a));
+        first.items = second.items = items;
+        first.Switch();
+        Assert.Same(b.transform, first.transform.parent);
+        Assert.Equal("a", second.CurrentCondition);
+    }
+
+    [Fact]
     public void AbilitiesAskForTheirTargetOrChoice()
     {
         AiScreen().StartEasy();
