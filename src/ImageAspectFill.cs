@@ -25,13 +25,13 @@ public class ImageAspectFill : RawImage
 		float rectAspect = rectWidth / rectHeight;
 		float textureAspect = (float)texture.width / texture.height;
 
-		// Above 1 the texture is relatively wider: a ratio of 1.5 gives a uvWidth of 0.5 starting
+		// Above 1 the texture is relatively wider: a ratio of 2 gives a uvWidth of 0.5 starting
 		// at x 0.25. Below 1, a ratio of 0.5 gives (0, 0.25, 1, 0.5), the middle half vertically.
 		float aspectRatio = textureAspect / rectAspect;
 
 		if (aspectRatio > 1)
 		{
-			float uvWidth = 2.0f - aspectRatio;
+			float uvWidth = 1.0f / aspectRatio;
 			uvRect = new Rect((1.0f - uvWidth) / 2.0f, 0.0f, uvWidth, 1.0f);
 		}
 		else

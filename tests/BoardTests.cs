@@ -717,6 +717,15 @@ public class BoardTests : IDisposable
     }
 
     [Fact]
+    public void ArtTwiceAsWideAsItsFrameShowsItsMiddleHalf()
+    {
+        var art = Add<ImageAspectFill>(Go("Art"));
+        art.texture = new Texture2D(200, 100);
+        art.rectTransform.sizeDelta = new Vector2(100, 100);
+        Assert.Equal(new Rect(0.25f, 0, 0.5f, 1), art.uvRect);
+    }
+
+    [Fact]
     public void AbilitiesAskForTheirTargetOrChoice()
     {
         AiScreen().StartEasy();

@@ -20,6 +20,8 @@ namespace UnityEngine.EventSystems
 
         protected virtual void OnRectTransformDimensionsChange() { }
 
+        internal void DimensionsChanged() { OnRectTransformDimensionsChange(); }
+
         public virtual bool IsActive() { return isActiveAndEnabled; }
     }
 

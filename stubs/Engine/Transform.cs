@@ -158,7 +158,19 @@ namespace UnityEngine
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
+        private Vector2 m_SizeDelta = new Vector2(100f, 100f);
+
+        // A new size is told to the enabled UI scripts of the object, as the engine tells them.
+        public Vector2 sizeDelta
+        {
+            get { return m_SizeDelta; }
+            set
+            {
+                m_SizeDelta = value;
+                foreach (var b in gameObject.GetComponents<EventSystems.UIBehaviour>())
+                    if (b.isActiveAndEnabled) b.DimensionsChanged();
+            }
+        }
 
         public Vector2 anchoredPosition
         {
