@@ -67,6 +67,8 @@ public class ShuffleAnim : IQualeniaAnim
 	{
 		if (duration == 0) {
 			basePosition.SetTransform(target.transform);
+			mStartPos = new TransformStruct(target.transform);
+			_shuffleDestination = basePosition;
 		} else {
 			basePosition.SetTransform(target.transform);
 			

@@ -52,6 +52,7 @@ public class TransformAnim : IQualeniaAnim
 	public void Start()
 	{
 		if (duration == 0) {
+			mStartPos = new TransformStruct(target.transform);
 			destination.SetTransform(target.transform);
 		} else {
 			mStartTime = Time.time;

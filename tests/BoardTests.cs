@@ -265,6 +265,19 @@ public class BoardTests : IDisposable
         Assert.Equal(home, deck.position);
     }
 
+    [Fact]
+    public void HandWithoutScrollTimePlacesItsCardsAtOnce()
+    {
+        AiScreen().StartEasy();
+        var gc = Ready();
+        var hand = scene.Cards.GetScroller("Local.Hand");
+        hand.scrollTime = 0;
+        scene.Board.PlayCard(gc.State.LocalPlayer.Hand[0]);
+        Assert.True(scene.Settle());
+        for (var i = 0; i < hand.elements.Count; i++)
+            Assert.InRange(Vector3.Distance(hand.GetLoc(i).position, hand.elements[i].transform.position), 0, 0.01f);
+    }
+
     PassAndPlay PassAndPlayScreen()
     {
         return Menu<PassAndPlay>((root, s) =>
