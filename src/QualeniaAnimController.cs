@@ -152,7 +152,8 @@ public class ExecAnim : IQualeniaAnim
 
 	public void CreateDebug(GameObject o)
 	{
-		mInnerAnim.CreateDebug(o);
+		if (mInnerAnim != null)
+			mInnerAnim.CreateDebug(o);
 	}
 
 	public bool IsEnded

@@ -47,8 +47,8 @@ public class StackCardAnim : IQualeniaAnim
 
         foreach ( var move in mMoves)
         {
-            GameObject parent = move.target.transform.parent.gameObject;
-            if( parent!= null && parent != scroller.gameObject)
+            Transform parent = move.target.transform.parent;
+            if( parent!= null && parent != scroller.transform)
             {
                 throw new UnityException(move.target.name + " does not belong to " + scroller.name + " instead " + parent.name);
             }

@@ -278,6 +278,28 @@ public class BoardTests : IDisposable
             Assert.InRange(Vector3.Distance(hand.GetLoc(i).position, hand.elements[i].transform.position), 0, 0.01f);
     }
 
+    // A deferred animation added in debug mode, and a stack animation of a card that no scroller holds yet.
+    [Fact]
+    public void DeferredAnimationRunsInDebugModeAndAStackTakesACardWithoutParent()
+    {
+        var root = Root("Anims");
+        var anims = Child<QualeniaAnimController>(root, "Controller");
+        anims.debugAnim = true;
+        var pile = Child<PileScroller>(root, "Pile");
+        pile.startLoc = Go("Loc", pile.gameObject).transform;
+        root.SetActive(true);
+        var ran = false;
+        anims.Add(qualenia.cardsystem.Animations.Defer(() => qualenia.cardsystem.Animations.Action(() => ran = true)));
+        Frame.Run(2);
+        Assert.True(ran);
+
+        var card = Go("Card");
+        var stack = new StackCardAnim(pile, null);
+        stack.SetCard(card, null);
+        stack.Start();
+        Assert.Equal(new[] { card }, pile.elements);
+    }
+
     PassAndPlay PassAndPlayScreen()
     {
         return Menu<PassAndPlay>((root, s) =>
