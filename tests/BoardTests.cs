@@ -588,6 +588,30 @@ public class BoardTests : IDisposable
         Assert.True(s.Notifications.sound.isOn);
     }
 
+    // Two one-second pieces of music take turns, also after a pause longer than a piece.
+    [Fact]
+    public void MusicGoesOnAfterAPause()
+    {
+        var root = Root("Globals");
+        var music = Child<com.belvaro.MusicManager>(root, "Music");
+        music.source = Add<AudioSource>(music.gameObject);
+        music.mixer = new UnityEngine.Audio.AudioMixer();
+        music.musicClips = new[] { "A", "B" }.Select(n => new com.belvaro.MusicInfo { clip = new AudioClip { name = n, length = 1 } }).ToArray();
+        var heard = new List<string>();
+        Frame.Updating += () => { if (heard.LastOrDefault() != music.source.clip?.name) heard.Add(music.source.clip?.name); };
+        root.SetActive(true);
+        Frame.Run(90);
+        Assert.Equal(2, heard.Count);
+
+        music.Pause();
+        Frame.Run(120);
+        Assert.Equal(2, heard.Count);
+        music.UnPause();
+        Frame.Run(60);
+        Assert.Equal(3, heard.Count);
+        Assert.Equal(heard[0], heard[2]);
+    }
+
     GameObject View(IGameCard card)
     {
         return (card.ViewObject as CardScript).gameObject;

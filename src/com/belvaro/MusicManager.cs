@@ -27,6 +27,8 @@ namespace com.belvaro
 
 		public AudioMixer mixer;
 
+		int mPlaying;
+
 		public void Start()
 		{
 			MusicOn = musicSetting.Value;
@@ -82,6 +84,7 @@ namespace com.belvaro
 		{
 			if (mPaused.Value)
 				yield break;
+			int playing = ++mPlaying;
 			source.Stop();
 
 			source.clip = music.clip;
@@ -92,12 +95,13 @@ namespace com.belvaro
 				yield return new WaitForSeconds(music.clip.length);
 			}
 
-			while (source.isPlaying)
+			while (source.isPlaying || mPaused.Value)
 			{
 				yield return null;
 			}
 
-			PlayNext();
+			if (playing == mPlaying)
+				PlayNext();
 		}
 
 		public void Pause()
