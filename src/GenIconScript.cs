@@ -74,6 +74,7 @@ public class GenIconScript : MonoBehaviour {
         Texture2D tex = new Texture2D(mWidth, mHeight, TextureFormat.RGB24, false);
         tex.ReadPixels(new Rect(0,0,mWidth,mHeight), 0, 0);
         File.WriteAllBytes(mBaseDir + "/" + file + ".png", tex.EncodeToPNG());
+        Destroy(tex);
         yield return null;
     }
 }

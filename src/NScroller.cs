@@ -23,7 +23,7 @@ public class NScroller : QualeniaBaseScroller
 
     public override bool IsInView(int idx, bool inclusive = true)
     {
-        return currentScroller.IsInView(idx);
+        return currentScroller.IsInView(idx, inclusive);
     }
 
     public override void ScrollToVisible(int idx)

@@ -30,7 +30,7 @@ public static class QualeniaAnimUtils
             T t = child.GetComponent<T>();
             if (t != null)
             {
-                dic.Add(child.gameObject.name, t);
+                dic[child.gameObject.name] = t;
             }
         }
         return dic;

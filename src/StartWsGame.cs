@@ -217,6 +217,7 @@ public class StartWsGame : UiScreen
                 if (string.IsNullOrEmpty(phrase))
                 {
                     _usedPrasesRare = new List<int>();
+                    phrase = this.GetNextRarePhrase();
                 }
             }
             else
