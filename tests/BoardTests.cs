@@ -265,6 +265,41 @@ public class BoardTests : IDisposable
         Assert.Equal(home, deck.position);
     }
 
+    [Fact]
+    public void HandWithoutScrollTimePlacesItsCardsAtOnce()
+    {
+        AiScreen().StartEasy();
+        var gc = Ready();
+        var hand = scene.Cards.GetScroller("Local.Hand");
+        hand.scrollTime = 0;
+        scene.Board.PlayCard(gc.State.LocalPlayer.Hand[0]);
+        Assert.True(scene.Settle());
+        for (var i = 0; i < hand.elements.Count; i++)
+            Assert.InRange(Vector3.Distance(hand.GetLoc(i).position, hand.elements[i].transform.position), 0, 0.01f);
+    }
+
+    // A deferred animation added in debug mode, and a stack animation of a card that no scroller holds yet.
+    [Fact]
+    public void DeferredAnimationRunsInDebugModeAndAStackTakesACardWithoutParent()
+    {
+        var root = Root("Anims");
+        var anims = Child<QualeniaAnimController>(root, "Controller");
+        anims.debugAnim = true;
+        var pile = Child<PileScroller>(root, "Pile");
+        pile.startLoc = Go("Loc", pile.gameObject).transform;
+        root.SetActive(true);
+        var ran = false;
+        anims.Add(qualenia.cardsystem.Animations.Defer(() => qualenia.cardsystem.Animations.Action(() => ran = true)));
+        Frame.Run(2);
+        Assert.True(ran);
+
+        var card = Go("Card");
+        var stack = new StackCardAnim(pile, null);
+        stack.SetCard(card, null);
+        stack.Start();
+        Assert.Equal(new[] { card }, pile.elements);
+    }
+
     PassAndPlay PassAndPlayScreen()
     {
         return Menu<PassAndPlay>((root, s) =>
@@ -422,6 +457,29 @@ public class BoardTests : IDisposable
         buttons["m_previusButton"].onClick.Invoke();
         buttons["m_previusButton"].onClick.Invoke();
         Assert.Equal("1/50", text.text);
+        buttons["m_nextButton"].onClick.Invoke();
+        Assert.Equal("2/50", text.text);
+    }
+
+    [Fact]
+    public void ConsoleTogglesDownsamplingAndFreesItsTexture()
+    {
+        DownsampleCamera down = null;
+        var menu = Menu<MainSceneUI>((root, s) =>
+        {
+            s.versionText = Text(root);
+            down = Child<DownsampleCamera>(root, "Downsample");
+            down.cam = Child<Camera>(root, "Camera");
+            down.destObject = Go("Dest", root);
+            down.quad = Go("Quad", root);
+            Add<MeshRenderer>(down.quad);
+        });
+        var texture = down.texture;
+        menu.Console_Downsample();
+        menu.Console_Downsample();
+        Frame.Run(1);
+        Assert.False(texture);
+        Assert.True(down.texture);
     }
 
     [Fact]
@@ -531,6 +589,30 @@ public class BoardTests : IDisposable
         Assert.True(s.Notifications.sound.isOn);
     }
 
+    // Two one-second pieces of music take turns, also after a pause longer than a piece.
+    [Fact]
+    public void MusicGoesOnAfterAPause()
+    {
+        var root = Root("Globals");
+        var music = Child<com.belvaro.MusicManager>(root, "Music");
+        music.source = Add<AudioSource>(music.gameObject);
+        music.mixer = new UnityEngine.Audio.AudioMixer();
+        music.musicClips = new[] { "A", "B" }.Select(n => new com.belvaro.MusicInfo { clip = new AudioClip { name = n, length = 1 } }).ToArray();
+        var heard = new List<string>();
+        Frame.Updating += () => { if (heard.LastOrDefault() != music.source.clip?.name) heard.Add(music.source.clip?.name); };
+        root.SetActive(true);
+        Frame.Run(90);
+        Assert.Equal(2, heard.Count);
+
+        music.Pause();
+        Frame.Run(120);
+        Assert.Equal(2, heard.Count);
+        music.UnPause();
+        Frame.Run(60);
+        Assert.Equal(3, heard.Count);
+        Assert.Equal(heard[0], heard[2]);
+    }
+
     GameObject View(IGameCard card)
     {
         return (card.ViewObject as CardScript).gameObject;
@@ -625,6 +707,82 @@ public class BoardTests : IDisposable
         Assert.Equal(sanity - attack, them.Sanity);
         Assert.Equal(them.Sanity.ToString(), scene.Board.remotePlayerDisplay.sanityText.text);
         Assert.Equal(new[] { "LocalAttack" }, scene.Played);
+    }
+
+    // A card dragged through its trigger onto a drop zone and off it; then a drag that ends while the trigger's events are off.
+    [Fact]
+    public void DragOffADropZoneDropsNothingAndADragEndedWhileEventsAreOffLetsTheNextBegin()
+    {
+        var root = Root("drag");
+        Child<Camera>(root, "Camera");
+        var zone = Go("Zone", root);
+        zone.transform.position = new Vector3(0, 0, 5);
+        Add<MeshRenderer>(zone);
+        Add<Collider>(zone);
+        var drops = new List<string>();
+        Serialized(Add<DropZone>(zone)).OnDrop.AddListener(o => drops.Add("zone"));
+        var handler = Serialized(Child<DragHandler>(root, "Handler"));
+        handler.dropZones = new[] { zone };
+        var started = 0;
+        handler.OnDragStarted.AddListener(o => started++);
+        var card = Go("Card", root);
+        Serialized(Add<DragTarget>(card)).onDrop.AddListener(() => drops.Add("card"));
+        var trigger = Add<FlexEventTrigger>(card);
+        trigger.triggers = new MonoBehaviour[] { handler };
+        root.SetActive(true);
+
+        var e = new UnityEngine.EventSystems.PointerEventData(null) { pointerDrag = card, position = new Vector2(UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2) };
+        trigger.OnBeginDrag(e);
+        trigger.OnDrag(e);
+        Assert.Same(zone, handler.activeDropZone);
+        e.position = Vector2.zero;
+        trigger.OnDrag(e);
+        Assert.Null(handler.activeDropZone);
+        Assert.Empty(drops);
+
+        trigger.eventsEnabled = false;
+        trigger.OnEndDrag(e);
+        trigger.eventsEnabled = true;
+        trigger.OnBeginDrag(e);
+        trigger.OnEndDrag(e);
+        Assert.Equal(2, started);
+    }
+
+    [Fact]
+    public void SwipedTargetFollowsThePointer()
+    {
+        var swipe = Add<UiElementSwipeCatcher>(Go("Swipe"));
+        swipe.targetObjectForMoving = Go("Target").transform;
+        var e = new UnityEngine.EventSystems.PointerEventData(null);
+        swipe.OnPointerDown(e);
+        e.position = new Vector2(10, 0);
+        swipe.OnDrag(e);
+        e.position = new Vector2(20, 0);
+        swipe.OnDrag(e);
+        Assert.Equal(new Vector3(20, 0, 0), swipe.targetObjectForMoving.localPosition);
+    }
+
+    [Fact]
+    public void ReparenterWithoutTargetSwitchesItsOwnObject()
+    {
+        var a = Go("A");
+        var b = Go("B");
+        var items = new[] { "a", "b" }.Select(c => new ConditionalReparenter.ConditionalReparenterItem { condition = c, transform = (c == "a" ? a : b).transform }).ToArray();
+        var first = Add<ConditionalReparenter>(Go("First", a));
+        var second = Add<ConditionalReparenter>(Go("Second", a));
+        first.items = second.items = items;
+        first.Switch();
+        Assert.Same(b.transform, first.transform.parent);
+        Assert.Equal("a", second.CurrentCondition);
+    }
+
+    [Fact]
+    public void ArtTwiceAsWideAsItsFrameShowsItsMiddleHalf()
+    {
+        var art = Add<ImageAspectFill>(Go("Art"));
+        art.texture = new Texture2D(200, 100);
+        art.rectTransform.sizeDelta = new Vector2(100, 100);
+        Assert.Equal(new Rect(0.25f, 0, 0.5f, 1), art.uvRect);
     }
 
     [Fact]
