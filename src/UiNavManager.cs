@@ -212,7 +212,7 @@ public class UiNavManager : ScriptableObject {
         if (transitionLock) {
             return;
         }
-        if (newname == TopStack.name)
+        if (TopStack != null && newname == TopStack.name)
         {
             QualeniaLogger.LogWarning("[UiNavManager] Attempt to add duplicate screen '" + newname + "'");
             return;
@@ -257,7 +257,7 @@ public class UiNavManager : ScriptableObject {
             return;
         }
 
-        while (mStack.Count > 0)
+        while (mStack.Count > 1)
         {
             PopStack();
             if (TopStack.name == screenName)

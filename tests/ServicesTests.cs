@@ -433,4 +433,18 @@ public class ServicesTests : IDisposable
         Click(b, "Away");
         Assert.True(Until(() => SceneManager.GetActiveScene().name == "PurchaseScreen" && !net.Nav.IsLocked()));
     }
+
+    // A name not in the stack pops back to the first screen; popping the whole stack and pushing leaves the new screen.
+    [Fact]
+    public void PoppingToAMissingScreenOrTheWholeStackStillShowsAScreen()
+    {
+        net.MainScene();
+        net.Nav.PushScreen("Credits");
+        Assert.True(Until(() => SceneManager.GetActiveScene().name == "Credits" && !net.Nav.IsLocked()));
+        net.Nav.PopScreenTo("Nowhere");
+        Assert.True(Until(() => SceneManager.GetActiveScene().name == "MainScene" && !net.Nav.IsLocked()));
+        net.Nav.PopAndPushScreen("Credits", null, 1);
+        Assert.True(Until(() => SceneManager.GetActiveScene().name == "Credits" && !net.Nav.IsLocked()));
+        Assert.Equal(1, net.Nav.ScreensInStack);
+    }
 }
