@@ -422,12 +422,17 @@ public class ServicesTests : IDisposable
         Assert.True(Until(() => b._statusObject.activeSelf));
         Assert.Contains("404", b._statusText.text);
         Assert.False(b._target.activeSelf);
+        b.LoadUrl(net.Server.Url + "ads/0.png"); // a reply that is not a page shows its error too
+        Assert.True(Until(() => b._statusObject.activeSelf && !b._statusText.text.Contains("404")));
         b.LoadText(b._startContent);
         Assert.True(Until(() => b._target.activeSelf && Texts(b).Length == 5));
         Assert.False(b._statusObject.activeSelf);
 
         Click(b, "Again");
         Assert.True(Until(() => Texts(b).Contains("0 messages")));
+        b._target.GetComponentInChildren<InputField>().text = "no call settings";
+        Click(b, "Post");
+        Assert.True(Until(() => Texts(b).Contains("no call settings")));
         b.LoadText(b._startContent);
         Assert.True(Until(() => Texts(b).Contains("Away")));
         Click(b, "Away");

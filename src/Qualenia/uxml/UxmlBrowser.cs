@@ -61,7 +61,7 @@ namespace qualenia.uxml
                 CallSettings.PreCall(null, headers, url);
                 return new WWW(url, postData, headers);
             }
-            return new WWW(url);
+            return postData != null ? new WWW(url, postData) : new WWW(url);
         }
 
         public void RefreshUrl()
@@ -228,7 +228,16 @@ namespace qualenia.uxml
             }
 
             var xmldoc = new XmlDocument();
-            xmldoc.LoadXml(www.text);
+            try
+            {
+                xmldoc.LoadXml(www.text);
+            }
+            catch (XmlException e)
+            {
+                SetLoading(false);
+                ShowError(e.Message);
+                yield break;
+            }
             foreach(var image in UxmlImages.ParseImageLinks(_context, xmldoc.DocumentElement))
             {
                 if (!UxmlImages.IsImageCached(_context, image))
@@ -256,7 +265,16 @@ namespace qualenia.uxml
             SetLoading(true);
 
             var xmldoc = new XmlDocument();
-            xmldoc.LoadXml(text);
+            try
+            {
+                xmldoc.LoadXml(text);
+            }
+            catch (XmlException e)
+            {
+                SetLoading(false);
+                ShowError(e.Message);
+                yield break;
+            }
             foreach (var image in UxmlImages.ParseImageLinks(_context, xmldoc.DocumentElement))
             {
                 if (!UxmlImages.IsImageCached(_context, image))
