@@ -212,9 +212,10 @@ public class ServicesTests : IDisposable
         Click(browser, "Refresh");
         Assert.True(Until(() => Texts(browser).Contains("1 messages")));
 
-        // an inline page: log: and url: in one click
-        browser.LoadText("<page><button text=\"Both\" onclick=\"log:uxml says hi|url:" + net.Server.Url + "x\"/></page>");
+        // an inline page: an empty scroll, a button's colour, log: and url: in one click
+        browser.LoadText("<page><scroll/><button text=\"Both\" color.normal=\"1,0,0\" onclick=\"log:uxml says hi|url:" + net.Server.Url + "x\"/></page>");
         Assert.True(Until(() => Texts(browser).Contains("Both")));
+        Assert.Equal(new Color(1, 0, 0), browser._target.GetComponentInChildren<Button>().colors.normalColor);
         Click(browser, "Both");
         Assert.Equal(net.Server.Url + "x", Frame.LastOpenedUrl);
         Assert.True(Until(() => net.Logged("uxml says hi")));
@@ -378,6 +379,9 @@ public class ServicesTests : IDisposable
             var input = Child<InputField>(context.gameObject, "input");
             input.placeholder = Child<Text>(input.gameObject, "Placeholder");
             Button(context.gameObject, "button");
+            var scroll = Child<ScrollRect>(context.gameObject, "scroll");
+            scroll.viewport = Child<RectTransform>(scroll.gameObject, "Viewport");
+            Child<RectTransform>(scroll.viewport.gameObject, "Content");
             browser = Child<UxmlBrowser>(root, "Browser");
             browser._context = context;
             browser._target = Child<RectTransform>(root, "Target").gameObject;

@@ -82,7 +82,8 @@ namespace qualenia.uxml
         {
             if (el.HasAttribute(attr))
             {
-                var c = go.GetComponent<TComponent>() ?? go.AddComponent<TComponent>();
+                var c = go.GetComponent<TComponent>();
+                if (c == null) c = go.AddComponent<TComponent>();
                 f(c, el.GetAttribute(attr));
             }
         }
@@ -225,11 +226,9 @@ namespace qualenia.uxml
             if (c != null) f(c);
         }
 
-        public static void SetColor(this Button b, Action<ColorBlock> f)
+        public static void SetColor(this Button b, Func<ColorBlock, ColorBlock> f)
         {
-            var cb = b.colors;
-            f(cb);
-            b.colors = cb;
+            b.colors = f(b.colors);
         }
 
         public static GameObject Decorate(this UxmlContext ctx, GameObject go, XmlElement el)
@@ -321,9 +320,9 @@ namespace qualenia.uxml
                     ctx.ClickHandler(el.GetAttr("onclick", "nohandler"));
                 });
                 t.interactable = el.GetAttr("interactable", true);
-                el.Optional("color.highlight", v => t.SetColor(c => c.highlightedColor = ParseColor(v)));
-                el.Optional("color.normal", v => t.SetColor(c => c.normalColor = ParseColor(v)));
-                el.Optional("color.pressed", v => t.SetColor(c => c.pressedColor = ParseColor(v)));
+                el.Optional("color.highlight", v => t.SetColor(c => { c.highlightedColor = ParseColor(v); return c; }));
+                el.Optional("color.normal", v => t.SetColor(c => { c.normalColor = ParseColor(v); return c; }));
+                el.Optional("color.pressed", v => t.SetColor(c => { c.pressedColor = ParseColor(v); return c; }));
             });
             go.WithComponent<Dropdown>(t =>
             {
@@ -439,7 +438,7 @@ namespace qualenia.uxml
             {
                 ctx.Generate(childNode, parentReference);
             }
-            if (scroll != null)
+            if (scroll != null && parentReference.transform.childCount > 0)
                 scroll.content = parentReference.transform.GetChild(0).GetComponent<RectTransform>();
             go.transform.SetParent(parent.transform);
             go.transform.localPosition = Vector3.zero;
