@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using CthulhuRealmsCore;
+using qualenia.cardsystem;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -679,6 +680,30 @@ public class BoardTests : IDisposable
         Assert.True(scene.Settle());
         Assert.Equal(mana + 2, me.ConjuringPower);
         Assert.Equal(me.ConjuringPower.ToString(), scene.Board.localPlayerDisplay.manaText.text);
+    }
+
+    // A refresh ends what the top input mode started before starting it again; a sequence of modes enters, activates,
+    // deactivates and exits each of them; replacing the top mode (on an empty stack too) exits it and enters the new one.
+    [Fact]
+    public void InputModesStartAndEndWhatTheyDoOnce()
+    {
+        var log = new List<string>();
+        var v1 = new InputModeManager();
+        v1.Push(() => { log.Add("on"); return UniRx.Disposable.Create(() => log.Add("off")); }, "mode");
+        v1.Refresh();
+        Assert.Equal(new[] { "on", "off", "on" }, log);
+
+        log.Clear();
+        Func<string, IQualeniaInputMode> mode = n => InputModes.Create(n,
+            Animations.Action(() => log.Add(n + "+")), Animations.Action(() => log.Add(n + "-")),
+            Animations.Action(() => log.Add(n + ">")), Animations.Action(() => log.Add(n + "<")));
+        var modes = Add<InputModeBehaviour>(Go("Modes"));
+        modes.AnimController = Add<QualeniaAnimController>(modes.gameObject);
+        modes.ReplaceTop(mode("x"));
+        modes.Push(InputModes.Sequence(mode("a"), mode("b")));
+        modes.ReplaceTop(mode("c"));
+        Assert.True(Frame.RunUntil(() => !modes.AnimController.IsAnimating, 100));
+        Assert.Equal("x> x+ x- a> b> a+ b+ b- a- b< a< c> c+", string.Join(" ", log));
     }
 
     [Fact]

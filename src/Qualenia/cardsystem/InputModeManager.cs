@@ -91,6 +91,7 @@ namespace qualenia.cardsystem
 
         public void Refresh(Func<IDisposable> m)
         {
+            disposeTop();
             var top = mInputModeStack.Peek();
             top.mainFn = m;
             top.disposable = m();
@@ -161,10 +162,12 @@ namespace qualenia.cardsystem
         {
             return Animations.Defer (() => {
                 var prev = this.TopInputMode;
-                this.mInputModeStack.Pop();
+                if (this.mInputModeStack.Count > 0) this.mInputModeStack.Pop();
                 this.mInputModeStack.Push(newtop);
                 return Animations.Sequential (  
                                               prev.Match  (m => m.Deactivate () , () => Animations.Empty )
+                                              ,prev.Match (m => m.OnExit () , () => Animations.Empty )
+                                              ,newtop.OnEnter ()
                                               ,newtop.Activate()
                                           );
             });
@@ -245,8 +248,8 @@ namespace qualenia.cardsystem
             return new SimpleInputMode (name, 
                                        Animations.Sequential (ims.Select (m =>m.Activate ())),
                                        Animations.Sequential (ims.Reverse ().Select (m =>m.Deactivate ())),
-                                     Animations.Sequential (ims.Select (m =>m.Activate ())),
-                                       Animations.Sequential (ims.Reverse ().Select (m =>m.Deactivate ()))
+                                     Animations.Sequential (ims.Select (m =>m.OnEnter ())),
+                                       Animations.Sequential (ims.Reverse ().Select (m =>m.OnExit ()))
                                        );
         }
 
