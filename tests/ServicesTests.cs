@@ -174,6 +174,9 @@ public class ServicesTests : IDisposable
         console.bugReporterPrefab.GetComponent<BugReporter>().systemInfoToggle.isOn = true;
         Frame.Run(2);
         Debug.Log("the card flew off the table");
+        console.maxLength = 20; // a line longer than the console keeps is shown whole
+        Debug.Log("the card flew off the table again");
+        Assert.EndsWith(">the card flew off the table again</color>\n", console.text.text);
         console.ShowBugReporter();
         var report = UnityEngine.Object.FindObjectOfType<BugReporter>();
         report.reporterInput.text = "tester";

@@ -78,12 +78,12 @@ namespace qualenia.cardsystem
             string myStr = string.Format("<color=#{0}>{1}{2}</color>\n", ColorToHex(col), msg, (logType == LogType.Exception ? "\n" + stack : string.Empty));
             string mytext = text.text + myStr;
             _allText.Add(myStr);
-            while (mytext.Length >= maxLength)
+            while (mytext.Length >= maxLength && mytext.Length > myStr.Length)
             {
                 int pos = mytext.IndexOf("</color>\n", mytext.Length - maxLength);
                 if (pos >= 0)
                 {
-                    mytext = mytext.Substring(pos + 9);
+                    mytext = mytext.Substring(System.Math.Min(pos + 9, mytext.Length - myStr.Length));
                 }
             }
             text.text = mytext;
