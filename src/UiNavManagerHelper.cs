@@ -27,7 +27,9 @@ public class UiNavManagerHelper : MonoBehaviour {
 
     void EnableEvents() {
         var eventSystem = FindObjectOfType<EventSystem>();
-        eventSystem.enabled = true;
+        if (eventSystem != null) {
+            eventSystem.enabled = true;
+        }
     }
 
     public IEnumerator CreateGlobals(GameObject[] globals) {

@@ -37,7 +37,7 @@ public class UiScreen : MonoBehaviour
         if (o != null && int.TryParse(o.ToString(), out v)) {
 	        return v;
         }
-        return (o == null) ? def : (int) o;
+        return (o is int) ? (int) o : def;
     }
 
     public bool GetBoolArg(string arg)

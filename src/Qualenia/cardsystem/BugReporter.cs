@@ -93,6 +93,7 @@ namespace qualenia.cardsystem
 				screenImage.Apply();
 				
 				data["screenshot"] = Convert.ToBase64String(screenImage.EncodeToJPG());
+				Destroy(screenImage);
 				// Restore canvas
 				yield return new WaitForEndOfFrame();
 				canvasGroup.alpha = 1;
