@@ -176,6 +176,9 @@ public class ServicesTests : IDisposable
         console.bugReporterPrefab.GetComponent<BugReporter>().systemInfoToggle.isOn = true;
         Frame.Run(2);
         Debug.Log("the card flew off the table");
+        console.maxLength = 20; // a line longer than the console keeps is shown whole
+        Debug.Log("the card flew off the table again");
+        Assert.EndsWith(">the card flew off the table again</color>\n", console.text.text);
         console.ShowBugReporter();
         var report = UnityEngine.Object.FindObjectOfType<BugReporter>();
         report.reporterInput.text = "tester";
@@ -214,9 +217,10 @@ public class ServicesTests : IDisposable
         Click(browser, "Refresh");
         Assert.True(Until(() => Texts(browser).Contains("1 messages")));
 
-        // an inline page: log: and url: in one click
-        browser.LoadText("<page><button text=\"Both\" onclick=\"log:uxml says hi|url:" + net.Server.Url + "x\"/></page>");
+        // an inline page: an empty scroll, a button's colour, log: and url: in one click
+        browser.LoadText("<page><scroll/><button text=\"Both\" color.normal=\"1,0,0\" onclick=\"log:uxml says hi|url:" + net.Server.Url + "x\"/></page>");
         Assert.True(Until(() => Texts(browser).Contains("Both")));
+        Assert.Equal(new Color(1, 0, 0), browser._target.GetComponentInChildren<Button>().colors.normalColor);
         Click(browser, "Both");
         Assert.Equal(net.Server.Url + "x", Frame.LastOpenedUrl);
         Assert.True(Until(() => net.Logged("uxml says hi")));
@@ -382,6 +386,9 @@ public class ServicesTests : IDisposable
             var input = Child<InputField>(context.gameObject, "input");
             input.placeholder = Child<Text>(input.gameObject, "Placeholder");
             Button(context.gameObject, "button");
+            var scroll = Child<ScrollRect>(context.gameObject, "scroll");
+            scroll.viewport = Child<RectTransform>(scroll.gameObject, "Viewport");
+            Child<RectTransform>(scroll.viewport.gameObject, "Content");
             browser = Child<UxmlBrowser>(root, "Browser");
             browser._context = context;
             browser._target = Child<RectTransform>(root, "Target").gameObject;
@@ -426,12 +433,17 @@ public class ServicesTests : IDisposable
         Assert.True(Until(() => b._statusObject.activeSelf));
         Assert.Contains("404", b._statusText.text);
         Assert.False(b._target.activeSelf);
+        b.LoadUrl(net.Server.Url + "ads/0.png"); // a reply that is not a page shows its error too
+        Assert.True(Until(() => b._statusObject.activeSelf && !b._statusText.text.Contains("404")));
         b.LoadText(b._startContent);
         Assert.True(Until(() => b._target.activeSelf && Texts(b).Length == 5));
         Assert.False(b._statusObject.activeSelf);
 
         Click(b, "Again");
         Assert.True(Until(() => Texts(b).Contains("0 messages")));
+        b._target.GetComponentInChildren<InputField>().text = "no call settings";
+        Click(b, "Post");
+        Assert.True(Until(() => Texts(b).Contains("no call settings")));
         b.LoadText(b._startContent);
         Assert.True(Until(() => Texts(b).Contains("Away")));
         Click(b, "Away");
@@ -451,5 +463,19 @@ public class ServicesTests : IDisposable
         Assert.True(Until(() => net.Logged("Submitted ")));
         using (var http = new System.Net.Http.HttpClient())
             Assert.Contains("sent in a form", http.GetStringAsync(net.Server.Url + "uxml/board").Result);
+    }
+
+    // A name not in the stack pops back to the first screen; popping the whole stack and pushing leaves the new screen.
+    [Fact]
+    public void PoppingToAMissingScreenOrTheWholeStackStillShowsAScreen()
+    {
+        net.MainScene();
+        net.Nav.PushScreen("Credits");
+        Assert.True(Until(() => SceneManager.GetActiveScene().name == "Credits" && !net.Nav.IsLocked()));
+        net.Nav.PopScreenTo("Nowhere");
+        Assert.True(Until(() => SceneManager.GetActiveScene().name == "MainScene" && !net.Nav.IsLocked()));
+        net.Nav.PopAndPushScreen("Credits", null, 1);
+        Assert.True(Until(() => SceneManager.GetActiveScene().name == "Credits" && !net.Nav.IsLocked()));
+        Assert.Equal(1, net.Nav.ScreensInStack);
     }
 }
