@@ -26,7 +26,7 @@ public class LoginInfo : MonoBehaviour
         {
             if( mInstance == null )
             {
-                mInstance = FindObjectOfType<LoginInfo>() as LoginInfo;
+                mInstance = FindObjectOfType<LoginInfo>();
                 mInstance.SetupLoginInfo();
             }
             

@@ -63,8 +63,7 @@ public class NetworkGame : NetworkGameBase {
     {
         get
         {
-            var playerSantity = GetSanityByIndex(MyIdx == 1 ? 1 : 2);
-            return playerSantity;
+            return GetSanityByIndex(MyIdx == 1 ? 1 : 2);
         }
     }
 
@@ -72,8 +71,7 @@ public class NetworkGame : NetworkGameBase {
     {
         get
         {
-            var playerSantity = GetSanityByIndex(MyIdx == 1 ? 2 : 1);
-            return playerSantity;
+            return GetSanityByIndex(MyIdx == 1 ? 2 : 1);
         }
     }
 

@@ -7,7 +7,7 @@ public class PlayerStats
     {
         if (totalGames != 0)
         {
-            return (decimal)wins/(decimal)totalGames;
+            return (decimal)wins/totalGames;
         }
         return 0;
     }

@@ -131,7 +131,6 @@ public class QualeniaAesEncrypter : QualeniaEncrypter
         var ivblock = Convert.FromBase64String(ivstring);
         var inputBytes = Convert.FromBase64String(e);
         
-        var outputString = Encoding.UTF8.GetString(Decrypt(inputBytes, ivblock));
-        return outputString;
+        return Encoding.UTF8.GetString(Decrypt(inputBytes, ivblock));
     }
 }

@@ -18,7 +18,6 @@ public class QualeniaRotateAnim : QualeniaAnim
 		{
 			target = GetObjectParameter(targetParameter);
 		}
-		var a = new RotateAnim(target, Quaternion.Euler(targetRotation), duration);
-		return a;
+		return new RotateAnim(target, Quaternion.Euler(targetRotation), duration);
 	}
 }

@@ -10,8 +10,6 @@ public class QualeniaSleepAnim : QualeniaAnim
 	/// </summary>
 	public override IQualeniaAnim CreateAnim ()
 	{
-		var anim = new SleepAnim (duration);
-		
-		return anim;
+		return new SleepAnim (duration);
 	}
 }

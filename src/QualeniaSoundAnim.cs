@@ -58,10 +58,9 @@ public class QualeniaSoundAnim : QualeniaAnim
 	/// <returns>Animation.</returns>
 	public override IQualeniaAnim CreateAnim ()
 	{
-		var anim = new DelegateAnim (
+		return new DelegateAnim (
 			delegate () {
 				PlaySound (clip, volume, mixer);
 			}, "Play sound " + clip.name);
-		return anim;
 	}
 }

@@ -79,7 +79,6 @@ public class QualeniaTransformAnim : QualeniaAnim
 			target = GetObjectParameter(targetParameter);
 		}
 		
-		var anim = new TransformAnim(target, destStruct, duration);
-		return anim;
+		return new TransformAnim(target, destStruct, duration);
 	}
 }

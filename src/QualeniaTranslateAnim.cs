@@ -48,7 +48,6 @@ public class QualeniaTranslateAnim : QualeniaAnim
 			throw new NullReferenceException("Unable to find target");
 		}
 
-		var translateAnim = new TranslateAnim(target, translateBy, duration);
-		return translateAnim;
+		return new TranslateAnim(target, translateBy, duration);
 	}
 }

@@ -10,13 +10,10 @@ public class QualeniaWaitAnim : QualeniaAnim
 	/// </summary>
 	public override IQualeniaAnim CreateAnim ()
 	{
-		var seq = WaitAnim.Wait (duration, seq2 => {});
-		
-		return seq;
+		return WaitAnim.Wait (duration, seq2 => {});
 	}
 	
 	public static IQualeniaAnim Delay(float time) {
-		var seq = WaitAnim.Wait(time, seq2 => {});
-		return seq;
+		return WaitAnim.Wait(time, seq2 => {});
 	}
 }
