@@ -36,8 +36,8 @@ public class QualeniaSoundAnim : QualeniaAnim
 	
 	public static void PlaySound(AudioClip playclip, float playvol = 1, AudioMixerGroup mixer = null, float? pitch = null)
 	{
-		GameObject no = new GameObject ("PlaySound:" + playclip.name);
-		var audsrc = no.AddComponent<AudioSource> ();
+		GameObject soundObject = new GameObject ("PlaySound:" + playclip.name);
+		var audsrc = soundObject.AddComponent<AudioSource> ();
 		audsrc.clip = playclip;
 		audsrc.spatialBlend = 0;
 		audsrc.volume = playvol;
@@ -47,7 +47,7 @@ public class QualeniaSoundAnim : QualeniaAnim
 		
 		audsrc.Play ();
 		
-		var snd = no.AddComponent<QualeniaSoundAnim>();
+		var snd = soundObject.AddComponent<QualeniaSoundAnim>();
 		
 		snd.StartCoroutine(snd.DestroyOnDone(audsrc));
 	}

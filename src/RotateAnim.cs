@@ -7,7 +7,7 @@ public class RotateAnim : IQualeniaAnim
 	public float duration;
 
 	private float mStartTime;
-	private Quaternion mStartPos;
+	private Quaternion mStartRotation;
 
 	public RotateAnim(GameObject target, Quaternion dest, float t)
 	{
@@ -20,13 +20,13 @@ public class RotateAnim : IQualeniaAnim
 	public void Start()
 	{
 		this.mStartTime = Time.time;
-		this.mStartPos = target.transform.localRotation;
+		this.mStartRotation = target.transform.localRotation;
 	}
 	public void Tick()
 	{
 		float t = Mathf.Min(1, (Time.time - mStartTime) / duration);
-		Quaternion pos = Quaternion.Lerp(mStartPos, destination, t);
-		target.transform.localRotation = pos;
+		Quaternion rotation = Quaternion.Lerp(mStartRotation, destination, t);
+		target.transform.localRotation = rotation;
 	}
 
 	public bool IsEnded

@@ -202,20 +202,20 @@ public class MoveCardAnim : IQualeniaAnim
             throw new System.ArgumentException("moveobject is null");
         }
 
-        var card = new MoveCardAnimItem() { card = c, destScroller = d, destIdx = idx, system = sys, transitions = null };
-        moves.Add(card);
+        var move = new MoveCardAnimItem() { card = c, destScroller = d, destIdx = idx, system = sys, transitions = null };
+        moves.Add(move);
     }
 
     public void AddMove(GameObject c, QualeniaBaseScroller d, int idx, IQualeniaAnim preAnim)
     {
-        var card = new MoveCardAnimItem() { card = c, destScroller = d, destIdx = idx, system = null, preAnimation = preAnim };
-        moves.Add(card);
+        var move = new MoveCardAnimItem() { card = c, destScroller = d, destIdx = idx, system = null, preAnimation = preAnim };
+        moves.Add(move);
     }
 
     public void AddMove(GameObject c, QualeniaBaseScroller d, int idx, QualeniaScrollerTransition[] trans, QualeniaCardSystem  sys = null)
     {
-        var card = new MoveCardAnimItem() { card = c, destScroller = d, destIdx = idx, system = sys, transitions = trans };
-        moves.Add(card);
+        var move = new MoveCardAnimItem() { card = c, destScroller = d, destIdx = idx, system = sys, transitions = trans };
+        moves.Add(move);
     }
 
 
@@ -324,9 +324,9 @@ public class MoveCardAnim : IQualeniaAnim
         {
             this.moves = mStartFunc(this).ToList();
         }
-        var els1 = moves.Select(m => m.destScroller);
-        var els2 = moves.Select(m => m.srcScroller);
-        allScrollers = els1.Concat(els2).Distinct().ToList();
+        var destScrollers = moves.Select(m => m.destScroller);
+        var srcScrollers = moves.Select(m => m.srcScroller);
+        allScrollers = destScrollers.Concat(srcScrollers).Distinct().ToList();
         foreach (var s in allScrollers)
         {
             mScrollTimes[s] = s.scrollTime;
