@@ -80,12 +80,12 @@ public class MainSceneUI : UiScreen
     public void Console_Notification()
     {
         QualeniaNotificationManager notify = FindObjectOfType<QualeniaNotificationManager>();
-        QualeniaNotification not = new QualeniaNotification()
+        QualeniaNotification notification = new QualeniaNotification()
         {
             message = "You have won You have won You have won You have won You have won You have won You have won You have won ",
             ShowAlert = true,
         };
-        notify.ReceiveNotification(not);
+        notify.ReceiveNotification(notification);
 
     }
 

@@ -46,16 +46,16 @@ public class NetworkGame : NetworkGameBase {
     {
         get
         {
-            var playerSantity = GetSanityByIndex(MyIdx == 1 ? 1 : 2);
-            return playerSantity.ToString();
+            var sanity = GetSanityByIndex(MyIdx == 1 ? 1 : 2);
+            return sanity.ToString();
         }
     }
     public override string OpponentSanity
     {
         get
         {
-            var playerSantity = GetSanityByIndex(MyIdx == 1 ? 2 : 1);
-            return playerSantity.ToString();
+            var sanity = GetSanityByIndex(MyIdx == 1 ? 2 : 1);
+            return sanity.ToString();
         }
     }
 
@@ -77,9 +77,9 @@ public class NetworkGame : NetworkGameBase {
 
     private int GetSanityByIndex(int idx)
     {
-        var str = string.Format("P{0}Sanity", idx);
-        return ClientData.ContainsKey(str)
-            ? (int) ((Int64) ClientData[str])
+        var key = string.Format("P{0}Sanity", idx);
+        return ClientData.ContainsKey(key)
+            ? (int) ((Int64) ClientData[key])
             : 50;
     }
 

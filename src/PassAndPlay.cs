@@ -19,7 +19,7 @@ public class PassAndPlay : UiScreen
         PlayerPrefs.SetString("Player1", p1str);
         PlayerPrefs.SetString("Player2", p2str);
 
-        StartPassAndPlayGame step = new StartPassAndPlayGame()
+        StartPassAndPlayGame start = new StartPassAndPlayGame()
         {
             players = new[]
             {
@@ -27,17 +27,17 @@ public class PassAndPlay : UiScreen
                 new GamePlayerInfo(p2str,"Goon",50)
             }
         };
-        navManager.PushScreen("battleboard", new System.Collections.Hashtable() { { "start", step } });
+        navManager.PushScreen("battleboard", new System.Collections.Hashtable() { { "start", start } });
         
     }
 
     public void ResumeGame()
     {
-        StartPassAndPlayGame step = new StartPassAndPlayGame
+        StartPassAndPlayGame start = new StartPassAndPlayGame
         {
             GameState = savedGame
         };
-        navManager.PushScreen("battleboard", new System.Collections.Hashtable() { { "start", step } });
+        navManager.PushScreen("battleboard", new System.Collections.Hashtable() { { "start", start } });
     }
 
     public void Start()

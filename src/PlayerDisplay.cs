@@ -43,13 +43,13 @@ public class PlayerDisplay : MonoBehaviour {
     }
 
     public void Refresh(IGamePlayer p, bool withDiscard = false) {
-        int d = -1;
+        int discardCounter = -1;
         if (withDiscard) {
-            d = p.DiscardCounter;
+            discardCounter = p.DiscardCounter;
         }
         Refresh(p.Sanity.ToString(),
             p.IsCurrentPlayer ? FormatMana(p.ConjuringPower) : null,
-            p.IsCurrentPlayer ? FormatAttack(p.Attack) : null, d);
+            p.IsCurrentPlayer ? FormatAttack(p.Attack) : null, discardCounter);
     }
 
     public void Refresh(PlayerVarChangedEvent evt, bool withDiscard = false) {

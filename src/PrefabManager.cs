@@ -88,10 +88,10 @@ public class PrefabManager : MonoBehaviour {
         s.Scale(Scale);
         go.transform.localScale = s;
 
-        var tt = go.GetComponent<TextSetter>();
-        if(tt != null)
+        var textSetter = go.GetComponent<TextSetter>();
+        if(textSetter != null)
         {
-            tt.SetText(textValue);
+            textSetter.SetText(textValue);
         }
         return go;
     }

@@ -28,13 +28,13 @@ public class PrefabsResources
 
     public GameObject GetPrefabByFullName(string fullName)
     {
-        var tmp = fullName.Split('/');
-        if (tmp.Length != 2)
+        var parts = fullName.Split('/');
+        if (parts.Length != 2)
         {
             throw new Exception("[GetPrefabByFullName] error. Incorrect fullName format");
         }
 
-        return GetPrefab(tmp[1], tmp[0]);
+        return GetPrefab(parts[1], parts[0]);
     }
 
     public GameObject GetPrefab(string name, string path = "")

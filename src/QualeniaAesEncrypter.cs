@@ -53,8 +53,8 @@ public class QualeniaAesEncrypter : QualeniaEncrypter
         var encryptor = rijndaelManaged.CreateEncryptor(mKey,iv);
         byte [] result;
         
-        var plaintext = plainText.Length.ToString("X8");
-        var headerbytes = Encoding.ASCII.GetBytes(plaintext);
+        var headerstr = plainText.Length.ToString("X8");
+        var headerbytes = Encoding.ASCII.GetBytes(headerstr);
 
         using (var memstream = new MemoryStream())
         {
@@ -91,9 +91,9 @@ public class QualeniaAesEncrypter : QualeniaEncrypter
                 cryptreader.Read(header, 0, 8);
                 var headerstr = System.Text.Encoding.ASCII.GetString(header);
                 var len = Int32.Parse(headerstr, System.Globalization.NumberStyles.HexNumber);
-                var tmp = new byte[len];
-                cryptreader.Read(tmp, 0, len);
-                return tmp;
+                var plainBytes = new byte[len];
+                cryptreader.Read(plainBytes, 0, len);
+                return plainBytes;
             }
         }
     }
@@ -126,10 +126,10 @@ public class QualeniaAesEncrypter : QualeniaEncrypter
             throw new CryptographicException("Unable to parse");
         }
         var ivstring = txt.Substring(0, n);
-        var e = txt.Substring(n + 3);
+        var cipherstring = txt.Substring(n + 3);
 
         var ivblock = Convert.FromBase64String(ivstring);
-        var inputBytes = Convert.FromBase64String(e);
+        var inputBytes = Convert.FromBase64String(cipherstring);
         
         return Encoding.UTF8.GetString(Decrypt(inputBytes, ivblock));
     }
