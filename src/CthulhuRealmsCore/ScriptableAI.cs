@@ -13,18 +13,18 @@ namespace CthulhuRealmsCore
         public ScriptableAI(string aiLevel)
         {            
             AiLevel = aiLevel;
-            string nul;
+            string xml;
             try
             {
-                nul = LoadScript(aiLevel);
+                xml = LoadScript(aiLevel);
             }
             catch (System.Security.SecurityException)
             {
-                nul = File.ReadAllText("C:\\Users\\Landenia\\Source\\Repos\\ChutuluRealms_Full\\Assets\\Resources\\ai\\HardAI.xml");
+                xml = File.ReadAllText("C:\\Users\\Landenia\\Source\\Repos\\ChutuluRealms_Full\\Assets\\Resources\\ai\\HardAI.xml");
             }
 
             XmlSerializer ser = new XmlSerializer(typeof(AiScript));
-            using (System.IO.TextReader reader = new System.IO.StringReader(nul))
+            using (System.IO.TextReader reader = new System.IO.StringReader(xml))
             {       
                 script = ser.Deserialize(reader) as AiScript;
             }                     
@@ -33,18 +33,18 @@ namespace CthulhuRealmsCore
         public ScriptableAI(IGameState state, string aiLevel)
         {
             AiLevel = aiLevel;
-            string nul;
+            string xml;
             try
             {
-                nul = LoadScript(aiLevel);
+                xml = LoadScript(aiLevel);
             }
             catch (System.Security.SecurityException)
             {
-                nul = File.ReadAllText("C:\\Users\\Landenia\\Source\\Repos\\ChutuluRealms_Full\\Assets\\Resources\\ai\\HardAI.xml");
+                xml = File.ReadAllText("C:\\Users\\Landenia\\Source\\Repos\\ChutuluRealms_Full\\Assets\\Resources\\ai\\HardAI.xml");
             }
 
             XmlSerializer ser = new XmlSerializer(typeof(AiScript));
-            using (System.IO.TextReader reader = new System.IO.StringReader(nul))
+            using (System.IO.TextReader reader = new System.IO.StringReader(xml))
             {
                 script = ser.Deserialize(reader) as AiScript;
             }
