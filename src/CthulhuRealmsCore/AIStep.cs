@@ -44,17 +44,17 @@ namespace CthulhuRealmsCore
         {
             if (ab is ChoiceAbility)
             {
-                var cab = ab as ChoiceAbility;
-                var c1 = cab.Choices.SelectHighestScore(x => evalstep.Evaluate(ai, x));
-                return ai.ActivateAbility(c1);
+                var choiceAbility = ab as ChoiceAbility;
+                var choice = choiceAbility.Choices.SelectHighestScore(x => evalstep.Evaluate(ai, x));
+                return ai.ActivateAbility(choice);
             }
             if(ab is SelectCardAbility)
             {
-                var cab = ab as SelectCardAbility;
-                var c2 = cab.GetTargetableCards()
+                var selectAbility = ab as SelectCardAbility;
+                var target = selectAbility.GetTargetableCards()
                     .ToList().SelectHighestScore(x => evalstep.Evaluate(ai, x), optional);                
-                if (c2 == null) return null;
-                else return ai.ActivateAbility(ab, c2);
+                if (target == null) return null;
+                else return ai.ActivateAbility(ab, target);
             }
             return ai.ActivateAbility(ab);
         }
