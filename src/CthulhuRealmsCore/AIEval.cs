@@ -118,8 +118,7 @@ namespace CthulhuRealmsCore
 
                 String clsName = "CthulhuRealmsCore." + Arg;
 				Type ty = Type.GetType(clsName);
-                var hasAbility = card.Card.Abilities.Any(x => x.GetType() == ty) ? 1.0f : 0.0f;
-                return hasAbility;
+                return card.Card.Abilities.Any(x => x.GetType() == ty) ? 1.0f : 0.0f;
             }
             else if (Property == "HasAvailableAbility")
             {
@@ -132,8 +131,7 @@ namespace CthulhuRealmsCore
 
                 String clsName = "CthulhuRealmsCore." + Arg;
                 Type ty = Type.GetType(clsName);
-                var hasAbility = card.AvailableAbilities.Any(x => x.GetType() == ty) ? 1.0f : 0.0f;
-                return hasAbility;
+                return card.AvailableAbilities.Any(x => x.GetType() == ty) ? 1.0f : 0.0f;
             }
             else if (Property == "HasUnmetPrerequisite")
             {
@@ -143,8 +141,7 @@ namespace CthulhuRealmsCore
 
                 String clsName = "CthulhuRealmsCore." + Arg;
                 Type ty = Type.GetType(clsName);
-                var hasPreReq = ability.Prerequisites.Any(x => x.GetType() == ty && !x.Met(state, gameCard)) ? 1.0f : 0.0f;
-                return hasPreReq;
+                return ability.Prerequisites.Any(x => x.GetType() == ty && !x.Met(state, gameCard)) ? 1.0f : 0.0f;
             }
 			else if(Property == "SharedColor")
 			{
@@ -230,8 +227,7 @@ namespace CthulhuRealmsCore
 
 				allCards = allCards.Concat(card.Player.State.Played);
 
-				float total = allCards.Sum(x => EvaluateList(ai, evals, x));
-				return total;
+				return allCards.Sum(x => EvaluateList(ai, evals, x));
 			}
 			else if(Property == "WorthAbjuring")
 			{
@@ -277,14 +273,14 @@ namespace CthulhuRealmsCore
 			else if(Property == "IsCombatUseful")
 			{
 				//if there are valid attacks, then I do want to use this card
-				bool canWin;
-			    var validAttacks = ai.controller.GetValidAttacks(out canWin).ToList();
+				bool canAttackPlayer;
+			    var validAttacks = ai.controller.GetValidAttacks(out canAttackPlayer).ToList();
 
 				IGameCard best = ai.CardScoreRepository.FindHighestCard(validAttacks, ai.controller);
 
-				int innerCount = ai.state.Played.Count(x => x.Card.CardName == CardName.Initiate);
+				int initiateCount = ai.state.Played.Count(x => x.Card.CardName == CardName.Initiate);
 
-                validAttacks = ai.controller.GetValidAttacks(ai.state.CurrentPlayer.Attack + innerCount, out canWin).ToList();
+                validAttacks = ai.controller.GetValidAttacks(ai.state.CurrentPlayer.Attack + initiateCount, out canAttackPlayer).ToList();
                 IGameCard bestOther = ai.CardScoreRepository.FindHighestCard(validAttacks, ai.controller);
 
                 if(best == null)
