@@ -52,8 +52,7 @@ namespace CthulhuRealmsCore
 
         public float Evaluate(IGameRules rules, object o)
         {
-            float sum = this.Evals.Sum(e => e.Evaluate(rules, o));
-            return sum;
+            return this.Evals.Sum(e => e.Evaluate(rules, o));
         }
     }
 }

@@ -36,13 +36,11 @@ namespace CthulhuRealmsCore
             object value = get_value(rules, o);
             if (PropertyEquals != null)
             {
-                string comparison = PropertyEquals;
-                return value.ToString() == comparison ? 1 : 0;
+                return value.ToString() == PropertyEquals ? 1 : 0;
             }
             if (PropertyNotEquals != null)
             {
-                string comparison2 = PropertyNotEquals;
-                return value.ToString() != comparison2 ? 1 : 0;
+                return value.ToString() != PropertyNotEquals ? 1 : 0;
             }
             if (PropertyLessThan != null)
             {
@@ -105,8 +103,7 @@ namespace CthulhuRealmsCore
             }
             if (Property == "MyLocations")
             {
-                var sum = rules.State.CurrentPlayer.Locations.Sum(x => EvaluateList(rules, evals, x));
-                return sum;
+                return rules.State.CurrentPlayer.Locations.Sum(x => EvaluateList(rules, evals, x));
             }
             if (Property == "IsLocation")
             {
@@ -163,8 +160,7 @@ namespace CthulhuRealmsCore
             if (Property == "cardsSet")
             {
                 IList<IGameCard> list = (List<IGameCard>)o;
-                var sum = list.Sum(x => EvaluateList(rules, evals, x));
-                return sum;
+                return list.Sum(x => EvaluateList(rules, evals, x));
             }
             if (Property == "CardName")
             {
@@ -176,8 +172,7 @@ namespace CthulhuRealmsCore
             }
             if (Property == "value")
             {
-                var value = float.Parse(o.ToString());
-                return value;
+                return float.Parse(o.ToString());
             }
             throw new Exception("Unable to get property " + Property);
         }
