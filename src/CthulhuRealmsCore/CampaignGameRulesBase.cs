@@ -171,8 +171,7 @@ namespace CthulhuRealmsCore
                        
                     else
                     {
-                        MissionCard tempCor = missionCart;
-                        player.Deck.FindAndRemove(c => c.Card.CardName == CardNameHelper.GetName(tempCor.Name));
+                        player.Deck.FindAndRemove(c => c.Card.CardName == CardNameHelper.GetName(missionCart.Name));
                     }
                        
                 }

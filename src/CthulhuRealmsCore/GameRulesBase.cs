@@ -258,11 +258,11 @@ namespace CthulhuRealmsCore
 
         public virtual void PlayAll(List<IGameCard> cards)
         {
-            var secs = cards.Count;
+            var cardCount = cards.Count;
             Dealer.Play(cards);
             RecalculateAbilities();
             TriggerInput();
-            AddTime(secs);
+            AddTime(cardCount);
         }
 
         protected void RecalculateAbilities()
@@ -273,10 +273,10 @@ namespace CthulhuRealmsCore
 
         public virtual void ActivateAbility(Dictionary<Ability, IList<IGameCard>> abilities)
         {
-            foreach (var dict in abilities)
+            foreach (var entry in abilities)
             {
-                if (dict.Key.Activated) continue;
-                ActivateAbility(dict.Key, dict.Value);
+                if (entry.Key.Activated) continue;
+                ActivateAbility(entry.Key, entry.Value);
             }
 
             TriggerInput();
@@ -404,8 +404,7 @@ namespace CthulhuRealmsCore
 
         public virtual bool PrerequisitesMet(Ability ability, IGameState state, IGameCard card)
         {
-            var available = ability.PrerequisitesMet(state, card);
-            return available;
+            return ability.PrerequisitesMet(state, card);
         }
 
         public virtual void DrawHand(IGamePlayer player, IDealer dealer)
