@@ -357,9 +357,9 @@ namespace CthulhuRealmsCore
             {
                 if (state.GeneralDeck.Count > 0)
                 {
-                    IGameCard a = state.GeneralDeck.LastAndRemove();
-                    int i = state.Available.AddCard(a);
-                    Batch.Add(a, i);
+                    IGameCard replacement = state.GeneralDeck.LastAndRemove();
+                    int slot = state.Available.AddCard(replacement);
+                    Batch.Add(replacement, slot);
                 }
             }
 
@@ -456,9 +456,9 @@ namespace CthulhuRealmsCore
                 Batch.Add(card);
 
                 // replace Initiate
-                IGameCard it = state.Box.GetCard(CardName.Initiate, false);
-                state.Initiates.AddCard(it);
-                Batch.Add(it);
+                IGameCard initiate = state.Box.GetCard(CardName.Initiate, false);
+                state.Initiates.AddCard(initiate);
+                Batch.Add(initiate);
 
                 return this;
             }
@@ -469,9 +469,9 @@ namespace CthulhuRealmsCore
 
             if (state.GeneralDeck.Count > 0)
             {
-                IGameCard a = state.GeneralDeck.LastAndRemove();
-                int i = state.Available.AddCard(a);
-                Batch.Add(a, i);
+                IGameCard replacement = state.GeneralDeck.LastAndRemove();
+                int slot = state.Available.AddCard(replacement);
+                Batch.Add(replacement, slot);
             }
             return this;
         }
