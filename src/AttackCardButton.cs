@@ -20,8 +20,8 @@ public class AttackCardButton : MonoBehaviour {
     }
 
     private bool IsAttackable(IGameCard o) {
-        bool printAnyway;
-        var validTargets = board.gameController.GetValidAttacks(out printAnyway);
+        bool canAttackPlayer;
+        var validTargets = board.gameController.GetValidAttacks(out canAttackPlayer);
 
         foreach (var target in validTargets) {
             if (target == o) {

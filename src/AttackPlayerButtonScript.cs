@@ -17,11 +17,11 @@ public class AttackPlayerButtonScript : MonoBehaviour {
             return;
         }
 
-        bool printAnyway = false;
-        board.gameController.GetValidAttacks(out printAnyway);
+        bool canAttackPlayer = false;
+        board.gameController.GetValidAttacks(out canAttackPlayer);
 
         // if the player can be attacked, offer the attack
-        if (printAnyway) {
+        if (canAttackPlayer) {
 
             attackBtn.SetActive(true);
             attackText.text = "Attack for " + attack;

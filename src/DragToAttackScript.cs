@@ -18,13 +18,13 @@ public class DragToAttackScript : MonoBehaviour
     public void SetupDropzones()
     {
         var zones = new List<GameObject>();
-        bool canAttackLocal;
-        var cards = board.gameController.GetValidAttacks(out canAttackLocal);
+        bool canAttackPlayer;
+        var cards = board.gameController.GetValidAttacks(out canAttackPlayer);
         foreach (var card in cards)
         {
             zones.Add((card.ViewObject as CardScript).gameObject);
         }
-        if (canAttackLocal)
+        if (canAttackPlayer)
         {
             zones.Add(remoteAvatar);
         }
