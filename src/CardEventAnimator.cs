@@ -152,14 +152,14 @@ public class CardEventAnimator : MonoBehaviour
                 }
                 else if (evt.Delta < 0)
                 {
-                    var attackingPlayer = evt.AffectedPlayer;
+                    var affectedPlayer = evt.AffectedPlayer;
                     // The player opposite the affected one is found by comparing with
                     // CurrentPlayer, and whether that player is local picks the animation. A loss
                     // of 10 or more appends 'Big', so -12 with a local opponent gives
                     // LocalAttackBig and -9 gives LocalAttack.
-                    var defendingPlayer = (attackingPlayer.State.CurrentPlayer == attackingPlayer) ? attackingPlayer.State.NextPlayer : attackingPlayer.State.CurrentPlayer;
+                    var otherPlayer = (affectedPlayer.State.CurrentPlayer == affectedPlayer) ? affectedPlayer.State.NextPlayer : affectedPlayer.State.CurrentPlayer;
 
-                    var animationName = (defendingPlayer.IsLocalPlayer) ? "LocalAttack" : "RemoteAttack";
+                    var animationName = (otherPlayer.IsLocalPlayer) ? "LocalAttack" : "RemoteAttack";
                     if (evt.Delta <= -10)
                     {
                         animationName = animationName + "Big";
