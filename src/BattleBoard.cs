@@ -349,12 +349,12 @@ public class BattleBoard : MonoBehaviour, IGameView, ITutorialView {
 
 	}
 
-	List<IGameCard> GetCards(List<GameObject> gos, bool shuffle= false) {
+	List<IGameCard> GetCards(List<GameObject> gos, bool sort= false) {
 		List<IGameCard> gcards = new List<IGameCard>();
 		foreach (GameObject o in gos) {
 			gcards.Add(o.GetComponent<CardScript>().gameCard);
 		}
-		if (shuffle) {
+		if (sort) {
 			return gcards.OrderBy(c => c.Card.Color).ThenByDescending(c => c.Card.ConjuringCost).ToList();
 		}
 		return gcards;
@@ -498,8 +498,8 @@ public class BattleBoard : MonoBehaviour, IGameView, ITutorialView {
 
 	public void Leave() {
 		BattleBoardScreen screen = FindObjectOfType<BattleBoardScreen>();
-		WsBattleBoard we = FindObjectOfType<WsBattleBoard>();
-		if (we != null && we.underlyingGameController != null) {
+		WsBattleBoard wsBoard = FindObjectOfType<WsBattleBoard>();
+		if (wsBoard != null && wsBoard.underlyingGameController != null) {
 			yesNoDialog.Show("If you leave game now you will lose this match. Do you really want to leave?", delegate() {
 				gameController.ExecuteMove(new ConcedeMove(gameController.State.LocalPlayer.PlayerId));
 				screen.navManager.PopScreen();
@@ -529,12 +529,12 @@ public class BattleBoard : MonoBehaviour, IGameView, ITutorialView {
 			GameObject gameConnector = GameObject.Find ("GameConnector");
 
 			if (gameConnector != null) {
-				var gameSearch = FindObjectOfType<WsBattleBoard>();
+				var wsBoard = FindObjectOfType<WsBattleBoard>();
 
-				if (gameSearch != null) {
+				if (wsBoard != null) {
 					Hashtable args = new Hashtable ();
 
-					args.Add ("wsgame", gameSearch.wsgame);
+					args.Add ("wsgame", wsBoard.wsgame);
 					screen.navManager.PopAndPushScreen ("StartWsGame", args, 1);
 					return;
 				}
