@@ -17,7 +17,7 @@ public class ArrowPointer : MonoBehaviour {
 			arrows.RemoveAt(arrows.Count-1);
 		}
 		while(arrows.Count < n){
-			GameObject o = Instantiate(arrowPrefab) as GameObject;
+			GameObject o = Instantiate(arrowPrefab);
 			o.transform.parent  = transform;
 			arrows.Add(o);
 		}

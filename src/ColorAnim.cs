@@ -70,7 +70,6 @@ public class QualeniaColorAnim : QualeniaAnim
 		{
 			target = GetObjectParameter(targetParameter);
 		}
-		var a = new ColorAnim(target, finalColor, duration);
-		return a;
+		return new ColorAnim(target, finalColor, duration);
 	}
 }
