@@ -5,24 +5,24 @@ public class CoroutineAnim : IQualeniaAnim
 {
 
 	private IEnumerator mEnumerator;
-	private MonoBehaviour mGameObject;
+	private MonoBehaviour mBehaviour;
 	private Coroutine mCoroutine;
 	private bool mEnded = false;
 	public CoroutineAnim(MonoBehaviour go, IEnumerator e)
 	{
 		mEnumerator = e;
-		mGameObject = go;
+		mBehaviour = go;
 	}
 
 	IEnumerator StartRun()
 	{
-		yield return mGameObject.StartCoroutine(mEnumerator);
+		yield return mBehaviour.StartCoroutine(mEnumerator);
 		mEnded = true;
 	}
 
 	public void Start()
 	{
-		mGameObject.StartCoroutine(StartRun());
+		mBehaviour.StartCoroutine(StartRun());
 	}
 
 	public void Tick()
