@@ -67,8 +67,8 @@ public class AbilityInput : MonoBehaviour
                 choices.Add(a);
             
             // The card's view object must be a CardScript, or reading Art fails.
-            Texture txt = (ab.Card.ViewObject as CardScript).Art;
-            selectChoiceInputMode.cardImage.texture = txt;
+            Texture art = (ab.Card.ViewObject as CardScript).Art;
+            selectChoiceInputMode.cardImage.texture = art;
             selectChoiceInputMode.AbChoices = choices.ToArray();
             // A picked choice is fed back into ActivateAbility, so a choice that itself needs a
             // target enters card selection next.

@@ -42,8 +42,8 @@ public class CardRepository : ICardRepository
             string line;
             while ((line = reader.ReadLine()) != null)
             {
-                var card = line.Trim().Split('|');
-                data.Add(cards.Single(c => c.Name.Equals(card[1], System.StringComparison.OrdinalIgnoreCase)), int.Parse(card[0]));
+                var fields = line.Trim().Split('|');
+                data.Add(cards.Single(c => c.Name.Equals(fields[1], System.StringComparison.OrdinalIgnoreCase)), int.Parse(fields[0]));
             }
         }
 
