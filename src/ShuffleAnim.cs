@@ -250,7 +250,6 @@ public class QualeniaShuffleAnim : QualeniaAnim
 			target = GetObjectParameter(targetParameter);
 		}
 		
-		var anim = new ShuffleAnim(target, basePositionStruct, duration, baseMaxDelta, shuffleMaxDelta);
-		return anim;
+		return new ShuffleAnim(target, basePositionStruct, duration, baseMaxDelta, shuffleMaxDelta);
 	}
 }

@@ -27,7 +27,6 @@ public class StartTutorialGame : StartGameBase
         rules.Players = players;
         this.rules.Initialize();
 
-        var controller = new TutorialController(rules);
-        return controller;
+        return new TutorialController(rules);
     }
 }

@@ -41,7 +41,6 @@ public class UITextAnimation : QualeniaAnim {
 		if (!string.IsNullOrEmpty (targetParameter)) {
 			target = GetObjectParameter(targetParameter );
 		}
-        var a = new UITextAnim(target, destStruct, duration);
-        return a;
+        return new UITextAnim(target, destStruct, duration);
     }
 }

@@ -9,7 +9,6 @@ public class WWWGenerator
 
     public WWW CreateWWW()
     {
-        var www = new WWW(url, this.data, headers);
-        return www;
+        return new WWW(url, this.data, headers);
     }
 }
