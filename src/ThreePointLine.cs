@@ -94,7 +94,7 @@ public class ThreePointLine : MonoBehaviour
         resize(Mathf.Max(2, n));
         for (int i = 0; i < arrows.Count; i++)
         {
-            float t = ((float)i / (float)arrows.Count) + Mathf.Repeat(Time.time / travelTime, 1.0f / arrows.Count);
+            float t = ((float)i / arrows.Count) + Mathf.Repeat(Time.time / travelTime, 1.0f / arrows.Count);
             arrows[i].transform.position = LerpPos(t);
             arrows[i].transform.rotation = LerpRot(t);            
         }

@@ -83,7 +83,7 @@ public class UiElementSwipeCatcher : MonoBehaviour, IBeginDragHandler, IDragHand
                 newPosition.x *= objectMovingLimits.x;
                 newPosition.y *= objectMovingLimits.y;
                 newPosition = PositionFilter(newPosition);
-                targetObjectForMoving.localPosition = (Vector3)(_targetObjectStartPosition + newPosition);
+                targetObjectForMoving.localPosition = _targetObjectStartPosition + newPosition;
             }
 
             // Once this fires, later drag events stop moving the target.
@@ -195,8 +195,8 @@ public class UiElementSwipeCatcher : MonoBehaviour, IBeginDragHandler, IDragHand
 
         // Sensitivity (100, 0) with offset (-120, 300) fires on x alone; the y axis never counts
         // because its threshold is 0.
-        if ((sensitivityForEventFire.x > 0 && Mathf.Abs(delta.x) > Mathf.Abs((float)sensitivityForEventFire.x)) ||
-            (sensitivityForEventFire.y > 0 && Mathf.Abs(delta.y) > Mathf.Abs((float)sensitivityForEventFire.y)))
+        if ((sensitivityForEventFire.x > 0 && Mathf.Abs(delta.x) > Mathf.Abs(sensitivityForEventFire.x)) ||
+            (sensitivityForEventFire.y > 0 && Mathf.Abs(delta.y) > Mathf.Abs(sensitivityForEventFire.y)))
         {
             if (OnSwipe != null)
             {
