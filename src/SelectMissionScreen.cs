@@ -58,10 +58,10 @@ public class SelectMissionScreen : UiScreen
 		{
 			return;
 		}
-		Image[] componentsInChildren = o.GetComponentsInChildren<Image>(true);
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		Image[] images = o.GetComponentsInChildren<Image>(true);
+		for (int i = 0; i < images.Length; i++)
 		{
-			componentsInChildren[i].gameObject.SetActive(i < missionData.Achievements.Count && missionData.Achievements[i].EarnedSaved);
+			images[i].gameObject.SetActive(i < missionData.Achievements.Count && missionData.Achievements[i].EarnedSaved);
 		}
 	}
 

@@ -104,14 +104,14 @@ public class StartServerAsyncGame : UiScreen
 
     private void ResumeGame(int seed)
     {
-        var startMessages = new GamePlayerInfo[]
+        var players = new GamePlayerInfo[]
 		{
 			new GamePlayerInfo(Game.Players[0].Name, Game.Players[0].Avatar, 50),
 			new GamePlayerInfo(Game.Players[1].Name,
             Game.Players[1].Avatar, 50)
 		};
 
-        StartAsyncGame startMessage = new StartAsyncGame(seed, this.gameMovesResponse.Moves, startMessages, this.Game, FullReplay);
+        StartAsyncGame startMessage = new StartAsyncGame(seed, this.gameMovesResponse.Moves, players, this.Game, FullReplay);
         navManager.PopAndPushScreen("battleboard", new Hashtable {
 			{
                 "start",

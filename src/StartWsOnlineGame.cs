@@ -68,9 +68,9 @@ public class StartWsOnlineGame : StartGameBase
 
     private List<GameMove> ParseInitialMovesData()
     {
-        JArray jObject = JArray.Parse(_initialMoves);
+        JArray jMoves = JArray.Parse(_initialMoves);
         var gameMoves = new List<GameMove>();
-        foreach (var jMove in jObject)
+        foreach (var jMove in jMoves)
         {
             JObject movesData;
             JObject innerJobject;
