@@ -120,9 +120,9 @@ public class WsGameConnect : MonoBehaviour
         messagesRecieved++;
 
         onConnected.Invoke();
-        string result = "{\"game\":\"" + _wsGame.WsGameId + "\", \"start_seq\":0}";
-        wsUnity.Send(result);
-        Debug.Log("GAME WS - sending > " + result);
+        string message = "{\"game\":\"" + _wsGame.WsGameId + "\", \"start_seq\":0}";
+        wsUnity.Send(message);
+        Debug.Log("GAME WS - sending > " + message);
 
         Object.DontDestroyOnLoad(this.gameObject);
     }
@@ -192,10 +192,10 @@ public class WsGameConnect : MonoBehaviour
 
     void UpdateStatusText(string text)
     {
-        GameObject _go = GameObject.Find("MatherConnectorText");
-        if (_go != null)
+        GameObject connectorText = GameObject.Find("MatherConnectorText");
+        if (connectorText != null)
         {
-            Text comp = _go.GetComponent<Text>();
+            Text comp = connectorText.GetComponent<Text>();
             if (comp != null)
             {
                 comp.text = text;

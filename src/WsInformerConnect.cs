@@ -114,14 +114,14 @@ public class WsInformerConnect : MonoBehaviour
         _lastMessageTime = Time.realtimeSinceStartup;
         var message = (MessageEventArgs) e;
         Debug.LogWarning("[WsInformerConnect] [OnMessage] " + message.Data);
-        var subscriptionIndexData = JsonConvert.DeserializeObject<JObject>(message.Data);
+        var data = JsonConvert.DeserializeObject<JObject>(message.Data);
         // An empty object such as {} has no values and is dropped without notifying listeners.
-        if (!subscriptionIndexData.HasValues)
+        if (!data.HasValues)
         {
             return;
         }
 
-        onMessage.Invoke(subscriptionIndexData);
+        onMessage.Invoke(data);
     }
 
     void OnWsError(object sender, EventArgs e)

@@ -198,10 +198,10 @@ public class WsMatcherConnect : MonoBehaviour
         GameObject textObj = GameObject.Find("MatherConnectorText");
         if(textObj != null)
         {
-            Text text2 = textObj.GetComponent<Text>();
-            if (text2 != null)
+            Text textComponent = textObj.GetComponent<Text>();
+            if (textComponent != null)
             {
-                text2.text = text;
+                textComponent.text = text;
             }
             else
             {

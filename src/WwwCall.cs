@@ -218,10 +218,10 @@ public class WwwCall
 
                 if (!int.TryParse(www.responseHeaders["STATUS"], out run.ResponseCode))
                 {
-                    var text = www.responseHeaders["STATUS"].Split(' ');
-                    if (text.Length > 1)
+                    var statusParts = www.responseHeaders["STATUS"].Split(' ');
+                    if (statusParts.Length > 1)
                     {
-                        if (!int.TryParse(text[1], out run.ResponseCode))
+                        if (!int.TryParse(statusParts[1], out run.ResponseCode))
                             QualeniaLogger.LogWarning("Cannot get response code from [" + www.responseHeaders["STATUS"] + "]");
                     }
                     else

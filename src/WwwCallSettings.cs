@@ -23,7 +23,7 @@ public class WwwCallSettings : ScriptableObject
 
     public WWW Post(string url, params KeyValuePair<string, string>[] formPost)
     {
-        var files = new[] { ((byte) 'A') };
+        var postData = new[] { ((byte) 'A') };
         if (formPost.Length > 0)
         {
             var form = new WWWForm();
@@ -31,12 +31,12 @@ public class WwwCallSettings : ScriptableObject
             {
                 form.AddField(kv.Key, kv.Value);
             }
-            files = form.data;
+            postData = form.data;
         }
 
         var headers = new Dictionary<string, string>();
         PreCall(null, headers, url);
 
-        return new WWW(url, files, headers);
+        return new WWW(url, postData, headers);
     }
 }
