@@ -21,10 +21,10 @@ public class ZoomLogic : MonoBehaviour
 
         var gc = cardScript.gameCard;
         var battleBoard = FindObjectOfType<BattleBoard>();
-        var scroller = battleBoard.showCardsHelper;
+        var showCards = battleBoard.showCardsHelper;
         var gs = battleBoard.gameController.State;
 
-        if (!scroller.zoomed)
+        if (!showCards.zoomed)
         {
             if (gc.Player == gs.RemotePlayer && gc.Location == CardLocation.Deck)
             {
@@ -80,9 +80,9 @@ public class ZoomLogic : MonoBehaviour
         }
         else
         {
-            if (scroller.zoomed)
+            if (showCards.zoomed)
             {
-                zoomCardScript.ZoomTarget(target, scroller.scroller);
+                zoomCardScript.ZoomTarget(target, showCards.scroller);
             }
             else
             {
@@ -91,15 +91,15 @@ public class ZoomLogic : MonoBehaviour
                     var list = battleBoard.gameController.State.Initiates
                         .Concat(battleBoard.gameController.State.Available)
                         .ToList();
-                    var o = list.Select(x => (x.ViewObject as CardScript).gameObject).ToList();
-                    zoomCardScript.ZoomTarget(target, o);
+                    var cardObjects = list.Select(x => (x.ViewObject as CardScript).gameObject).ToList();
+                    zoomCardScript.ZoomTarget(target, cardObjects);
                 }
                 else
                 {
-                    var cs = target.GetComponentInParent<QualeniaBaseScroller>();
+                    var parentScroller = target.GetComponentInParent<QualeniaBaseScroller>();
                     
-                    if (cs != null)
-                        zoomCardScript.ZoomTarget(target, cs);
+                    if (parentScroller != null)
+                        zoomCardScript.ZoomTarget(target, parentScroller);
                     else
                         zoomCardScript.ZoomTarget(target);
                 }
