@@ -79,8 +79,8 @@ public class StartWsOnlineGame : StartGameBase
             {
                 if (jMove["payload"].ToString().StartsWith("Win"))
                 {
-                    int winner = jMove["payload"].ToString() == "Win1" ? 1 : 0;
-                    gameMoves.Add(new ConcedeMove(winner));
+                    int loser = jMove["payload"].ToString() == "Win1" ? 1 : 0;
+                    gameMoves.Add(new ConcedeMove(loser));
                     break;
                 }
 

@@ -53,10 +53,10 @@ public class ZoomCameraHandler : MonoBehaviour
         var bounds = target.GetComponent<Renderer>().bounds;
         oldt.SetTransform(target.transform);
 
-        var halfsize = bounds.size.z;
+        var size = bounds.size.z;
         var up = Vector3.up;
         var camera = Camera.main;
-        var boardHeight = halfsize / zoomPct * 0.5f / Mathf.Tan(camera.fieldOfView * 0.5f * Mathf.Deg2Rad);
+        var boardHeight = size / zoomPct * 0.5f / Mathf.Tan(camera.fieldOfView * 0.5f * Mathf.Deg2Rad);
         var updelta = up * boardHeight;
 
         var cameraDest = newt.Translate(updelta).Translate(cameraDelta * boardHeight);
