@@ -68,9 +68,9 @@ public class StartWsOnlineGame : StartGameBase
 
     private List<GameMove> ParseInitialMovesData()
     {
-        JArray jObject = JArray.Parse(_initialMoves);
+        JArray jMoves = JArray.Parse(_initialMoves);
         var gameMoves = new List<GameMove>();
-        foreach (var jMove in jObject)
+        foreach (var jMove in jMoves)
         {
             JObject movesData;
             JObject innerJobject;
@@ -79,8 +79,8 @@ public class StartWsOnlineGame : StartGameBase
             {
                 if (jMove["payload"].ToString().StartsWith("Win"))
                 {
-                    int winner = jMove["payload"].ToString() == "Win1" ? 1 : 0;
-                    gameMoves.Add(new ConcedeMove(winner));
+                    int loser = jMove["payload"].ToString() == "Win1" ? 1 : 0;
+                    gameMoves.Add(new ConcedeMove(loser));
                     break;
                 }
 
