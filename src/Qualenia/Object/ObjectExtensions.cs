@@ -31,8 +31,7 @@ namespace Qualenia.Object
                 throw new ArgumentException("Unable to find type " + typename);
 
             }
-            var result = Activator.CreateInstance(targetType);
-            return result;
+            return Activator.CreateInstance(targetType);
         }
 
         public static bool TypeExists(string typename)

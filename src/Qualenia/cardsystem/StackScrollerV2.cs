@@ -35,8 +35,7 @@ namespace qualenia.cardsystem
 			var mainItems = ScrollerExtensions.LerpMiddle(maxLocs).Select(t => new ScrollerInfoItem(TransformStruct.Lerp(startPos, endPos, t), true));
 			var endItems = Enumerable.Range(0, numItems - maxLocs - scrollPos).Select(i => new ScrollerInfoItem(endPos.Translate(endOffset * (i + 1)), false));
 
-			var result = topItems.Concat(mainItems).Concat(endItems).ToArray();
-			return result;
+			return topItems.Concat(mainItems).Concat(endItems).ToArray();
 		}
 	}
 }

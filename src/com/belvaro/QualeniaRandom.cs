@@ -38,8 +38,7 @@ namespace com.belvaro {
                 throw new System.ArgumentException("Invalid max parameter");
             }
 
-            var rv = NextInt() % max;
-            return rv;
+            return NextInt() % max;
         }
 
         /**

@@ -165,7 +165,7 @@ namespace Assets.CthulhuRealms.UI.Scripts
                         }
                         else
                         {
-                            yield return new WaitForSeconds((float)reconnectCounter);
+                            yield return new WaitForSeconds(reconnectCounter);
                         }
                     }
                     else
