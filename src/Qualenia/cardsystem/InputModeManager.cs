@@ -177,9 +177,9 @@ namespace qualenia.cardsystem
         {
             while (mInputModeStack.Count > 0)
             {
-                var v = mInputModeStack.Pop ();
-                yield return v.Deactivate ();
-                yield return v.OnExit();
+                var mode = mInputModeStack.Pop ();
+                yield return mode.Deactivate ();
+                yield return mode.OnExit();
                 
             }
             yield return Push(newtop );
@@ -253,9 +253,9 @@ namespace qualenia.cardsystem
                                        );
         }
 
-        public static IQualeniaAnim Push(this InputModeManagerV2 v2, QualeniaInputMode m, QualeniaCardSystem cs)
+        public static IQualeniaAnim Push(this InputModeManagerV2 manager, QualeniaInputMode m, QualeniaCardSystem cs)
         {
-            return v2.Push(Create(m.gameObject.name,
+            return manager.Push(Create(m.gameObject.name,
                 Animations.Action(() => {
                     m.Activate();
                     cs.EachCard(x => m.Apply(x));

@@ -148,9 +148,9 @@ namespace qualenia.cardsystem
             {
                 yield return 0.0f;
 
-                for (int i1 = 0; i1 < numItems - 2; i1++)
+                for (int i = 0; i < numItems - 2; i++)
                 {
-                    yield return (i1 + 1) / (float)(numItems - 1);
+                    yield return (i + 1) / (float)(numItems - 1);
                 }
 
                 yield return 1.0f;

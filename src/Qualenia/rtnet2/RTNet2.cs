@@ -169,7 +169,7 @@ namespace qualenia.rtnet2
             if (!mSending && mSendQueue.Count > 0)
             {
                 mSending = true;
-                var qu = mSendQueue.Dequeue();
+                var payload = mSendQueue.Dequeue();
 
                 var sendCore = NextCoreState;
 
@@ -178,7 +178,7 @@ namespace qualenia.rtnet2
                 // This will mean the user sees results faster than the roundtrip to the server, which seems more logical to me.
                 NextCoreState = new RTNetState(sendCore.MoveOrder + 1, sendCore.ETag);
 
-                Sender(sendCore, qu).Subscribe(
+                Sender(sendCore, payload).Subscribe(
                     (RTNetSendReturn<TStatus> m) =>
                     {
                         // Monitor send returns and ensure they are handled in order

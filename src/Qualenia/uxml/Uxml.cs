@@ -51,8 +51,8 @@ namespace qualenia.uxml
             var ss = intext.Split('+');
             foreach (var s in ss)
             {
-                var tmp = (T) Enum.Parse(typeof(T), s, true);
-                v |= Convert.ToInt32(tmp);
+                var flag = (T) Enum.Parse(typeof(T), s, true);
+                v |= Convert.ToInt32(flag);
             }
 
             return (T) (object) v;
@@ -406,14 +406,13 @@ namespace qualenia.uxml
             var prefab = ctx.Prefabs.FirstOrDefault(p => p.Name == el.Name);
             if (prefab == null)
             {
-                var go2 = new GameObject();
-                go2.AddComponent<RectTransform>();
-                go2.name = "MissingContextPrefab";
-                return go2;
+                var placeholder = new GameObject();
+                placeholder.AddComponent<RectTransform>();
+                placeholder.name = "MissingContextPrefab";
+                return placeholder;
             }
 
-            var go = UnityEngine.Object.Instantiate(prefab.Prefab);
-            return go;
+            return UnityEngine.Object.Instantiate(prefab.Prefab);
         }
 
         public static void Generate(this UxmlContext ctx, XmlElement el, GameObject parent)

@@ -92,9 +92,9 @@ namespace com.belvaro
                         throw new Exception(www.error);
                     }
                     JObject json = JsonConvert.DeserializeObject<JObject>(www.text);
-                    JObject o2 = json["token"] as JObject;
-                    mSendUrl = o2["sendUrl"].ToString();
-                    mAuth = o2["auth"].ToString();
+                    JObject token = json["token"] as JObject;
+                    mSendUrl = token["sendUrl"].ToString();
+                    mAuth = token["auth"].ToString();
 
                     PlayerPrefs.SetString(PrefPrefix + ".sendurl", mSendUrl);
                     PlayerPrefs.SetString(PrefPrefix + ".auth", mAuth);

@@ -92,12 +92,12 @@ public class TelemetrySaver : MonoBehaviour {
     }
 
     static TelemetrySaver GetSaverObject() {
-        var x = Resources.Load<GameObject>("TelemetrySaverPrefab");
-        if (x == null) {
+        var prefab = Resources.Load<GameObject>("TelemetrySaverPrefab");
+        if (prefab == null) {
             throw new UnityException("[TelemetrySaver] [GetSaverObject] Cannot find prefab by name 'WwwJsonSaverPrefab'");
         }
-        GameObject sof = GameObject.Instantiate(x);
-        return sof.GetComponent<TelemetrySaver>();
+        GameObject saverObject = GameObject.Instantiate(prefab);
+        return saverObject.GetComponent<TelemetrySaver>();
     }
 
     private static void AddStatsProperties(Dictionary<string, object> json) {
