@@ -158,18 +158,18 @@ public class TurnTimer : MonoBehaviour
 		{
 			_originalColor = c;
 			timerText.color = _originalColor;
-			var c2 = timerActiveCircle.color;
+			var circleColor = timerActiveCircle.color;
 			if (c == Color.gray)
 			{
 				timerCanvasHolder.alpha = 0.5f;
-				c2.a = 0.25f;
+				circleColor.a = 0.25f;
 			}
 			else
 			{
 				timerCanvasHolder.alpha = 1.0f;
-				c2.a = 1f;
+				circleColor.a = 1f;
 			}
-			timerActiveCircle.color = c2;
+			timerActiveCircle.color = circleColor;
 		}
 	}
 	public void EndTimer()

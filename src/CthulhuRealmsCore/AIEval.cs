@@ -338,8 +338,7 @@ namespace CthulhuRealmsCore
 
 				allCards = allCards.Concat(card.Player.State.Played);
 
-				float total = allCards.Any(x => EvaluateList(ai, evals, x) > 0.5f) ? 1 : 0;
-				return total;
+				return allCards.Any(x => EvaluateList(ai, evals, x) > 0.5f) ? 1 : 0;
 			}
 			else
 			{
