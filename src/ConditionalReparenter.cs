@@ -24,19 +24,23 @@ public class ConditionalReparenter : MonoBehaviour {
         }
     }
 
-    public void Reparent(string c) {
-        if (target == null) {
-            target = this.gameObject;
+    // Without a target set, the reparenter moves its own object.
+    GameObject Target {
+        get {
+            if (target == null) {
+                target = this.gameObject;
+            }
+            return target;
         }
-        Reparent(target, c);
+    }
+
+    public void Reparent(string c) {
+        Reparent(Target, c);
     }
 
     public void Switch() {
-        if (target == null) {
-            target = this.gameObject;
-        }
         for (int i = 0; i < items.Length; i++) {
-            if (target.transform.parent.gameObject == items[i].transform.gameObject) {
+            if (Target.transform.parent.gameObject == items[i].transform.gameObject) {
                 Reparent(items[(i + 1) % items.Length].condition);
                 return;
             }
@@ -45,10 +49,7 @@ public class ConditionalReparenter : MonoBehaviour {
 
     public string CurrentCondition {
         get {
-            if (target == null) {
-                target = this.gameObject;
-            }
-            var parent = target.transform.parent;
+            var parent = Target.transform.parent;
             var item = items.FirstOrDefault((ConditionalReparenterItem c) => c.transform == parent.transform);
             if (item != null) {
                 return item.condition;
